@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using GameManagement;
+using static GameManagement;
+using static AIbase;
 
 
 

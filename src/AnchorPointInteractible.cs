@@ -1,8 +1,8 @@
-using GameManagement;
+using static GameManagement;
 using System;
 using UnityEngine;
 using Dalsato.TimelineEzEvents;
-using GuiManagement;
+using static GuiManagement;
 using UnityEngine.UI;
 
 /// <summary>
@@ -158,7 +158,7 @@ public class AnchorPointInteractible : AnchorPoint
                 // does nothing more.
                 AISequence seqCurrent = Main.Instance.GameManager.AiManager.GetSequence(Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter);
 
-                if (seqCurrent == null || seqCurrent.IsInterruptableBy(AISequence.AiSequenceTypeEnum.GoToDestination))
+                if (seqCurrent == null || seqCurrent.IsInterruptableBy(AISequence.AiSequenceTypeEnum.GoToDestination, false))
                 {
                     if (seqCurrent != null)
                     {

@@ -84,7 +84,7 @@ public class AnchorPoint_CollisionTrigger : AnchorPointInteractible
         {
             for (int i = 0; i < CharactersFiltering.Length; i++)
             {
-                if (CharactersFiltering[i] != EntityManagement_Characters.CharactersNameEnum.NONE)
+                if (CharactersFiltering[i] != EntityManagement_Characters.CharactersNameEnum.none)
                 {
                     if (CharactersFiltering[i] == EntityManagement_Characters.CharactersNameEnum.CURRENT)
                     {

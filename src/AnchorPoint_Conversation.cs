@@ -1,9 +1,9 @@
-using GameManagement;
-using GuiManagement;
+using static GameManagement;
+using static GuiManagement;
 using Dalsato.TimelineEzEvents;
 using System;
 using UnityEngine;
-using GameProgressManagement;
+using static GameProgressManagement;
 
 public class AnchorPoint_Conversation : AnchorPointInteractible
 {
@@ -18,8 +18,8 @@ public class AnchorPoint_Conversation : AnchorPointInteractible
 
     public TimelineEzEventsContainer Events_OnFinishConversation;
 
-    public VariableEnum VariableToSet = VariableEnum.NONE;
-    public VariableEnum VariableCheckForRecap = VariableEnum.NONE;
+    public VariableEnum VariableToSet = VariableEnum.None;
+    public VariableEnum VariableCheckForRecap = VariableEnum.None;
 
     protected override void Awake()
     {
@@ -58,7 +58,7 @@ public class AnchorPoint_Conversation : AnchorPointInteractible
             Main.Instance.GuiManager.AddListener_DialogueConversationAllCompleted(new EventHandler(onConversationCompleted));
 
             // Only the first value of the variable is read, and it is read as a bool.
-            if (VariableCheckForRecap == VariableEnum.NONE || !Main.Instance.GameManager.GameProgressManager.GetVariable(VariableCheckForRecap).Values[0].BoolValue)
+            if (VariableCheckForRecap == VariableEnum.None || !Main.Instance.GameManager.GameProgressManager.GetVariable(VariableCheckForRecap).Values[0].BoolValue)
             {
                 Main.Instance.GuiManager.Dialogue_StartConversation(ConversationName, 0, DialogConversationUiTypeEnum.CharactersTalk, DialogConversationUiControlType.UserInput);
             }
@@ -73,8 +73,8 @@ public class AnchorPoint_Conversation : AnchorPointInteractible
 
     private void onConversationCompleted(object sender, EventArgs e)
     {
-        // NONE means no progress variable is set when the conversation ends.
-        if (VariableToSet != VariableEnum.NONE)
+        // None means no progress variable is set when the conversation ends.
+        if (VariableToSet != VariableEnum.None)
             Main.Instance.GameManager.GameProgressManager.SetVariable(VariableToSet, true);
 
         Events_OnFinishConversation.InvokeEvents();

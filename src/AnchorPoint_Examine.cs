@@ -1,8 +1,8 @@
-using GameManagement;
+using static GameManagement;
 using System;
 using UnityEngine;
 using Dalsato.TimelineEzEvents;
-using GuiManagement;
+using static GuiManagement;
 
 /// <summary>
 /// Adds no behaviour of its own; examining is driven entirely by the base interaction events.

@@ -1,7 +1,7 @@
 using UnityEngine;
-using GameManagement;
+using static GameManagement;
 using System;
-using InputManagement;
+using static InputManagement;
 
 /// <summary>
 /// Stops the main character, optionally says a line, then walks the character back to

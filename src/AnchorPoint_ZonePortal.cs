@@ -1,4 +1,4 @@
-using GameManagement;
+using static GameManagement;
 using System;
 using UnityEngine;
 

@@ -243,7 +243,7 @@ public class CommandsDispatching : MonoBehaviour
     public virtual void Audio_PlaySoundFx(UnityEngine.Object audioObj, float fadeTime, float volume)
     {
         AudioObjSoundEffect sfx = ((GameObject)audioObj).GetComponent<AudioObjSoundEffect>();
-        Main.Instance.AudioManager.PlaySoundFx(sfx, fadeIn: fadeTime, volume: volume);
+        Main.Instance.AudioManager.PlaySoundFx(sfx, fadeInTime: fadeTime, volume: volume);
     }
     public virtual void Audio_PlaySoundFx(string audioName, float fadeTime, float volume)
     {
@@ -548,7 +548,7 @@ public class CommandsDispatching : MonoBehaviour
     /// <param name="templateSubIndex">The index of the sub template in the main template to be used.</param>
     public virtual void Dialogue_SetTemplate(int templateIndex, int templateSubIndex)
     {
-        Main.Instance.GuiManager.Dialogue_SetTemplate(templateIndex, templateSubIndex);
+        Main.Instance.GuiManager.Dialogue_SetTemplate(templateIndex, templateSubIndex, true);
     }
 
     /// <summary>
@@ -653,9 +653,9 @@ public class CommandsDispatching : MonoBehaviour
             if (transf != null)
             {
                 transf.SetParent(((GameObject)toParent).transform, worldPositionStay);
-                // Ignore keeps the sibling order set by SetParent; any value other than First puts
+                // None keeps the sibling order set by SetParent; any value other than First puts
                 // the object last.
-                if (setSiblingIndex != GameManagement.SiblingPosEnum.Ignore)
+                if (setSiblingIndex != GameManagement.SiblingPosEnum.None)
                 {
                     if (setSiblingIndex == GameManagement.SiblingPosEnum.First)
                     {
@@ -914,7 +914,7 @@ public class CommandsDispatching : MonoBehaviour
         {
             // Waking the entity restores state machine, AI and collisions together and forces Idle
             // so it resumes in a valid state.
-            ch.SetGlobalState(sm: true, ai: true, collisions: true, setState: StateMachineBase.StatesEnum.Character_Idle);
+            ch.SetGlobalState(stateMachine: true, ai: true, collisions: true, setState: StateMachineBase.StatesEnum.Character_Idle);
         }
         if (newParentSetAsFirstSibling)
         {
@@ -1035,7 +1035,7 @@ public class CommandsDispatching : MonoBehaviour
         else
         {
             Entity ent = ((GameObject)characterObjOrContainer).GetComponent<Entity>();
-            ent.SetGlobalState(sm: stateMachine, ai: ai, collisions: collisions, setState: setState);
+            ent.SetGlobalState(stateMachine: stateMachine, ai: ai, collisions: collisions, setState: setState);
         }
     }
 
@@ -1176,7 +1176,7 @@ public class CommandsDispatching : MonoBehaviour
             {
                 Timeline_PlayControl(TimelinePlayStatusEnum.Pause);
             }
-            AISequence aiSequenceToUse = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, dest, isWalk: true, motionType: moveType);
+            AISequence aiSequenceToUse = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, dest, ignoreEntityBounds: true, moveType: moveType);
             aiSequenceToUse.AddActor(AISequence.AiActorCategoryEnum.A, ch);
             // The resume callback is passed only when blocking, so the timeline stays paused until
             // the sequence reports completion.
@@ -1544,7 +1544,7 @@ public class CommandsDispatching : MonoBehaviour
     /// <param name="camType">The virtual camera candidate to receive follow.</param>
     public virtual void VirtualCamera_TeleportToFollowPosition(CameraGame.VirtualCameraTypeEnum camType)
     {
-        Main.Instance.CameraManager.GameCamera.TeleportToFollowPosition(Main.Instance.CameraManager.GameCamera.VirtualCamera_Get(camType), updateLive: true);
+        Main.Instance.CameraManager.GameCamera.TeleportToFollowPosition(Main.Instance.CameraManager.GameCamera.VirtualCamera_Get(camType), teleportFollowBlender: true);
     }
 
     /// <summary>

@@ -833,7 +833,7 @@ public class CutSceneRythmGame : CutSceneBase
             Main.Instance.GameConfig.SceneConfiguration.LevelsConfig.Atti[rythmGameLevelIndex].RythmGameConfig.ConversationName_FinalScore,
             0,
             GuiManagement.DialogConversationUiTypeEnum.Overlay,
-            Color.black);
+            Color.black, 0, false);
 
         var progressVar = Main.Instance.GameManager.GameProgressManager.CurGameStatus.GetVariable(GameProgressManagement.VariableEnum.RythmGame);
         // The best result is saved only when it improves on the stored one, so replaying with a

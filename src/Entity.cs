@@ -525,7 +525,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
     /// </summary>
     public virtual void TranslateRb(Vector2 v)
     {
-		Vector2 pos = new Vector2(rb.position.x+v.x, (_isGrounded && !mainCollider.isTrigger) ? groundHitPosition.y - colliderExtentWorldScaled.y - colliderOffsetWorldScaled.y : rb.position.y+v.y );
+		Vector2 pos = new Vector2(rb.position.x+v.x, (_isGrounded && !mainCollider.isTrigger) ? groundHitPosition.y + colliderExtentWorldScaled.y - colliderOffsetWorldScaled.y : rb.position.y+v.y );
         SetRbPosition( pos );
     }
 

@@ -127,7 +127,7 @@ public class EntityManagement_Characters
 	/// An unknown name is ignored silently. The changed event fires only on a real switch, but the
 	/// layer order is set even when the same character is chosen again.
 	/// </summary>
-	public void SetMainCharacter(CharactersNameEnum nameEnum,bool hidePrevious, float blendTime = 0)
+	public void SetMainCharacter(CharactersNameEnum nameEnum,bool hidePrevious = false, float blendTime = 0)
 	{
 		var ch = GetCharacter(nameEnum);
 		if(ch!=null)

@@ -124,14 +124,14 @@ public class GameProgressManagement : CommandsDispatching
 
                     if (ret) {
                         for (int i = 0; i < TRUE_TransformBlenders.Blenders.Length; i++) {
-                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, TRUE_TransformBlenders.Blenders[i], TRUE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(), 1, 0, -1);
+                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, TRUE_TransformBlenders.Blenders[i], TRUE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, -1);
                         }
 
                         TRUE_EzEvents.InvokeEvents();
                     }
                     else {
                         for (int i = 0; i < FALSE_TransformBlenders.Blenders.Length; i++) {
-                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, FALSE_TransformBlenders.Blenders[i], FALSE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(), 1, 0, -1);
+                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, FALSE_TransformBlenders.Blenders[i], FALSE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, -1);
 
                         }
 

@@ -736,7 +736,7 @@ public class GuiManagement
         }
 	}
 
-    public string Dialogue_GetConversationText(string conversationName, int dialogueEntryIndex)
+    public string Dialogue_GetConversationText(string conversationName, int dialogueEntryIndex = 0)
 	{
         Conversation conv = DialogueManager.Instance.MasterDatabase.GetConversation(conversationName);
 

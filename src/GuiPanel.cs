@@ -23,6 +23,7 @@ public class GuiPanel : GuiComponent
         A,
         B,
         C,
+        ScreenEffect,
     }
 
     public StatusEnum DefaultState;
@@ -82,7 +83,7 @@ public class GuiPanel : GuiComponent
 
         // The panel settles into its default state without animating, so it appears in that state
         // from the first frame.
-        Main.Instance.GuiManager.SetPanelStatus(null, this, DefaultState, transitionFinished: null, skipTransition: true);
+        Main.Instance.GuiManager.SetPanelStatus(null, this, DefaultState, completionCallback: null, skipTransition: true);
     }
 
     protected override void Start()

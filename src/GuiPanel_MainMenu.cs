@@ -29,7 +29,7 @@ public class GuiPanel_MainMenu : GuiPanel
     public void Open(int pageIndex = 0)
     {
         CurPageIndex = pageIndex;
-        Main.Instance.GuiManager.SetPanelStatus(null, this, StatusEnum.Active, transitionFinished: null, skipTransition: false);
+        Main.Instance.GuiManager.SetPanelStatus(null, this, StatusEnum.Active, completionCallback: null, skipTransition: false);
     }
 
     public void Close()
@@ -46,7 +46,7 @@ public class GuiPanel_MainMenu : GuiPanel
         {
             for (int i = 0; i < Panel_Pages.Length; i++)
             {
-                Main.Instance.GuiManager.SetPanelStatus(null, Panel_Pages[i], i == value ? (GuiComponent.StatusEnum.Active) : (GuiComponent.StatusEnum.Deactivated), transitionFinished: null, skipTransition: false);
+                Main.Instance.GuiManager.SetPanelStatus(null, Panel_Pages[i], i == value ? (GuiComponent.StatusEnum.Active) : (GuiComponent.StatusEnum.Deactivated), completionCallback: null, skipTransition: false);
             }
             _curPageIndex = value;
         } 

@@ -69,7 +69,7 @@ public class GuiToolTip : GuiComponent {
         }
     }
 
-    public override void SetStatus(Selectable calledFrom, StatusEnum status, EventHandler completionCallback = null, bool skipTransition=false) {
+    public override void SetStatus(Selectable calledFrom, StatusEnum status, System.EventHandler completionCallback = null, bool skipTransition=false) {
         // Only real status changes are handled; _curStatus is not assigned here, so the comparison
         // depends on whatever value it already holds.
         if (_curStatus != status) {

@@ -22,6 +22,7 @@ public class GuiTransitionManagement : MonoBehaviour
         /// </summary>
         In = 0,
         Out = 1,
+        Opening = In,
     }
 
     [Serializable]

@@ -179,7 +179,7 @@ public class Level : MonoBehaviour
         // Both branches of the conditional give fadeInTime, so the debug bypass acts only through
         // the 0.1 set above. No from-zone and no moving entity means only the camera fades and the
         // zone changes; nothing is repositioned.
-        ZoneTravel_Start(null, null, CurSection.CurZone.DefaultStartPoint, null, false, null, (Debug.isDebugBuild && Main.Instance.GameConfig.DebugConfig.BypassCutsceneLevelStart) ? fadeInTime : fadeInTime);
+        ZoneTravel_Start(null, (Zone)null, CurSection.CurZone.DefaultStartPoint, null, false, null, (Debug.isDebugBuild && Main.Instance.GameConfig.DebugConfig.BypassCutsceneLevelStart) ? fadeInTime : fadeInTime);
     }
 
     public Section GetSection(int sectionID)

@@ -1,8 +1,8 @@
-using GameConfiguration.SceneConfigurationManagement.LevelsConfiguration;
+using static GameConfiguration.SceneConfigurationManagement.LevelsConfiguration;
 using UnityEngine;
 using System;
 using UnityEngine.SceneManagement;
-using GameProgressManagement.GameStatus;
+using static GameProgressManagement.GameStatus;
 
 /// <summary>
 /// Loads one level scene additively at a time and tracks it as the active level. A pending load or

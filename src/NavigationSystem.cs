@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using GameManagement;
+using static GameManagement;
 
 
  

@@ -1,5 +1,4 @@
 using Dalsato.TimelineEzEvents;
-using GS.GenericLocationTeleport;
 using Spine.Unity;
 using UnityEngine;
 

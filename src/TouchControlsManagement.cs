@@ -13,7 +13,8 @@ public class TouchControlsManagement : MonoBehaviour
         Directions_Visible,
         Directions_NotVisible,
         DirectionLeft_Visible,
-        DirectionRight_Visible
+        DirectionRight_Visible,
+        Directions_And_Actions_Visible
     }
     public enum InputStateEnum
     {
@@ -21,7 +22,8 @@ public class TouchControlsManagement : MonoBehaviour
         Directions_Enable,
         Directions_Disable,
         DirectionLeft_Enable,
-        DirectionRight_Enable
+        DirectionRight_Enable,
+        All_Disable
     }
     public enum LockStateEnum
     {
@@ -57,8 +59,8 @@ public class TouchControlsManagement : MonoBehaviour
         if (visibleState != VisualStateEnum.Unchanged
             || lockState != LockStateEnum.Unchanged)
         {
-            Btn_Right.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionRight && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.DirectionRight_Visible);
-            Btn_Left.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionLeft  && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.DirectionLeft_Visible);
+            Btn_Right.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionRight && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.Directions_And_Actions_Visible || visibleState == VisualStateEnum.DirectionRight_Visible);
+            Btn_Left.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionLeft  && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.Directions_And_Actions_Visible || visibleState == VisualStateEnum.DirectionLeft_Visible);
 
             VisualState = visibleState;
         }

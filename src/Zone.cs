@@ -123,7 +123,7 @@ public class Zone : CommandsDispatching
             {
                 // Read before Detach, since Detach changes the parent the check needs.
                 Zone[] temp = entity.GetComponentsInParent<Zone>(true);
-                entity.Detach();
+                entity.Detach(null);
 
                 if(entityData.OverrideDefaultParent != null)
                 {
@@ -164,7 +164,7 @@ public class Zone : CommandsDispatching
                 }
                 if(entityData.IsPassive)
                 {
-                    entity.SetGlobalState(false);
+                    entity.SetGlobalState(false, false, false, StateMachineBase.StatesEnum.None);
                 }
                 else
                 {

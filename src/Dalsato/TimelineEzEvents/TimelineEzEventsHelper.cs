@@ -303,7 +303,7 @@ namespace Dalsato.TimelineEzEvents
             // are excluded. Every parameter type must also pass IsArgOfSupportedType.
             Func<MethodInfo, bool> chk = delegate (MethodInfo x)
             {
-                return (returnType == null || x.ReturnType == returnType) && (!noArguments || x.GetParameters().Count() > 0) && (properties || !x.IsSpecialName) && x.GetParameters().IsArgOfSupportedType();
+                return (returnType == null || x.ReturnType == returnType) && (!noArguments || x.GetParameters().Count() > 0) && (properties || !x.IsSpecialName) && TimelineEzEventsInvocationManagement.IsArgOfSupportedType(x.GetParameters());
             };
 
             int index = 0;

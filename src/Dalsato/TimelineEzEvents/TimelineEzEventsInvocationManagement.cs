@@ -104,14 +104,14 @@ namespace Dalsato.TimelineEzEvents
                     if (Debug.isDebugBuild)
                     {
                         TimelineEzEventsDebugger.OnMethodInvoked(
-                            IndexOnEzEventsContainer: Array.IndexOf(linkedEvent.LinkedEzEventsContainer.Events, linkedEvent),
-                            IsCondition: methodIndex == 0,
-                            IsInvertedCondition: linkedEvent.ConditionResultInverted,
-                            Result: result,
-                            CallMode: linkedEvent.LinkedEzEventsContainer.OperateMode,
-                            Method: mi,
-                            Instance: target,
-                            Object: cachedInvokeArgs[methodIndex]);
+                            eventIndex: Array.IndexOf(linkedEvent.LinkedEzEventsContainer.Events, linkedEvent),
+                            isConditionMethod: methodIndex == 0,
+                            conditionInverted: linkedEvent.ConditionResultInverted,
+                            returnObj: result,
+                            operateMode: linkedEvent.LinkedEzEventsContainer.OperateMode,
+                            methodInfo: mi,
+                            targetObject: target,
+                            args: cachedInvokeArgs[methodIndex]);
                     }
                 }
                 else
@@ -126,14 +126,14 @@ namespace Dalsato.TimelineEzEvents
                     if (Debug.isDebugBuild)
                     {
                         TimelineEzEventsDebugger.OnMethodInvoked(
-                            IndexOnEzEventsContainer: Array.IndexOf(linkedEvent.LinkedEzEventsContainer.Events, linkedEvent),
-                            IsCondition: methodIndex == 0,
-                            IsInvertedCondition: linkedEvent.ConditionResultInverted,
-                            Result: result,
-                            CallMode: linkedEvent.LinkedEzEventsContainer.OperateMode,
-                            Method: mi,
-                            Instance: target,
-                            Object: cachedInvokeArgs[methodIndex]);
+                            eventIndex: Array.IndexOf(linkedEvent.LinkedEzEventsContainer.Events, linkedEvent),
+                            isConditionMethod: methodIndex == 0,
+                            conditionInverted: linkedEvent.ConditionResultInverted,
+                            returnObj: result,
+                            operateMode: linkedEvent.LinkedEzEventsContainer.OperateMode,
+                            methodInfo: mi,
+                            targetObject: target,
+                            args: cachedInvokeArgs[methodIndex]);
                     }
                 }
             }

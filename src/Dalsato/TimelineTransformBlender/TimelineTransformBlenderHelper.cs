@@ -453,12 +453,12 @@ namespace Dalsato.TimelineTransformBlender
     // -------------------------------------------------------------------------
     public static void ApplyBlendData(TimelineTransformBlender.BlendData blendData)
     {
-      // Unset means no blender set the state this frame, so activation is left alone.
-      if (blendData.ActivationAffected && blendData.IsActivated != TimelineTransformBlender.BlendData.IsActiveStateEnum.Unset)
+      // NotSet means no blender set the state this frame, so activation is left alone.
+      if (blendData.ActivationAffected && blendData.IsActivated != TimelineTransformBlender.BlendData.IsActiveStateEnum.NotSet)
       {
         blendData.TargetTransform.gameObject.SetActive(blendData.IsActivated == TimelineTransformBlender.BlendData.IsActiveStateEnum.True ? true : false);
       }      
-      if (blendData.DisablingAffected && blendData.TargetSmallEntities != null && blendData.IsDisabled != TimelineTransformBlender.BlendData.IsActiveStateEnum.Unset)
+      if (blendData.DisablingAffected && blendData.TargetSmallEntities != null && blendData.IsDisabled != TimelineTransformBlender.BlendData.IsActiveStateEnum.NotSet)
       {
         foreach (var smallEntity in blendData.TargetSmallEntities)
         {

@@ -1,0 +1,49 @@
+// Stand-in for Unity UI layout and scrolling: plain layout data; rebuilding is a no-op.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	[RequireComponent(typeof(RectTransform))]
+	public class ScrollRect : UIBehaviour
+	{
+		public RectTransform content;
+		public float horizontalNormalizedPosition, verticalNormalizedPosition;
+		public virtual void CalculateLayoutInputVertical() { }
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public abstract class LayoutGroup : UIBehaviour
+	{
+		public RectOffset padding = new RectOffset();
+		public virtual void CalculateLayoutInputHorizontal() { }
+		public virtual void CalculateLayoutInputVertical() { }
+	}
+
+	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+	{
+		public float spacing;
+	}
+
+	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+
+	public class GridLayoutGroup : LayoutGroup
+	{
+		public Vector2 cellSize = new Vector2(100f, 100f);
+		public Vector2 spacing;
+	}
+
+	[RequireComponent(typeof(RectTransform))]
+	public class LayoutElement : UIBehaviour
+	{
+		public bool ignoreLayout;
+		public float preferredWidth = -1f, preferredHeight = -1f;
+	}
+
+	public static class LayoutRebuilder
+	{
+		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+		public static void MarkLayoutForRebuild(RectTransform rect) { }
+	}
+}
