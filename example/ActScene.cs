@@ -37,9 +37,9 @@ public static class ActScene
 	}
 
 	/// <summary>A character as the act scenes hold one: capsule collider, rigidbody, skeleton, state machine with the four movement states, animation controller and AI.</summary>
-	public static Character Character(EntityManagement_Characters.CharactersNameEnum name, Transform parent)
+	public static Character Character(EntityManagement_Characters.CharactersNameEnum name, Transform parent, System.Type ai = null)
 	{
-		var character = Obj(name.ToString(), parent, typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController), typeof(AICharacter)).GetComponent<Character>();
+		var character = Obj(name.ToString(), parent, typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController), ai ?? typeof(AICharacter)).GetComponent<Character>();
 		character.NameFromEnum = name;
 		character.MoveSpeedMin = 0.05f;
 		var capsule = character.GetComponent<CapsuleCollider2D>();

@@ -9,6 +9,7 @@ public static class Dialogues
 		var db = ScriptableObject.CreateInstance<DialogueDatabase>();
 		db.actors.Add(Actor(1, "Player", true));
 		db.actors.Add(Actor(2, "Antonio", false));
+		db.actors.Add(Actor(3, "Narrator", false));
 		Text(db, "GAME/WORDS/YES", "Yes", "Sì");
 		Text(db, "GAME/WORDS/NO", "No", "No");
 		Text(db, "GAME/WORDS/RESUME", "Resume", "Riprendi");
@@ -22,7 +23,7 @@ public static class Dialogues
 		Text(db, "GAME/NEWGAMECONFIRMATION", "Start a new game? Progress will be lost.", "Iniziare una nuova partita? I progressi andranno persi.");
 		Text(db, "GAME/QUITACTCONFIRMATION", "Quit this act?", "Uscire da questo atto?");
 		Text(db, "GAME/CREDITS", "Made by the team.", "Realizzato dal gruppo.");
-		Text(db, "GAME/TITLES/RYTHMGAME/FINALSCORE", "Score: [var=RythmGameScore]", "Punteggio: [var=RythmGameScore]");
+		Text(db, "GAME/TITLES/RYTHMGAME/FINALSCORE", "Slides: [var=rythmGameUnlockedImages] / [var=rythmGameTotalImages]", "Immagini: [var=rythmGameUnlockedImages] / [var=rythmGameTotalImages]");
 		for (int i = 1; i <= MainScene.Acts; i++)
 		{
 			Text(db, "GAME/TITLES/ATTO" + i, "", "", "Act " + i, "Atto " + i);
@@ -41,17 +42,17 @@ public static class Dialogues
 		return actor;
 	}
 
-	/// <summary>A conversation whose entries, in order, hold the given English/Italian text pairs, the NPC speaking to the player.</summary>
+	/// <summary>A conversation whose entries, in order, hold the given English/Italian text pairs, the narrator speaking to the player.</summary>
 	public static Conversation Text(DialogueDatabase db, string title, params string[] englishItalian)
 	{
 		var conversation = new Conversation { id = db.conversations.Count + 1 };
 		conversation.Title = title;
 		conversation.ActorID = 1;
-		conversation.ConversantID = 2;
+		conversation.ConversantID = 3;
 		for (int i = 0; i + 1 < englishItalian.Length; i += 2)
 		{
 			var entry = new DialogueEntry { id = i / 2, conversationID = conversation.id };
-			entry.ActorID = 2;
+			entry.ActorID = 3;
 			entry.ConversantID = 1;
 			entry.DialogueText = englishItalian[i];
 			Field.SetValue(entry.fields, "it", englishItalian[i + 1], FieldType.Localization);

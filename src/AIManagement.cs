@@ -38,7 +38,7 @@ public class AIManagement
         for (int seqI = 0; seqI < aiSequences.Count; seqI++)
         {
             AISequence seq = aiSequences[seqI];
-            if (seq.Evaluate())
+            if (seq.Evaluate() && aiSequences.Contains(seq))
             {
                 seq.Execute(null);
             }
@@ -76,6 +76,7 @@ public class AIManagement
         if (seq != null)
         {
             seq.Abort();
+            aiSequences.Remove(seq);
         }
     }
 

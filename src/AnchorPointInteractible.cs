@@ -78,11 +78,9 @@ public class AnchorPointInteractible : AnchorPoint
     {
         base.Init();
 
-        // The button is only wired in Click mode, and it is registered once per Init call.
-        if (InteractInputMode == InteractInputEnum.Click)
-        {
-            Main.Instance.GuiManager.RegisterButtonPress(Btn_Interact, onClickInteractBtn);
-        }
+        // The button is wired in every mode, since onClickInteractBtn acts only in Click mode and
+        // AnchorPoint_SetInteractInput may switch to it later; it is registered once per Init call.
+        Main.Instance.GuiManager.RegisterButtonPress(Btn_Interact, onClickInteractBtn);
     }
 
 

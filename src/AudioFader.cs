@@ -95,6 +95,7 @@ public class AudioFader : MonoBehaviour
                     {
 
                         linkedAudioObj.Stop(true);
+                        linkedAudioObj.Volume = originalVolume;
                     }
                 }
             }

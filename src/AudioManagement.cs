@@ -114,8 +114,7 @@ public class AudioManagement : MonoBehaviour
 
         public override void DoReset()
         {
-            // A null object with no fade does nothing in the base Stop, so this reset leaves music
-            // playing.
+            // A null name binds to Stop(string, float), which stops every playing music.
             Stop(null, 0);
         }
 
@@ -185,6 +184,8 @@ public class AudioManagement : MonoBehaviour
 
                 if (!music.IsPlaying() || restart)
                 {
+                    // play() leaves a playing source as it is, so a restart stops it first.
+                    music.Stop(true);
                     // Passing -1 keeps the volume the fader just set, rather than overwriting it.
                     music.Play(startTime, loop, fadeInDuration > 0 ? -1 : volume);
                 }
@@ -333,8 +334,9 @@ public class AudioManagement : MonoBehaviour
                 else if (!(PlayingAudioList[i] is AudioObjMusic))
                 {
                     // A plain Stop disposes at once, which takes the object out of this list, so
-                    // the entry at i changes partway through the loop.
+                    // i is stepped back as well.
                     PlayingAudioList[i].Stop();
+                    i--;
                 }
             }
         }
@@ -375,13 +377,14 @@ public class AudioManagement : MonoBehaviour
         /// </summary>
         public override void DoUpdate()
         {
-            foreach (AudioObjSoundEffect ao in PlayingAudioList)
+            foreach (AudioObjSoundEffect ao in PlayingAudioList.ToArray())
             {
                 if (ao != null && ao.transform.parent != StorageContainer)
                 {
                     if (!ao.gameObject.activeInHierarchy)
                     {
-                        ao.Stop(true);
+                        // Disposed at once: the inactive object's own Update would never do it.
+                        ao.Stop();
                     }
                 }
             }

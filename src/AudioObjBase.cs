@@ -125,7 +125,7 @@ public class AudioObjBase : MonoBehaviour
             }
             else
             {
-                Volume = source.volume;
+                Volume = _volume;
             }
 
             source.Play();

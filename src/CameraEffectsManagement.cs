@@ -27,9 +27,7 @@ public class CameraEffectsManagement : MonoBehaviour
             }
             else
             {
-                // Building a colour with three components gives it an alpha of 1, so the overlay
-                // becomes fully opaque.
-                Img_Fade.color = new Color(color.r, color.g, color.b);
+                Img_Fade.color = new Color(color.r, color.g, color.b, Img_Fade.color.a);
             }
         }
     }

@@ -555,8 +555,10 @@ public class CutSceneBase : CommandsDispatching
         if (eventHandlerFinish != null)
         {
             // Called before the input constraint is removed and before deactivation, so listeners
-            // still see the cutscene active.
-            eventHandlerFinish(this, null);
+            // still see the cutscene active. Cleared first, so a later run does not call them again.
+            EventHandler finishHandlers = eventHandlerFinish;
+            eventHandlerFinish = null;
+            finishHandlers(this, null);
         }
 
         /////////////////////////////////////////////////////////////////////////

@@ -533,10 +533,10 @@ public class CutSceneRythmGame : CutSceneBase
 
     public override void Execute(int levelIndex, [Optional, DefaultParameterValue(null)] CutSceneBase cutSceneResumeOnFinish, UnityEngine.Object[] objs)
     {
+        this.rythmGameLevelIndex = levelIndex;
         base.Execute(levelIndex, cutSceneResumeOnFinish, objs);
         CutScene_BtnContinue(false);
 
-        this.rythmGameLevelIndex = levelIndex;
         Text_BigMessage.enabled = false;
         Text_SmallMessage.enabled = false;
         gameIsRunning = false;
@@ -800,8 +800,7 @@ public class CutSceneRythmGame : CutSceneBase
         Text_BigMessage.GetComponent<Animator>().Play("Show");
         Text_BigMessage.text = text;
 
-        // This gets the TypeWriter from the small message text, not from the big one.
-        TypeWriter typeWriter = Text_SmallMessage.GetComponent<TypeWriter>();
+        TypeWriter typeWriter = Text_BigMessage.GetComponent<TypeWriter>();
         if (typeWriter != null)
         {
             typeWriter.Play(TypeWriter.TimeModeEnum.Scaled);

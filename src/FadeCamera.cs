@@ -143,14 +143,14 @@ public class FadeCamera : MonoBehaviour
         switch (CurDirection)
         {
             case DirectionEnum.In:
-                curValue = fadeCurve_In.Evaluate(time);
+                curValue = time < curDuration ? fadeCurve_In.Evaluate(time) : 0;
                 if (curValue <= 0)
                 {
                     done = true;
                 }
                 break;
             case DirectionEnum.Out:
-                curValue = fadeCurve_Out.Evaluate(time);
+                curValue = time < curDuration ? fadeCurve_Out.Evaluate(time) : 1;
                 if (curValue >= 1)
                 {
                     done = true;

@@ -334,6 +334,7 @@ public class GameProgressManagement : CommandsDispatching
                     // Variables missing from the save get fresh values, sized like their defaults.
                     if (!obj.ContainsKey(kvp.Key)) {
                         var pv = new ProgressVariable();
+                        pv.Permanent = kvp.Value.Permanent;
                         pv.DoReset(kvp.Value.Values.Length);
                         obj.Add(kvp.Key, pv);
                     }

@@ -74,7 +74,7 @@ public class GuiPanel_Confirmation : GuiPanel
             actionNo();
         }
 
-        Main.Instance.GuiManager.SetPanelStatus(BtnYes, Main.Instance.GuiManager.Panel_Confirmation, StatusEnum.Deactivated);
+        Main.Instance.GuiManager.SetPanelStatus(BtnNo, Main.Instance.GuiManager.Panel_Confirmation, StatusEnum.Deactivated);
 
         clearActions();
     }

@@ -250,7 +250,7 @@ public class GuiTransitionManagement : MonoBehaviour
                     {
                         // Jumps to the clip's end pose before stopping, so an interrupted or
                         // skipped transition still leaves its final state applied.
-                        legacyAnimState.time = 1f;
+                        legacyAnimState.normalizedTime = 1f;
                         linkedLegacyAnimController.Sample();
                         linkedLegacyAnimController.Stop();
                     }

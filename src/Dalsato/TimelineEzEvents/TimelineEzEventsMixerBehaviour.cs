@@ -49,6 +49,8 @@ namespace Dalsato.TimelineEzEvents
 
                 DoReset();
             }
+            // a jump made before this frame is applied above; only a jump made by this frame's events sets LastInvokedClipIndex in InvokeClipEvents
+            TimeJumpNewLastClipIndex = null;
 
             // search for working behaviour
             workingBeaviour = handleSkippedClips(director.time, false, playableTrack, info);

@@ -42,7 +42,12 @@ namespace StandIn
 				World.Frame(() => { BeginFrameEngine(); BeginFrameUI(); }, () => FixedStepEngine(), () => EndFrameEngine());
 		}
 		public static void RunSeconds(float seconds) => Frame(Math.Max(1, (int)Math.Ceiling(seconds / FrameDeltaTime - 1e-4)));
-		public static void RegisterScene(string name, Action build) => SceneManager.builders.Add(new KeyValuePair<string, Action>(name, build));
+		public static void RegisterScene(string name, Action build)
+		{
+			int i = SceneManager.builders.FindIndex(kv => kv.Key == name);
+			if (i >= 0) SceneManager.builders[i] = new KeyValuePair<string, Action>(name, build);
+			else SceneManager.builders.Add(new KeyValuePair<string, Action>(name, build));
+		}
 		public static void RegisterResource(string path, UnityEngine.Object asset) => Resources.registry.Add(new KeyValuePair<string, UnityEngine.Object>(path, asset));
 		public static int AddLayer(string name)
 		{

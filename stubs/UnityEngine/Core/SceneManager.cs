@@ -89,10 +89,11 @@ namespace UnityEngine.SceneManagement
 				if (mode == LoadSceneMode.Single) active = data;
 				op.Complete();
 			}
-			pending.Add(Step);
+			// Built on the second frame, so a frame's Update runs while it loads.
+			pending.Add(() => pending.Add(Step));
 			return op;
 		}
-		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(sceneName, mode); World.RunPendingScenes(); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(sceneName, mode); World.RunPendingScenes(); World.RunPendingScenes(); }
 		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{

@@ -338,6 +338,8 @@ namespace StandIn
 		}
 		internal static void Frame(Action beginHooks, Action fixedHook, Action endHook)
 		{
+			// Objects destroyed by host calls between frames (clicks, taps) go before the next frame, as the end of the frame they belong to.
+			RunDestroys();
 			float udt = Player.FrameDeltaTime;
 			Time.frames++;
 			Time.udt = udt; Time.dt = udt * Time.scale;

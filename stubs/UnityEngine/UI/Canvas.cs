@@ -9,6 +9,18 @@ namespace UnityEngine
 		public RenderMode renderMode;
 		public Camera worldCamera;
 		public float scaleFactor = 1f;
+		public float planeDistance = 100f;
+		void OnEnable() { Fit(); }
+		void LateUpdate() { Fit(); }
+		// A Screen Space - Camera canvas faces its camera at planeDistance, scaled so that its rect fills the view.
+		void Fit()
+		{
+			if (renderMode != RenderMode.ScreenSpaceCamera || worldCamera == null) return;
+			Vector3 top = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, planeDistance)), bottom = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, planeDistance));
+			transform.position = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, planeDistance));
+			transform.rotation = worldCamera.transform.rotation;
+			transform.localScale = Vector3.one * ((top - bottom).magnitude / ((RectTransform)transform).rect.height);
+		}
 	}
 
 	public sealed class CanvasGroup : Behaviour
