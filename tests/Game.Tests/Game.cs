@@ -16,13 +16,12 @@ public static class Game
 		return main;
 	}
 
-	/// <summary>Closes the menu and loads an act as the acts page does, then plays until its first zone has started (the level-title cutscene bypassed, as the debug switch does).</summary>
+	/// <summary>Closes the menu and loads an act as the acts page does, then plays the level-title cutscene until its first zone has started and the fade in ended.</summary>
 	public static Level LoadAct(Main main, int act = 0)
 	{
-		main.GameConfig.DebugConfig.BypassCutsceneLevelStart = true;
 		main.MainMenuManager.Close();
 		main.LoadManager.LoadLevel(act);
-		for (int i = 0; i < 1200 && !ZoneStarted(main); i++) Player.Frame();
+		for (int i = 0; i < 1200 && (!ZoneStarted(main) || main.CameraManager.GameCamera.IsFading()); i++) Player.Frame();
 		return main.GameManager.LevelManager.CurLevel;
 	}
 
@@ -35,5 +34,16 @@ public static class Game
 	public static void NoExceptions()
 	{
 		Assert.True(Player.Exceptions.Count == 0, string.Join("\n", Player.Exceptions.Select(e => e.ToString())));
+	}
+
+	/// <summary>What the action writes to the console (the Debug.Log output).</summary>
+	public static string Log(Action action)
+	{
+		var log = new System.IO.StringWriter();
+		var console = Console.Out;
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString();
 	}
 }

@@ -1,0 +1,131 @@
+using Dalsato.TimelineEzEvents;
+using Dalsato.TimelineTransformBlender;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using static GameProgressManagement;
+using static GameProgressManagement.ProgressArrangementManagement.ArrangementGroup;
+using static MainScene;
+
+public class ProgressTests
+{
+	static GameStatus.MyDictionary Defaults(Main main) => (GameStatus.MyDictionary)Get(main.GameManager.GameProgressManager.CurGameStatus, "defaultDictionary");
+
+	static float Number(Main main, VariableEnum variable) => main.GameManager.GameProgressManager.GetVariable(variable).Values[0].FloatValue;
+
+	[Fact]
+	public void ProgressSavedByOneRunIsLoadedByTheNextWithNewVariablesAddedAndArraysSizedAsTheDefaults()
+	{
+		var main = Game.Boot(m =>
+		{
+			Defaults(m).Remove(VariableEnum.Atto1_PosterWatched);
+			Defaults(m)[VariableEnum.RythmGame].DoReset(1);
+		});
+		var progress = main.GameManager.GameProgressManager;
+		progress.GameProgress_SetVariable_Number(VariableEnum.Atto2_AntonioStereoTurnedOnOffTimes, 4, false);
+		progress.GetVariable(VariableEnum.RythmGame).Values[0].FloatValue = 12;
+		progress.SaveGameStatus();
+		var file = Player.PrefsFile;
+
+		main = Game.Boot(m =>
+		{
+			Player.PrefsFile = file;
+			Defaults(m)[VariableEnum.Atto1_PosterWatched].Permanent = true;
+		});
+		progress = main.GameManager.GameProgressManager;
+		Game.NoExceptions();
+		Assert.Equal(4f, Number(main, VariableEnum.Atto2_AntonioStereoTurnedOnOffTimes));
+		Assert.Equal(new[] { 12f, 0f, 0f }, System.Array.ConvertAll(progress.GetVariable(VariableEnum.RythmGame).Values, v => v.FloatValue));
+		progress.GameProgress_SetVariable_Bool(VariableEnum.Atto1_PosterWatched, true, false);
+		progress.CurGameStatus.ResetNotPermanentGameplayVars();
+		Assert.True(progress.GameProgress_IsVariable_Bool(VariableEnum.Atto1_PosterWatched));
+		Assert.Equal(0f, Number(main, VariableEnum.Atto2_AntonioStereoTurnedOnOffTimes));
+		Assert.Equal(12f, progress.GetVariable(VariableEnum.RythmGame).Values[0].FloatValue);
+	}
+
+	[Fact]
+	public void DevToolsUnlockEveryActThenClearTheSave()
+	{
+		var main = Game.Boot();
+		var root = (GuiPanel_MainMenu_Root)main.MainMenuManager.Panel_MainMenu.Panel_Pages[0];
+		for (int i = 0; i < 20; i++) Player.Click(root.Btn_DevTools.gameObject);
+		Assert.True(Player.Click(root.Btn_Debug_SaveGameUnlockAll.gameObject));
+		var status = main.GameManager.GameProgressManager.CurGameStatus;
+		Assert.Equal(9, status.GameDataVar.ReachedLevelID);
+		Assert.All(status.GetVariable(VariableEnum.RythmGame).Values, v => Assert.Equal(17f, v.FloatValue));
+		Assert.Contains("\"ReachedLevelID\":9", PlayerPrefs.GetString(GameStatus.SaveGameKey));
+		Assert.True(root.Btn_ContinueGame.gameObject.activeSelf);
+		Assert.True(Player.Click(root.Btn_Debug_SaveGameClear.gameObject));
+		Assert.Equal(0, status.GameDataVar.ReachedLevelID);
+		Assert.Equal(0f, status.GetVariable(VariableEnum.RythmGame).Values[2].FloatValue);
+		Assert.Contains("\"ReachedLevelID\":0", PlayerPrefs.GetString(GameStatus.SaveGameKey));
+		Assert.False(root.Btn_ContinueGame.gameObject.activeSelf);
+		Game.NoExceptions();
+	}
+
+	[Fact]
+	public void NumberCommandsOperateOnTheFirstValueAndCompareIt()
+	{
+		var main = Game.Boot();
+		var p = main.GameManager.GameProgressManager;
+		var v = VariableEnum.Atto3_SelfieChosenIndex;
+		p.GameProgress_SetVariable_Number(v, 6, false);
+		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.ADD, 3, false);
+		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.MUL, 2, false);
+		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.SUB, 4, false);
+		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.DIV, 0, false);
+		Assert.Equal(14f, Number(main, v));
+		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.DIV, 2, false);
+		Assert.True(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.GREATERANDODD, 5));
+		Assert.False(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.EVEN, 0));
+		Assert.True(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.LESSEQUAL, 7));
+		Assert.False(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.AND, 7));
+		Assert.False(p.GameProgress_IsFinalB());
+		p.GetVariable(VariableEnum.GameResponsesPercentage).Values[2].FloatValue = 0.5f;
+		Assert.True(p.GameProgress_IsFinalB());
+	}
+
+	/// <summary>A group whose TRUE and FALSE sides each add one to their counter variable.</summary>
+	static ProgressArrangementManagement.ArrangementGroup Group(Component target, VariableEnum countTrue, VariableEnum countFalse, params VariableConditionConfig[] conditions)
+	{
+		TimelineEzEventsContainer Count(VariableEnum v) => new TimelineEzEventsContainer { TargetGameObject = target.gameObject, Events = new[] { Timelines.Event(target, "GameProgress_SetVariableOperation_Number", new object[] { v, VariableOperatorEnum.ADD, 1f, false }) } };
+		return new ProgressArrangementManagement.ArrangementGroup
+		{
+			VariableGroups = new[] { new VariableConditionGroupConfig { Variables = conditions } },
+			TRUE_EzEvents = Count(countTrue), FALSE_EzEvents = Count(countFalse),
+			TRUE_TransformBlenders = new TimelineTransformBlenderContainer { Blenders = new TimelineTransformBlender[0] },
+			FALSE_TransformBlenders = new TimelineTransformBlenderContainer { Blenders = new TimelineTransformBlender[0] },
+		};
+	}
+
+	static VariableConditionConfig If(VariableEnum v, VariableConditionConfig.ConditionOperatorEnum op = VariableConditionConfig.ConditionOperatorEnum.none, bool inverted = false)
+	{
+		return new VariableConditionConfig { Variable = v, Operator = op, Inverted = inverted };
+	}
+
+	[Fact]
+	public void ArrangementsFireTheirSideAlwaysForTheGlobalManagerAndOnChangeForTheZone()
+	{
+		VariableEnum bus = VariableEnum.Atto1_BusArrived, poster = VariableEnum.Atto1_PosterWatched;
+		VariableEnum globalTrue = VariableEnum.Atto3_SelfieChosenIndex, globalFalse = VariableEnum.Atto3_VillaVisitata;
+		VariableEnum zoneTrue = VariableEnum.Atto5_PosterVerdiWatched, zoneFalse = VariableEnum.Atto5_PosterEventWatched;
+		var main = Game.Boot(m =>
+		{
+			var progress = m.GameManager.GameProgressManager;
+			progress.ProgressArrangementManager.Groups = new[] { Group(progress, globalTrue, globalFalse, If(bus, VariableConditionConfig.ConditionOperatorEnum.AND), If(poster, inverted: true)) };
+		});
+		Player.RegisterScene("Atto1", () =>
+		{
+			var zone = ActScene.Build(0).GetComponentInChildren<Zone>();
+			zone.ProgressArrangementManager.Groups = new[] { Group(zone, zoneTrue, zoneFalse, If(bus)) };
+		});
+		Game.LoadAct(main);
+		var p = main.GameManager.GameProgressManager;
+		Assert.Equal((0f, 1f, 0f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
+		p.SetVariable(bus, true);
+		Assert.Equal((1f, 1f, 1f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
+		p.SetVariable(poster, true);
+		Assert.Equal((1f, 2f, 1f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
+		Game.NoExceptions();
+	}
+}
