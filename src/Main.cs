@@ -91,6 +91,7 @@ public class Main : MonoBehaviour {
 		//
 		this.MainMenuManager.DoStart();
 		this.GameManager.DoStart();
+		this.GameConfig.DoStart();
 
 		//
 		if (!Application.isEditor ||
@@ -117,6 +118,12 @@ public class Main : MonoBehaviour {
 		this.InputManager.DoUpdate();
 		this.CameraManager.DoUpdate();
 		this.GuiManager.DoUpdate();
+		this.GameConfig.DoUpdate();
+	}
+	void OnDisable()
+	{
+		//
+		this.GameConfig.DoDisable();
 	}
 	void FixedUpdate()
 	{

@@ -99,11 +99,14 @@ public class MenuTests
 		Assert.True(root.DevTools.activeSelf);
 		Click(root.Btn_Debug_SaveGameUnlockAll);
 		Assert.Equal(9, Save(main).GameDataVar.ReachedLevelID);
+		Assert.All(Save(main).GetVariable(GameProgressManagement.VariableEnum.RythmGame).Values, v => Assert.Equal(17f, v.FloatValue));
+		Assert.Contains("\"ReachedLevelID\":9", PlayerPrefs.GetString(GameProgressManagement.GameStatus.SaveGameKey));
 		Assert.True(root.Btn_ContinueGame.gameObject.activeSelf);
 		Assert.True(root.Btn_Credits.gameObject.activeSelf);
 		Click(root.Btn_Debug_SaveGameClear);
 		Game.NoExceptions();
 		Assert.Equal(0, Save(main).GameDataVar.ReachedLevelID);
+		Assert.Contains("\"ReachedLevelID\":0", PlayerPrefs.GetString(GameProgressManagement.GameStatus.SaveGameKey));
 		Assert.False(root.Btn_ContinueGame.gameObject.activeSelf);
 	}
 

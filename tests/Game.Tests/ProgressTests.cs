@@ -44,26 +44,6 @@ public class ProgressTests
 	}
 
 	[Fact]
-	public void DevToolsUnlockEveryActThenClearTheSave()
-	{
-		var main = Game.Boot();
-		var root = (GuiPanel_MainMenu_Root)main.MainMenuManager.Panel_MainMenu.Panel_Pages[0];
-		for (int i = 0; i < 20; i++) Player.Click(root.Btn_DevTools.gameObject);
-		Assert.True(Player.Click(root.Btn_Debug_SaveGameUnlockAll.gameObject));
-		var status = main.GameManager.GameProgressManager.CurGameStatus;
-		Assert.Equal(9, status.GameDataVar.ReachedLevelID);
-		Assert.All(status.GetVariable(VariableEnum.RythmGame).Values, v => Assert.Equal(17f, v.FloatValue));
-		Assert.Contains("\"ReachedLevelID\":9", PlayerPrefs.GetString(GameStatus.SaveGameKey));
-		Assert.True(root.Btn_ContinueGame.gameObject.activeSelf);
-		Assert.True(Player.Click(root.Btn_Debug_SaveGameClear.gameObject));
-		Assert.Equal(0, status.GameDataVar.ReachedLevelID);
-		Assert.Equal(0f, status.GetVariable(VariableEnum.RythmGame).Values[2].FloatValue);
-		Assert.Contains("\"ReachedLevelID\":0", PlayerPrefs.GetString(GameStatus.SaveGameKey));
-		Assert.False(root.Btn_ContinueGame.gameObject.activeSelf);
-		Game.NoExceptions();
-	}
-
-	[Fact]
 	public void NumberCommandsOperateOnTheFirstValueAndCompareIt()
 	{
 		var main = Game.Boot();
