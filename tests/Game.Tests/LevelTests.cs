@@ -62,6 +62,7 @@ public class LevelTests
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(main.LoadManager.IsLoading);
 		Assert.True(main.LoadManager.Panel.gameObject.activeSelf);
+		Assert.False(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
 		for (int i = 0; i < 1200 && !Game.ZoneStarted(main); i++) Player.Frame();
 		Game.NoExceptions();
 		var level = main.GameManager.LevelManager.CurLevel;
