@@ -18,7 +18,6 @@ namespace Cinemachine
 		[NonSerialized] CinemachineVirtualCameraBase live;
 
 		public ICinemachineCamera ActiveVirtualCamera => live;
-		public bool IsBlending => false;
 		public Camera OutputCamera => GetComponent<Camera>();
 
 		void LateUpdate()

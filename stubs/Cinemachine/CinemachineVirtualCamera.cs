@@ -18,7 +18,6 @@ namespace Cinemachine
 		public int m_Priority = 10;
 		[NonSerialized] internal int enableStamp;
 
-		public string Name => name;
 		public int Priority { get { return m_Priority; } set { m_Priority = value; } }
 		public GameObject VirtualCameraGameObject => gameObject;
 		public bool PreviousStateIsValid { get; set; }

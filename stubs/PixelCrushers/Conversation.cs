@@ -22,7 +22,6 @@ namespace PixelCrushers.DialogueSystem
 			this.characterType = characterType;
 		}
 
-		public string Name => GetLocalizedDisplayNameInDatabase(nameInDatabase);
 		public bool isPlayer => characterType == CharacterType.PC;
 		public bool isNPC => characterType == CharacterType.NPC;
 

@@ -18,9 +18,7 @@ namespace PixelCrushers.DialogueSystem
 
 			public string AsString => ToText(value);
 			public double AsDouble => value == null || value is bool ? 0 : double.TryParse(ToText(value), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
-			public float AsFloat => (float)AsDouble;
 			public int AsInt => (int)AsDouble;
-			public bool AsBool => value is bool b ? b : value is string s && string.Equals(s, "true", StringComparison.OrdinalIgnoreCase);
 		}
 
 		internal static readonly Dictionary<string, object> variables = new Dictionary<string, object>();
@@ -29,11 +27,6 @@ namespace PixelCrushers.DialogueSystem
 		public static void RegisterFunction(string functionName, object target, MethodInfo method)
 		{
 			functions[functionName] = (target, method);
-		}
-
-		public static void UnregisterFunction(string functionName)
-		{
-			functions.Remove(functionName);
 		}
 
 		public static Result Run(string luaCode, bool debug = false, bool allowExceptions = false)

@@ -11,9 +11,6 @@ namespace RotaryHeart.Lib.SerializableDictionary
 		[SerializeField] List<TKey> keys = new List<TKey>();
 		[SerializeField] List<TValue> values = new List<TValue>();
 
-		public int Count => keys.Count;
-		public IEnumerable<TKey> Keys => keys;
-		public IEnumerable<TValue> Values => values;
 
 		public TValue this[TKey key]
 		{
@@ -54,13 +51,6 @@ namespace RotaryHeart.Lib.SerializableDictionary
 			keys.RemoveAt(i);
 			values.RemoveAt(i);
 			return true;
-		}
-
-		public bool TryGetValue(TKey key, out TValue value)
-		{
-			int i = IndexOf(key);
-			value = i < 0 ? default : values[i];
-			return i >= 0;
 		}
 
 		public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()

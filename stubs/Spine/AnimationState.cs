@@ -15,7 +15,6 @@ namespace Spine
 		}
 
 		public string Name { get; }
-		public float Duration { get { return duration; } set { duration = value; } }
 	}
 
 	public class TrackEntry
@@ -31,7 +30,6 @@ namespace Spine
 		public float Delay { get; internal set; }
 		public float AttachmentThreshold { get; set; }
 		public float AnimationEnd { get; set; }
-		public TrackEntry Next => next;
 		public bool IsComplete => TrackTime >= AnimationEnd;
 		public float AnimationTime => Loop ? (AnimationEnd > 0 ? TrackTime % AnimationEnd : 0) : Math.Min(TrackTime, AnimationEnd);
 	}

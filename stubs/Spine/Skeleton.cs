@@ -65,8 +65,6 @@ namespace Spine
 			this.name = name;
 		}
 
-		public string Name => name;
-
 		public void SetAttachment(string slotName, string attachmentName, Attachment attachment)
 		{
 			attachments[(slotName, attachmentName)] = attachment;
@@ -152,20 +150,10 @@ namespace Spine
 	public class EventData
 	{
 		public string Name { get; }
-
-		public EventData(string name)
-		{
-			Name = name;
-		}
 	}
 
 	public class Event
 	{
 		public EventData Data { get; }
-
-		public Event(EventData data)
-		{
-			Data = data;
-		}
 	}
 }

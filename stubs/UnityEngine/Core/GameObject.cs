@@ -37,7 +37,6 @@ namespace UnityEngine
 				return !destroyed;
 			}
 		}
-		public Scene scene => new Scene(transform.root.gameObject.sceneData);
 		public bool CompareTag(string tag) => tagName == tag;
 		public void SetActive(bool value)
 		{
@@ -58,7 +57,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { var r = new List<T>(); Collect(this, typeof(T), r); return r.ToArray(); }
-		public Component[] GetComponents(Type type) { var r = new List<Component>(); Collect(this, type, r); return r.ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var r = new List<T>(); Down(this, typeof(T), includeInactive, r); return r.ToArray(); }
 		public T GetComponentInParent<T>(bool includeInactive = false) { var a = GetComponentsInParent<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
@@ -75,7 +73,6 @@ namespace UnityEngine
 			foreach (var ch in go.transform.children) if (inactive || ch.gameObject.activeSelf) Down(ch.gameObject, type, inactive, r);
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool any = false;

@@ -11,7 +11,6 @@ namespace UnityEngine
 		readonly int id;
 		string objName = "";
 		internal bool destroyed, destroyQueued;
-		public HideFlags hideFlags;
 
 		public Object() { id = ++nextId; }
 		public string name
@@ -39,17 +38,12 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => World.Clone(original, null, false, null, null);
 		public static Object Instantiate(Object original, Transform parent) => World.Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => World.Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => World.Clone(original, null, false, position, rotation);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => World.Clone(original, parent, false, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
 		public static void Destroy(Object obj, float t = 0f) => World.Destroy(obj, t);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => World.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target) => World.DontDestroy(target);
 
 		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));

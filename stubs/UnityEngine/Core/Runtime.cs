@@ -14,11 +14,8 @@ namespace UnityEngine
 		public static float deltaTime => inFixed ? fdt : dt;
 		public static float unscaledTime => ut;
 		public static float unscaledDeltaTime => udt;
-		public static float realtimeSinceStartup => real;
-		public static float fixedTime => ft;
 		public static float fixedDeltaTime { get => fdt; set => fdt = Math.Max(0.0001f, value); }
 		public static float timeScale { get => scale; set => scale = Math.Max(0, value); }
-		public static float smoothDeltaTime => dt;
 		public static int frameCount => frames;
 		public static int renderedFrameCount => frames;
 	}
@@ -30,35 +27,21 @@ namespace UnityEngine
 		static void Write(string prefix, object message) => Console.WriteLine(prefix + (message ?? "Null"));
 		public static void Log(object message) => Write("", message);
 		public static void Log(object message, Object context) => Write("", message);
-		public static void LogFormat(string format, params object[] args) => Write("", string.Format(format, args));
 		public static void LogWarning(object message) => Write("[Warning] ", message);
 		public static void LogWarning(object message, Object context) => Write("[Warning] ", message);
-		public static void LogWarningFormat(string format, params object[] args) => Write("[Warning] ", string.Format(format, args));
 		public static void LogError(object message) => Write("[Error] ", message);
 		public static void LogError(object message, Object context) => Write("[Error] ", message);
-		public static void LogErrorFormat(string format, params object[] args) => Write("[Error] ", string.Format(format, args));
 		public static void LogException(Exception exception) => Write("[Exception] ", exception);
-		public static void LogException(Exception exception, Object context) => Write("[Exception] ", exception);
-		public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-		public static void Break() { }
 	}
 
 	public partial class Application
 	{
 		public static bool isEditor => Player.IsEditor;
 		public static bool isPlaying => true;
-		public static bool isFocused => true;
-		public static string persistentDataPath => System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(Player.PrefsFile));
 		public static int targetFrameRate { get; set; } = -1;
 		public static SystemLanguage systemLanguage => Player.Language;
 		public static event Action quitting;
 		public static void Quit() => quitting?.Invoke();
-		public static void OpenURL(string url) { }
 		internal static void ResetEvents() => quitting = null;
 	}
 
@@ -80,10 +63,8 @@ namespace UnityEngine
 		int mask;
 		internal static string[] names = new string[32];
 		public int value { get => mask; set => mask = value; }
-		public static implicit operator int(LayerMask mask) => mask.mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { mask = intVal };
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? names[layer] ?? "" : "";
 		public static int GetMask(params string[] layerNames)
 		{
 			int m = 0;
@@ -103,15 +84,7 @@ namespace UnityEngine
 			foreach (var kv in registry) if (Under(kv.Key, path) && systemTypeInstance.IsInstanceOfType(kv.Value) && kv.Value) r.Add(kv.Value);
 			return r.ToArray();
 		}
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 		public static T[] LoadAll<T>(string path) where T : Object => Array.ConvertAll(LoadAll(path, typeof(T)), o => (T)o);
-		public static Object Load(string path, Type systemTypeInstance)
-		{
-			foreach (var kv in registry) if (kv.Key == path && systemTypeInstance.IsInstanceOfType(kv.Value) && kv.Value) return kv.Value;
-			return null;
-		}
-		public static Object Load(string path) => Load(path, typeof(Object));
-		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 	}

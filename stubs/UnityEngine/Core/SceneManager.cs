@@ -23,17 +23,13 @@ namespace UnityEngine.SceneManagement
 		internal Scene(SceneData data) { d = data; }
 		internal SceneData Data => d;
 		public string name => d?.name;
-		public int buildIndex => d?.buildIndex ?? -1;
 		public bool isLoaded => d != null && d.valid && d.loaded;
 		public int handle => d?.handle ?? 0;
-		public int rootCount => d?.roots.Count ?? 0;
 		public bool IsValid() => d != null && d.valid;
 		public GameObject[] GetRootGameObjects() => d == null ? new GameObject[0] : d.roots.ToArray();
 		public bool Equals(Scene other) => handle == other.handle;
 		public override bool Equals(object other) => other is Scene s && Equals(s);
 		public override int GetHashCode() => handle;
-		public static bool operator ==(Scene lhs, Scene rhs) => lhs.handle == rhs.handle;
-		public static bool operator !=(Scene lhs, Scene rhs) => lhs.handle != rhs.handle;
 	}
 
 	public partial class SceneManager
@@ -94,7 +90,6 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { LoadSceneAsync(sceneName, mode); World.RunPendingScenes(); World.RunPendingScenes(); }
-		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 		public static AsyncOperation UnloadSceneAsync(Scene scene)
 		{
 			var d = scene.Data;

@@ -11,7 +11,6 @@ namespace StandIn
 {
 	internal static class World
 	{
-		internal sealed class Invocation { internal MonoBehaviour owner; internal string method; internal float at, rate; }
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
 		internal static readonly List<Object> assets = new List<Object>();
@@ -19,7 +18,6 @@ namespace StandIn
 		internal static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly List<KeyValuePair<Object, float>> timedDestroys = new List<KeyValuePair<Object, float>>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		internal static GameObject constructing;
 		internal static int fixedSteps;
 		const int PhaseUpdate = 0, PhaseFixed = 1, PhaseEnd = 2, PhaseWait = 3;
@@ -302,17 +300,6 @@ namespace StandIn
 			}
 			coroutines.RemoveAll(c => c.done);
 		}
-		static void RunInvokes()
-		{
-			foreach (var i in invokes.ToArray())
-			{
-				if (!i.owner) { invokes.Remove(i); continue; }
-				if (Time.time < i.at || !invokes.Contains(i)) continue;
-				if (i.rate > 0) i.at += i.rate; else invokes.Remove(i);
-				Call(i.owner, i.method);
-			}
-		}
-
 		static void Broadcast(string message)
 		{
 			foreach (var b in behaviours.ToArray())
@@ -362,7 +349,6 @@ namespace StandIn
 			}
 			RunStarts();
 			Broadcast("Update");
-			RunInvokes();
 			RunCoroutines(PhaseUpdate);
 			Broadcast("LateUpdate");
 			Broadcast("OnGUI");
@@ -375,7 +361,7 @@ namespace StandIn
 			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.comps) c.destroyed = true; }
 			foreach (var a in assets) a.destroyed = true;
 			objects.Clear(); behaviours.Clear(); assets.Clear(); pendingStart.Clear(); destroyQueue.Clear(); timedDestroys.Clear();
-			coroutines.Clear(); invokes.Clear(); constructing = null; fixedSteps = 0;
+			coroutines.Clear(); constructing = null; fixedSteps = 0;
 			Time.t = Time.dt = Time.ut = Time.udt = Time.ft = Time.real = 0; Time.scale = 1; Time.fdt = 0.02f; Time.frames = 0; Time.inFixed = false;
 		}
 	}

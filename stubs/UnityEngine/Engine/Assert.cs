@@ -1,19 +1,8 @@
-// Stand-in for UnityEngine.Assertions: Assert.IsTrue throwing AssertionException.
-using System;
+// Stand-in for UnityEngine.Assertions: src only imports the namespace, so it holds just an empty Assert.
 
 namespace UnityEngine.Assertions
 {
 	public static partial class Assert
 	{
-		public static void IsTrue(bool condition, string message = null)
-		{
-			if (!condition)
-				throw new AssertionException("Assertion failed. Value was False", message);
-		}
-	}
-
-	public partial class AssertionException : Exception
-	{
-		public AssertionException(string message, string userMessage) : base(userMessage == null ? message : message + "\n" + userMessage) { }
 	}
 }

@@ -6,11 +6,8 @@ namespace UnityEngine
 	public partial class Camera : Behaviour
 	{
 		public bool orthographic;
-		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-		public int cullingMask = -1;
+		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		float fixedAspect;
 		bool hasFixedAspect;
@@ -44,18 +41,12 @@ namespace UnityEngine
 			return new Vector3(l.x / (h * aspect) * 0.5f + 0.5f, l.y / h * 0.5f + 0.5f, l.z);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-		public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
 		public Ray ViewportPointToRay(Vector3 v)
 		{
 			Vector3 o = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
 			return new Ray(o, orthographic ? Forward : (o - transform.position).normalized);
 		}
 		public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
-	}
-
-	public enum CameraClearFlags
-	{
-		Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4
 	}
 
 	public static partial class Graphics

@@ -28,7 +28,6 @@ namespace UnityEngine
 				return new Bounds(new Vector3((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f, transform.position.z), new Vector3(max.x - min.x, max.y - min.y, 0f));
 			}
 		}
-		public bool OverlapPoint(Vector2 point) => Live && Shape() is Shape2D s && s.Contains(point);
 		public bool IsTouching(Collider2D collider) => Live && collider != null && collider != this && collider.Live && Shape2D.Overlap(Shape(), collider.Shape());
 		public int OverlapCollider(ContactFilter2D contactFilter, Collider2D[] results)
 		{
@@ -88,7 +87,6 @@ namespace UnityEngine
 	{
 		Vector2[][] paths = { new Vector2[0] };
 		public Vector2[] points { get => GetPath(0); set => SetPath(0, value); }
-		public int pathCount { get => paths.Length; set => Array.Resize(ref paths, value); }
 		public Vector2[] GetPath(int index) => (Vector2[])(paths[index] ?? new Vector2[0]).Clone();
 		public void SetPath(int index, Vector2[] points)
 		{
@@ -108,8 +106,6 @@ namespace UnityEngine
 	{
 		public RigidbodyType2D bodyType;
 		public bool simulated = true;
-		public float gravityScale = 1f;
-		public Vector2 velocity;
 		[NonSerialized] Vector2? pendingMove;
 		public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
 		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }

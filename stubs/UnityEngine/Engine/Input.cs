@@ -21,7 +21,6 @@ namespace UnityEngine
 		static float Axis(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2) => (GetKey(plus) || GetKey(plus2) ? 1f : 0f) - (GetKey(minus) || GetKey(minus2) ? 1f : 0f);
 		public static int touchCount => touchList.Length;
 		public static Touch[] touches => (Touch[])touchList.Clone();
-		public static Touch GetTouch(int index) => touchList[index];
 		public static Gyroscope gyro => gyroscope;
 	}
 

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public static partial class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = -1;
+		public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~IgnoreRaycastLayer;
 		public static bool queriesStartInColliders = true, queriesHitTriggers = true;
 
 		internal static List<Collider2D> LiveColliders()
@@ -71,14 +71,6 @@ namespace UnityEngine
 			hits.Sort((a, b) => a.distance.CompareTo(b.distance));
 			return hits.ToArray();
 		}
-
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-		{
-			foreach (Collider2D c in LiveColliders())
-				if (InMask(c, layerMask) && (queriesHitTriggers || !c.isTrigger) && c.OverlapPoint(point))
-					return c;
-			return null;
-		}
 	}
 
 	public partial struct RaycastHit2D
@@ -88,8 +80,6 @@ namespace UnityEngine
 		public Vector2 normal { get; set; }
 		public float distance { get; set; }
 		public float fraction { get; set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 		internal RaycastHit2D(Collider2D collider, Vector2 point, Vector2 normal, float distance, float fraction)
 		{
 			this.collider = collider;
@@ -98,7 +88,6 @@ namespace UnityEngine
 			this.distance = distance;
 			this.fraction = fraction;
 		}
-		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
 	public partial struct ContactFilter2D

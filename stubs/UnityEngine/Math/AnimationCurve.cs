@@ -26,17 +26,6 @@ namespace UnityEngine
 		public Keyframe[] keys { get => m_Keys.ToArray(); set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); } }
 		public int length => m_Keys.Count;
 		public Keyframe this[int i] => m_Keys[i];
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe k)
-		{
-			int i = 0;
-			while (i < m_Keys.Count && m_Keys[i].time < k.time)
-				i++;
-			if (i < m_Keys.Count && m_Keys[i].time == k.time)
-				return -1;
-			m_Keys.Insert(i, k);
-			return i;
-		}
 		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
 		{
 			if (t0 == t1)
@@ -88,28 +77,5 @@ namespace UnityEngine
 		[SerializeField] GradientColorKey[] m_ColorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
 		[SerializeField] GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
 		public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_ColorKeys.Clone(); set => m_ColorKeys = (GradientColorKey[])value.Clone(); }
-		public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_AlphaKeys.Clone(); set => m_AlphaKeys = (GradientAlphaKey[])value.Clone(); }
-		public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-		public Color Evaluate(float t)
-		{
-			Color c = Color.white;
-			int n = m_ColorKeys.Length;
-			if (n > 0)
-			{
-				int i = 0;
-				while (i < n && m_ColorKeys[i].time < t)
-					i++;
-				c = i == 0 ? m_ColorKeys[0].color : i == n ? m_ColorKeys[n - 1].color : Color.Lerp(m_ColorKeys[i - 1].color, m_ColorKeys[i].color, Mathf.InverseLerp(m_ColorKeys[i - 1].time, m_ColorKeys[i].time, t));
-			}
-			int m = m_AlphaKeys.Length;
-			if (m > 0)
-			{
-				int j = 0;
-				while (j < m && m_AlphaKeys[j].time < t)
-					j++;
-				c.a = j == 0 ? m_AlphaKeys[0].alpha : j == m ? m_AlphaKeys[m - 1].alpha : Mathf.Lerp(m_AlphaKeys[j - 1].alpha, m_AlphaKeys[j].alpha, Mathf.InverseLerp(m_AlphaKeys[j - 1].time, m_AlphaKeys[j].time, t));
-			}
-			return c;
-		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public partial class AnimationClip : Object
 	{
 		[SerializeField] internal float m_Length;
-		public bool legacy = true;
 		public WrapMode wrapMode;
 		public float length => m_Length;
 	}
@@ -19,7 +18,6 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public float time;
 		public float speed = 1;
-		public float weight = 1;
 		public bool enabled;
 		public WrapMode wrapMode;
 		public float length => clip != null ? clip.length : 0;
@@ -111,7 +109,6 @@ namespace UnityEngine
 				s.time = 0;
 			}
 		}
-		public void Rewind() { foreach (AnimationState s in States) s.time = 0; }
 		public void Sample() { }
 		public IEnumerator GetEnumerator() => new List<AnimationState>(States).GetEnumerator();
 		void Start() { if (playAutomatically && clip != null) Play(); }

@@ -12,7 +12,6 @@ namespace UnityEngine
 		internal class Transition { public string trigger, from, to; }
 		internal List<State> states = new List<State>();
 		internal List<Transition> transitions = new List<Transition>();
-		public AnimationClip[] animationClips = new AnimationClip[0];
 		internal State Find(string name) => states.Find(s => s.name == name);
 	}
 
@@ -23,16 +22,10 @@ namespace UnityEngine
 		internal AnimatorStateInfo(string name, string tag, float normalizedTime, float length, float speed) { m_Name = name; m_Tag = tag; m_NormalizedTime = normalizedTime; m_Length = length; m_Speed = speed; }
 		public bool IsName(string name) => m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
 		public bool IsTag(string tag) => m_Tag != null && tag == m_Tag;
-		public float normalizedTime => m_NormalizedTime;
-		public float length => m_Length;
-		public float speed => m_Speed;
-		public bool loop => false;
 	}
 
 	public partial struct AnimatorClipInfo
 	{
-		public AnimationClip clip => null;
-		public float weight => 0;
 	}
 
 	public partial class Animator : Behaviour
@@ -45,13 +38,7 @@ namespace UnityEngine
 		[NonSerialized] HashSet<string> m_Triggers = new HashSet<string>();
 		[NonSerialized] Dictionary<string, object> m_Params = new Dictionary<string, object>();
 		public void SetTrigger(string name) => m_Triggers.Add(name);
-		public void ResetTrigger(string name) => m_Triggers.Remove(name);
-		public void SetBool(string name, bool value) => m_Params[name] = value;
 		public void SetFloat(string name, float value) => m_Params[name] = value;
-		public void SetInteger(string name, int value) => m_Params[name] = value;
-		public bool GetBool(string name) => m_Params.TryGetValue(name, out object v) && v is bool b && b;
-		public float GetFloat(string name) => m_Params.TryGetValue(name, out object v) && v is float f ? f : 0;
-		public int GetInteger(string name) => m_Params.TryGetValue(name, out object v) && v is int i ? i : 0;
 		public bool IsInTransition(int layerIndex) => false;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
@@ -73,7 +60,6 @@ namespace UnityEngine
 			m_Cur = s;
 			m_Time = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime * s.length;
 		}
-		public void Rebind() { m_Cur = null; m_Time = 0; m_Triggers.Clear(); m_Params.Clear(); }
 		public void Update(float deltaTime)
 		{
 			RuntimeAnimatorController c = runtimeAnimatorController;

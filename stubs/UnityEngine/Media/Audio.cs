@@ -7,12 +7,9 @@ namespace UnityEngine
 
 	public partial class AudioClip : Object
 	{
-		int m_Samples, m_Channels, m_Frequency;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
+		int m_Samples, m_Frequency;
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };
 		public float length => m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0;
-		public int samples => m_Samples;
-		public int channels => m_Channels;
-		public int frequency => m_Frequency;
 	}
 
 	public partial class AudioListener : Behaviour
@@ -25,7 +22,6 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float pitch = 1;
 		public float spatialBlend;
@@ -45,8 +41,6 @@ namespace UnityEngine
 		}
 		public void Play() { if (clip == null) return; m_Playing = true; m_Paused = false; m_Time = 0; }
 		public void Stop() { m_Playing = false; m_Paused = false; m_Time = 0; }
-		public void Pause() { if (m_Playing) m_Paused = true; }
-		public void UnPause() { m_Paused = false; }
 		void OnEnable() { if (playOnAwake && clip != null) Play(); }
 		void OnDisable() { Stop(); }
 		void Update()

@@ -7,7 +7,6 @@ namespace UnityEngine
 	public partial class Shader : Object
 	{
 		public static Shader Find(string name) => new Shader { name = name };
-		public static int PropertyToID(string name) => name.GetHashCode();
 	}
 
 	public partial class Material : Object
@@ -25,19 +24,12 @@ namespace UnityEngine
 		public bool HasProperty(string name) => m_Props.ContainsKey(name);
 		public void SetColor(string name, Color value) => m_Props[name] = value;
 		public Color GetColor(string name) => m_Props.TryGetValue(name, out object v) && v is Color c ? c : default;
-		public void SetFloat(string name, float value) => m_Props[name] = value;
-		public float GetFloat(string name) => m_Props.TryGetValue(name, out object v) && v is float f ? f : 0;
-		public void SetTexture(string name, Texture value) => m_Props[name] = value;
-		public Texture GetTexture(string name) => m_Props.TryGetValue(name, out object v) ? v as Texture : null;
 		public void SetTextureOffset(string name, Vector2 value) => m_Props[name + "_ST.offset"] = value;
-		public Vector2 GetTextureOffset(string name) => m_Props.TryGetValue(name + "_ST.offset", out object v) && v is Vector2 o ? o : Vector2.zero;
 	}
 
 	public partial class Texture : Object
 	{
 		[SerializeField] protected int m_Width, m_Height;
-		public virtual int width => m_Width;
-		public virtual int height => m_Height;
 	}
 
 	public partial class Texture2D : Texture
@@ -47,7 +39,6 @@ namespace UnityEngine
 
 	public partial class RenderTexture : Texture
 	{
-		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; }
 	}
 
 	public partial class Sprite : Object
@@ -58,9 +49,6 @@ namespace UnityEngine
 		float m_PixelsPerUnit;
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) => new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), m_PixelsPerUnit = pixelsPerUnit };
 		public Texture2D texture => m_Texture;
-		public Rect rect => m_Rect;
-		public Vector2 pivot => m_Pivot;
-		public float pixelsPerUnit => m_PixelsPerUnit;
 		public Bounds bounds => new Bounds((m_Rect.size / 2 - m_Pivot) / m_PixelsPerUnit, (Vector3)(m_Rect.size / m_PixelsPerUnit) + new Vector3(0, 0, 0.2f));
 	}
 
@@ -68,7 +56,6 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Enabled = true;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public Material sharedMaterial;
 		[NonSerialized] Material m_Instance;
 		public bool enabled { get => m_Enabled; set => m_Enabled = value; }
@@ -97,23 +84,16 @@ namespace UnityEngine
 	{
 	}
 
-	public partial class Font : Object
-	{
-	}
-
 	public partial class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
-		public bool flipY;
 		public SpriteRenderer() { Material m = new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" }; m.color = Color.white; sharedMaterial = m; }
 	}
 
 	public partial class TrailRenderer : Renderer
 	{
 		public bool emitting = true;
-		public float time = 5;
 		public Gradient colorGradient = new Gradient();
 		public void Clear() { }
 	}
@@ -121,15 +101,12 @@ namespace UnityEngine
 	public partial class ParticleSystem : Component
 	{
 		[NonSerialized] bool m_Playing;
-		public bool playOnAwake = true;
 		public float playbackSpeed = 1;
 		public bool isPlaying => m_Playing;
-		public bool isStopped => !m_Playing;
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { m_Playing = true; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = true; }
 		public void Stop() => Stop(true);
 		public void Stop(bool withChildren) { m_Playing = false; if (withChildren) foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = false; }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
 	}
 }

@@ -11,16 +11,12 @@ namespace UnityEngine
 		public bool Equals(PropertyName other) => (id ?? "") == (other.id ?? "");
 		public override bool Equals(object obj) => obj is PropertyName p && Equals(p);
 		public override int GetHashCode() => (id ?? "").GetHashCode();
-		public static bool operator ==(PropertyName a, PropertyName b) => a.Equals(b);
-		public static bool operator !=(PropertyName a, PropertyName b) => !a.Equals(b);
 		public override string ToString() => id ?? "";
 	}
 
 	public interface IExposedPropertyTable
 	{
-		void SetReferenceValue(PropertyName id, Object value);
 		Object GetReferenceValue(PropertyName id, out bool idValid);
-		void ClearReferenceValue(PropertyName id);
 	}
 
 	[Serializable]

@@ -74,20 +74,17 @@ namespace UnityEngine.Playables
 		public static Playable Create(PlayableGraph graph, int inputCount = 0) => new Playable(new PlayableNode(graph, null, inputCount));
 		internal IPlayableBehaviour behaviour => node?.Behaviour;
 		public bool IsNull() => node == null;
-		public bool IsValid() => node != null && node.Graph.IsValid();
 		public PlayableGraph GetGraph() => node?.Graph ?? default;
 		public int GetInputCount() => node?.Inputs.Length ?? 0;
 		public Playable GetInput(int inputIndex) => node != null && inputIndex >= 0 && inputIndex < node.Inputs.Length ? node.Inputs[inputIndex] : Null;
 		public float GetInputWeight(int inputIndex) => node != null && inputIndex >= 0 && inputIndex < node.Weights.Length ? node.Weights[inputIndex] : 0f;
 		public void SetInputWeight(int inputIndex, float weight) => node.Weights[inputIndex] = weight;
 		public double GetTime() => node?.Time ?? 0;
-		public double GetPreviousTime() => node?.PreviousTime ?? 0;
 		public void SetTime(double value)
 		{
 			node.PreviousTime = node.Time;
 			node.Time = value;
 		}
-		public double GetDuration() => node?.Duration ?? 0;
 		public void SetDuration(double value) => node.Duration = value;
 	}
 
@@ -109,7 +106,6 @@ namespace UnityEngine.Playables
 	public struct ScriptPlayable<T> where T : class, IPlayableBehaviour, new()
 	{
 		PlayableNode node;
-		public static ScriptPlayable<T> Null => default;
 
 		public static ScriptPlayable<T> Create(PlayableGraph graph, int inputCount = 0) => Create(graph, null, inputCount);
 

@@ -34,7 +34,6 @@ namespace UnityEngine.Playables
 				m_PlayableAsset = value;
 			}
 		}
-		public PlayableGraph playableGraph => graph;
 		public PlayState state => m_State;
 		public double time { get => m_Time; set => m_Time = value; }
 		public double duration => m_PlayableAsset != null ? m_PlayableAsset.duration : 0;
@@ -60,12 +59,6 @@ namespace UnityEngine.Playables
 			graph = PlayableGraph.Create(this);
 			graph.data.Root = m_PlayableAsset.CreatePlayable(graph, gameObject);
 			advance = false;
-		}
-
-		public void Play(PlayableAsset asset)
-		{
-			playableAsset = asset;
-			Play();
 		}
 
 		public void Play()
@@ -113,15 +106,6 @@ namespace UnityEngine.Playables
 			if (had)
 			{
 				stopped?.Invoke(this);
-			}
-		}
-
-		public void RebuildGraph()
-		{
-			if (graph.IsValid() && m_PlayableAsset != null)
-			{
-				graph.Destroy();
-				Build();
 			}
 		}
 

@@ -13,7 +13,6 @@ namespace UnityEngine.Timeline
 		public override double duration => GetOutputTracks().Where(t => !t.muted).SelectMany(t => t.GetClips()).Select(c => c.end).DefaultIfEmpty(0).Max();
 		public int outputTrackCount => GetOutputTracks().Count();
 		public TrackAsset GetOutputTrack(int index) => GetOutputTracks().ElementAtOrDefault(index);
-		public IEnumerable<TrackAsset> GetRootTracks() => m_Tracks.ToArray();
 		public IEnumerable<TrackAsset> GetOutputTracks() => m_Tracks.SelectMany(Flatten).ToArray();
 		static IEnumerable<TrackAsset> Flatten(TrackAsset t) => new[] { t }.Concat(t.children.SelectMany(Flatten));
 		public override IEnumerable<PlayableBinding> outputs => GetOutputTracks().SelectMany(t => t.outputs);
@@ -27,7 +26,6 @@ namespace UnityEngine.Timeline
 			return track;
 		}
 
-		public T CreateTrack<T>(TrackAsset parent, string trackName) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), parent, trackName);
 		public T CreateTrack<T>(string trackName = null) where T : TrackAsset, new() => (T)CreateTrack(typeof(T), null, trackName);
 
 		public override Playable CreatePlayable(PlayableGraph graph, GameObject go)

@@ -11,7 +11,6 @@ namespace UnityEngine.Timeline
 
 	public interface ITimelineClipAsset
 	{
-		ClipCaps clipCaps { get; }
 	}
 
 	public interface IPropertyCollector
@@ -86,8 +85,6 @@ namespace UnityEngine.Timeline
 			}
 			return CreateClipOfType(attr.inspectedType);
 		}
-
-		public TimelineClip CreateClip<T>() where T : PlayableAsset, new() => CreateClipOfType(typeof(T));
 
 		TimelineClip CreateClipOfType(Type type)
 		{

@@ -61,11 +61,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-		{
-			return ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local) && rect.rect.Contains(local);
-		}
-
 		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
 		{
 			if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);

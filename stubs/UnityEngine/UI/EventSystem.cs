@@ -22,8 +22,6 @@ namespace UnityEngine.EventSystems
 	public abstract class AbstractEventData
 	{
 		protected bool m_Used;
-		public virtual bool used => m_Used;
-		public virtual void Use() { m_Used = true; }
 		public virtual void Reset() { m_Used = false; }
 	}
 
@@ -40,7 +38,7 @@ namespace UnityEngine.EventSystems
 
 		public GameObject pointerEnter, pointerPress, rawPointerPress, pointerDrag;
 		public List<GameObject> hovered = new List<GameObject>();
-		public int pointerId = -1, clickCount;
+		public int clickCount;
 		public float clickTime;
 		public Vector2 position, delta, pressPosition;
 		public bool eligibleForClick, dragging;
@@ -145,7 +143,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public bool IsPointerOverGameObject() { return StandIn.Player.PointerOverUI; }
-		public bool IsPointerOverGameObject(int pointerId) { return StandIn.Player.PointerOverUI; }
 
 		protected override void OnEnable() { base.OnEnable(); systems.Add(this); }
 		protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }

@@ -26,9 +26,7 @@ namespace UnityEngine.UI
 		public bool raycastTarget = true;
 
 		public virtual Color color { get => m_Color; set => m_Color = value; }
-		public Canvas canvas => GetComponentInParent<Canvas>();
 		public RectTransform rectTransform => GetComponent<RectTransform>();
-		public virtual void SetAllDirty() { SetVerticesDirty(); SetMaterialDirty(); }
 		public virtual void SetVerticesDirty() { }
 		public virtual void SetMaterialDirty() { }
 		protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
@@ -54,7 +52,6 @@ namespace UnityEngine.UI
 	{
 		string m_Text = "";
 		[NonSerialized] TextGenerator generator;
-		public Font font;
 		public int fontSize = 14;
 		public TextAnchor alignment;
 

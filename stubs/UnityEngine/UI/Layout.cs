@@ -6,8 +6,7 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
-		public RectTransform content;
-		public float horizontalNormalizedPosition, verticalNormalizedPosition;
+		public float verticalNormalizedPosition;
 		public virtual void CalculateLayoutInputVertical() { }
 	}
 
@@ -16,12 +15,10 @@ namespace UnityEngine.UI
 	{
 		public RectOffset padding = new RectOffset();
 		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 	}
 
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
-		public float spacing;
 	}
 
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
@@ -38,7 +35,7 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour
 	{
 		public bool ignoreLayout;
-		public float preferredWidth = -1f, preferredHeight = -1f;
+		public float preferredWidth = -1f;
 	}
 
 	public static class LayoutRebuilder

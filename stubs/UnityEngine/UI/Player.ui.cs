@@ -21,7 +21,6 @@ namespace StandIn
 		}
 
 		public static bool PointerOverUI => uiPointer != null && uiPointer.pointerEnter != null && uiPointer.pointerEnter.activeInHierarchy;
-		public static GameObject PointerOverObject => uiPointer?.pointerEnter;
 
 		static bool Hittable(GameObject go)
 		{

@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		readonly List<UICharInfo> chars = new List<UICharInfo>();
 
-		public int characterCount => chars.Count;
 		public UICharInfo[] GetCharactersArray() { return chars.ToArray(); }
 
 		internal void Populate(string text, int fontSize)
