@@ -745,6 +745,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
 
 
 	Spine.Unity.SkeletonAnimation _isAttachedTo = null;
+	bool _isAttached = false;
 
     /// <summary>
     /// A null target only clears the attachment. Otherwise the entity is reparented and its state
@@ -766,6 +767,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
 			SetGlobalState(false, false, false, StatesEnum.None);
 		}
 		_isAttachedTo = skeletonAnimation;
+		_isAttached = target != null;
 	}
 
 	/// <summary>
@@ -773,11 +775,12 @@ public abstract class Entity : MonoBehaviour, IDebugable
 	/// </summary>
 	public void Detach(Transform newParent)
 	{
-		if (_isAttachedTo != null)
+		if (_isAttached)
 		{
             SetParent(newParent, true);
         }
 		_isAttachedTo = null;
+		_isAttached = false;
 	}
 
 

@@ -123,7 +123,7 @@ public class Zone : CommandsDispatching
             {
                 // Read before Detach, since Detach changes the parent the check needs.
                 Zone[] temp = entity.GetComponentsInParent<Zone>(true);
-                entity.Detach(null);
+                entity.Detach(GetZonePlane(ZonePlane.PlanesTypeEnum.Characters).transform);
 
                 if(entityData.OverrideDefaultParent != null)
                 {

@@ -255,6 +255,7 @@ public class AnchorTests
 	public void ZonePortalTakesTheCharacterToItsTargetPortalOrZone(bool toZone)
 	{
 		Zone first = null, second = null;
+		Character silvia = null, pietro = null;
 		AnchorPoint_ZonePortal portal = null;
 		var main = Boot(zone =>
 		{
@@ -264,8 +265,11 @@ public class AnchorTests
 			portal = Anchor<AnchorPoint_ZonePortal>(zone, 1, a => a.TargetZonePortal = target);
 			if (!toZone) return;
 			portal.TargetZone = second;
-			second.EntitiesConfig.Configs = new[] { new Zone.EntitiesSetup.EntityConfiguration { CharName = CharactersNameEnum.Antonio, InitialActive = true } };
+			silvia = ActScene.Character(CharactersNameEnum.Silvia, second.transform);
+			pietro = ActScene.Character(CharactersNameEnum.Pietro, second.transform);
+			second.EntitiesConfig.Configs = Array.ConvertAll(new[] { CharactersNameEnum.Antonio, CharactersNameEnum.Silvia, CharactersNameEnum.Pietro }, n => new Zone.EntitiesSetup.EntityConfiguration { CharName = n, InitialActive = true });
 		});
+		pietro?.AttachTo(silvia.transform, true, false, false);
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
 		Assert.True(Player.Click(portal.Btn_Interact.gameObject));
 		Assert.True(Constrained(main));
@@ -276,6 +280,7 @@ public class AnchorTests
 		Assert.False(first.gameObject.activeSelf);
 		Assert.Equal(second.GetZonePlane(ZonePlane.PlanesTypeEnum.Characters).transform, antonio.transform.parent);
 		Assert.Equal(toZone ? -2f : 5f, antonio.transform.position.x, 2);
+		if (toZone) Assert.Equal((second.transform, second.GetZonePlane(ZonePlane.PlanesTypeEnum.Characters).transform), (silvia.transform.parent, pietro.transform.parent));
 	}
 
 	[Fact]

@@ -297,16 +297,17 @@ public class CommandTests
 	public void CharacterCommandsSwitchAttachDetachHideAndBlockUntilTheirPopUpIconIsClicked()
 	{
 		Character silvia = null;
-		var main = Load(zone => { silvia = ActScene.Character(Chars.Silvia, zone.transform); silvia.transform.position = new Vector3(3, 0, 0); });
+		GameObject bench = null;
+		var main = Load(zone => { silvia = ActScene.Character(Chars.Silvia, zone.transform); silvia.transform.position = new Vector3(3, 0, 0); bench = MainScene.Obj("Bench", zone.transform); });
 		var chars = main.GameManager.EntityManager.Characters;
 		var antonio = chars.CurrentMainCharacter;
 		var zoneObj = main.GameManager.LevelManager.CurLevel.CurSection.CurZone.gameObject;
-		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, silvia.gameObject, true, false, false),
+		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, bench, true, false, false),
 			At(cd, 0.4, "MainChar_Detach", Chars.Antonio, zoneObj, false, GameManagement.SiblingPosEnum.None, true), At(cd, 0.6, "MainChar_SetPopupIcon", Chars.Silvia, 1, true, -1f, true, true),
 			At(cd, 0.8, "MainChar_ActiveStatus", Chars.Antonio, false, false) });
 		Player.RunSeconds(0.3f);
 		Assert.Same(silvia, chars.CurrentMainCharacter);
-		Assert.Same(silvia.transform, antonio.transform.parent);
+		Assert.Same(bench.transform, antonio.transform.parent);
 		Player.RunSeconds(0.4f);
 		Assert.Same(zoneObj.transform, antonio.transform.parent);
 		Assert.Equal(PlayState.Paused, cd.Director.state);
