@@ -77,7 +77,7 @@ public class PopUpBase : MonoBehaviour, IPointerClickHandler
 			{
 				this.SetWantedStatus(true, false);
 			}
-			// Callbacks accumulate across calls until a click clears them.
+			// Callbacks accumulate across calls until a click or a hide clears them.
 			if(clickCallback != null)
 				this.addListener_OnClick(clickCallback);
 		}
@@ -127,6 +127,12 @@ public class PopUpBase : MonoBehaviour, IPointerClickHandler
 		this.gameObject.SetActive(false);
 		// Clears every GUI event registered on this popup each time it is hidden.
 		Main.Instance.GuiManager.UnRegisterAllEvents(this.gameObject);
+		// A popup hidden without a click (at the end of its life) completes too.
+		if (this.eventHandler_click != null)
+		{
+			this.eventHandler_click(this,null);
+			this.eventHandler_click = null;
+		}
 	}
 
 

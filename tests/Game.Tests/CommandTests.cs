@@ -294,7 +294,7 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void CharacterCommandsSwitchAttachDetachHideAndBlockUntilTheirPopUpIconIsClicked()
+	public void CharacterCommandsSwitchAttachDetachHideAndBlockUntilTheirPopUpIconIsClickedOrHidesItself()
 	{
 		Character silvia = null;
 		GameObject bench = null;
@@ -304,7 +304,8 @@ public class CommandTests
 		var zoneObj = main.GameManager.LevelManager.CurLevel.CurSection.CurZone.gameObject;
 		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, bench, true, false, false),
 			At(cd, 0.4, "MainChar_Detach", Chars.Antonio, zoneObj, false, GameManagement.SiblingPosEnum.None, true), At(cd, 0.6, "MainChar_SetPopupIcon", Chars.Silvia, 1, true, -1f, true, true),
-			At(cd, 0.8, "MainChar_ActiveStatus", Chars.Antonio, false, false) });
+			At(cd, 0.8, "MainChar_ActiveStatus", Chars.Antonio, false, false), At(cd, 1, "MainChar_SetPopupIcon", Chars.Silvia, 0, true, 1f, false, true),
+			At(cd, 1.2, "MainChar_ActiveStatus", Chars.Antonio, true, false) });
 		Player.RunSeconds(0.3f);
 		Assert.Same(silvia, chars.CurrentMainCharacter);
 		Assert.Same(bench.transform, antonio.transform.parent);
@@ -317,6 +318,10 @@ public class CommandTests
 		Assert.True(Player.Click(icon));
 		Player.RunSeconds(0.3f);
 		Assert.False(antonio.gameObject.activeSelf);
+		Player.RunSeconds(1f);
+		Assert.Equal(PlayState.Paused, cd.Director.state);
+		Player.RunSeconds(2f);
+		Assert.True(antonio.gameObject.activeSelf);
 		Game.NoExceptions();
 	}
 
