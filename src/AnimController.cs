@@ -259,13 +259,13 @@ public class AnimController : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns Spine AnimationTime in seconds within the loop, not a 0 to 1 fraction; -1 when idle.
+    /// Returns Spine AnimationTime as a 0 to 1 fraction of the animation's duration; -1 when idle.
     /// </summary>
     public float GetCurrentAnimCurrentNormalizedTime()
     {
         return this.currentAnimState == AnimStateMachineEnum.None || this.currentTrackEntry == null
             ? -1
-            : this.currentTrackEntry.AnimationTime;
+            : this.currentTrackEntry.AnimationTime / this.currentTrackEntry.Animation.duration;
     }
 
     public Spine.Animation GetCurrentSpineAnim()

@@ -231,17 +231,20 @@ public class CharacterTests
 	[Fact]
 	public void EffectsPlayOnStateEnterOrInsideTheAnimationTimeRangeAndStopOnExitOrDisable()
 	{
-		ParticleSystem walkDust = null, idleSparkle = null;
+		ParticleSystem walkDust = null, idleSparkle = null, stride = null;
 		var main = Load(zone =>
 		{
 			var antonio = zone.GetComponentInParent<Level>().GetComponentInChildren<Character>();
 			walkDust = MainScene.Obj("WalkDust", antonio.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 			idleSparkle = MainScene.Obj("IdleSparkle", antonio.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			stride = MainScene.Obj("Stride", antonio.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			antonio.GetComponent<Spine.Unity.SkeletonAnimation>().Skeleton.Data.FindAnimation("Walk").duration = 2;
 			var step = new EventEffectConfiguration.EffectExecutor.SoundConfiguration { Loop = true, Sounds = new[] { new EventEffectConfiguration.EffectExecutor.SoundConfiguration.SoundParams { SfxName = "PHONE_INCOMING_ALERT" } } };
 			antonio.FxManager.EffectsConfig = new[]
 			{
 				new EventEffectConfiguration { EffectTriggerType = EventEffectConfiguration.EffectTriggerTypeEnum.StateEnter, State = StateMachineBase.StatesEnum.Character_Move, EffectExecutions = new[] { new EventEffectConfiguration.EffectExecutor { ParticleSystems = new[] { walkDust }, SoundConfigs = new[] { step } } } },
 				new EventEffectConfiguration { EffectTriggerType = EventEffectConfiguration.EffectTriggerTypeEnum.AnimTimeRange, State = StateMachineBase.StatesEnum.Character_Idle, SpineAnim = "Idle", AnimTimeStart = 0.25f, AnimTimeEnd = 0.75f, EffectExecutions = new[] { new EventEffectConfiguration.EffectExecutor { ParticleSystems = new[] { idleSparkle }, SoundConfigs = new EventEffectConfiguration.EffectExecutor.SoundConfiguration[0] } } },
+				new EventEffectConfiguration { EffectTriggerType = EventEffectConfiguration.EffectTriggerTypeEnum.AnimTimeRange, State = StateMachineBase.StatesEnum.Character_Move, Anim = AnimController.AnimStateMachineEnum.Anm_Move, AnimTimeStart = 0.5f, AnimTimeEnd = 0.9f, EffectExecutions = new[] { new EventEffectConfiguration.EffectExecutor { ParticleSystems = new[] { stride }, SoundConfigs = new EventEffectConfiguration.EffectExecutor.SoundConfiguration[0] } } },
 			};
 		});
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
@@ -255,6 +258,10 @@ public class CharacterTests
 		Assert.True(walkDust.isPlaying);
 		Assert.True(stepSounding());
 		Assert.False(idleSparkle.isPlaying);
+		var strides = new System.Collections.Generic.List<float>();
+		for (int i = 0; i < 150; i++) { Player.Frame(); if (stride.isPlaying) strides.Add(antonio.SkeletonAnim.AnimationState.GetCurrent(0).AnimationTime / 2); }
+		Assert.InRange(strides.Min(), 0.5f, 0.55f);
+		Assert.InRange(strides.Max(), 0.85f, 0.92f);
 		Player.ReleaseKey(KeyCode.RightArrow);
 		Player.Frame(3);
 		Assert.False(walkDust.isPlaying);
