@@ -197,6 +197,7 @@ public class AnchorPointInteractible : AnchorPoint
         if (result)
         {
             eventHandler_interact?.Invoke(this, null);
+            eventHandler_interact = null;
 
             interactedOnce = true;
             lastInteractedObject = obj;

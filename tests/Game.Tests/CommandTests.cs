@@ -267,12 +267,18 @@ public class CommandTests
 	[Fact]
 	public void AnchorCommandPausesTheTimelineUntilTheAnchorIsInteracted()
 	{
-		AnchorPointInteractible anchor = null;
-		var main = Load(zone => anchor = MainScene.Obj("Anchor", zone.transform, typeof(AnchorPointInteractible)).GetComponent<AnchorPointInteractible>());
-		var cd = Play(main, cd => new[] { At(cd, 0.1, "AnchorPoint_TimelinePauseUntilInteract", anchor.gameObject), At(cd, 0.5, "AnchorPoint_SetActiveStatus", anchor.gameObject, false) });
+		AnchorPointInteractible anchor = null, bell = null;
+		var main = Load(zone => { anchor = MainScene.Obj("Anchor", zone.transform, typeof(AnchorPointInteractible)).GetComponent<AnchorPointInteractible>(); bell = MainScene.Obj("Bell", zone.transform, typeof(AnchorPointInteractible)).GetComponent<AnchorPointInteractible>(); });
+		var cd = Play(main, cd => new[] { At(cd, 0.1, "AnchorPoint_TimelinePauseUntilInteract", anchor.gameObject), At(cd, 0.3, "AnchorPoint_TimelinePauseUntilInteract", bell.gameObject),
+			At(cd, 0.5, "AnchorPoint_SetActiveStatus", anchor.gameObject, false) });
 		Player.RunSeconds(0.5f);
 		Assert.Equal(PlayState.Paused, cd.Director.state);
 		anchor.ExecuteInteraction(null);
+		Player.RunSeconds(0.5f);
+		anchor.ExecuteInteraction(null);
+		Player.RunSeconds(0.5f);
+		Assert.True(anchor.gameObject.activeSelf);
+		bell.ExecuteInteraction(null);
 		Player.RunSeconds(0.5f);
 		Assert.Equal(PlayState.Playing, cd.Director.state);
 		Assert.False(anchor.gameObject.activeSelf);
