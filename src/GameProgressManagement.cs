@@ -88,6 +88,8 @@ public class GameProgressManagement : CommandsDispatching
             /// Null means not evaluated since Init.
             /// </summary>
             [NonSerialized] private bool? evaluatedLastResult = null;
+            // One blend frame id per evaluation, counted across the arrangements sharing the blend data.
+            private static long evaluationFrameId;
 #pragma warning restore 0649
             [SerializeField] public Dalsato.TimelineEzEvents.TimelineEzEventsContainer TRUE_EzEvents;
             [SerializeField] public TimelineTransformBlenderContainer TRUE_TransformBlenders;
@@ -121,17 +123,18 @@ public class GameProgressManagement : CommandsDispatching
 
                 if (!evaluatedLastResult.HasValue || evaluatedLastResult.Value != ret || force) {
                     evaluatedLastResult = ret;
+                    long frameId = ++evaluationFrameId;
 
                     if (ret) {
                         for (int i = 0; i < TRUE_TransformBlenders.Blenders.Length; i++) {
-                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, TRUE_TransformBlenders.Blenders[i], TRUE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, -1);
+                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, TRUE_TransformBlenders.Blenders[i], TRUE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, frameId);
                         }
 
                         TRUE_EzEvents.InvokeEvents();
                     }
                     else {
                         for (int i = 0; i < FALSE_TransformBlenders.Blenders.Length; i++) {
-                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, FALSE_TransformBlenders.Blenders[i], FALSE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, -1);
+                            Dalsato.TimelineTransformBlender.TimelineTransformBlenderHelper.ProcessBlenders(linkedProgressArrangementManagement.targetTransformsBlendDataDict, FALSE_TransformBlenders.Blenders[i], FALSE_TransformBlenders.Blenders[i].ObjectExposedReferenceManager.GetResolvedObject<Transform>(0), 1, 0, frameId);
 
                         }
 

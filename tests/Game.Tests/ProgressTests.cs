@@ -94,18 +94,32 @@ public class ProgressTests
 			var progress = m.GameManager.GameProgressManager;
 			progress.ProgressArrangementManager.Groups = new[] { Group(progress, globalTrue, globalFalse, If(bus, VariableConditionConfig.ConditionOperatorEnum.AND), If(poster, inverted: true)) };
 		});
+		GameObject sofa = null;
 		Player.RegisterScene("Atto1", () =>
 		{
 			var zone = ActScene.Build(0).GetComponentInChildren<Zone>();
-			zone.ProgressArrangementManager.Groups = new[] { Group(zone, zoneTrue, zoneFalse, If(bus)) };
+			sofa = Obj("Sofa", zone.transform);
+			sofa.SetActive(false);
+			var place = TimelineTests.Blender(sofa.transform);
+			place.tweenPositionEnable = true;
+			place.StartEndPosition = new TimelineTransformBlenderHelper.Vector3StartEnd(new Vector3(4, 1, 0), new Vector3(4, 1, 0), Vector3.zero, true, true, true, false);
+			var show = TimelineTests.Blender(sofa.transform);
+			show.tweenActivationEnable = show.isActivated = true;
+			var group = Group(zone, zoneTrue, zoneFalse, If(bus));
+			group.TRUE_TransformBlenders.Blenders = new[] { place, show };
+			zone.ProgressArrangementManager.Groups = new[] { group };
 		});
 		Game.LoadAct(main);
 		var p = main.GameManager.GameProgressManager;
 		Assert.Equal((0f, 1f, 0f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
 		p.SetVariable(bus, true);
 		Assert.Equal((1f, 1f, 1f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
+		Assert.Equal((true, new Vector3(4, 1, 0)), (sofa.activeSelf, sofa.transform.localPosition));
 		p.SetVariable(poster, true);
 		Assert.Equal((1f, 2f, 1f, 1f), (Number(main, globalTrue), Number(main, globalFalse), Number(main, zoneTrue), Number(main, zoneFalse)));
+		p.SetVariable(bus, false);
+		p.SetVariable(bus, true);
+		Assert.Equal(new Vector3(4, 1, 0), sofa.transform.localPosition);
 		Game.NoExceptions();
 	}
 }

@@ -71,7 +71,7 @@ public class TimelineTests
 		Game.NoExceptions();
 	}
 
-	static TimelineTransformBlender Blender(Component target)
+	internal static TimelineTransformBlender Blender(Component target)
 	{
 		var b = new TimelineTransformBlender();
 		b.ObjectExposedReferenceManager.Set(0, "target", -1, -1, 0, -1, target.transform);

@@ -316,8 +316,8 @@ namespace Dalsato.TimelineTransformBlender
       {
         var blendData = TargetTransformsBlendDataDict[targetTransform];
         // The first call for a target in a new frame resets it before anything is added. The
-        // default frameId of -1 (direct calls) resets on every call.
-        if (frameId == -1 || blendData.FrameId != frameId)
+        // default frameId of -1 never triggers a reset.
+        if (frameId > -1 && blendData.FrameId != frameId)
         {         
           // Reset BlendData states at each frameId
           blendData.Reset();
