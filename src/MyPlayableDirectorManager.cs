@@ -123,7 +123,7 @@ public class MyPlayableDirectorManager : MonoBehaviour
         // Under manual invocation there is no linked clip, so moving to the clip start is skipped.
         if (moveToClipStart && ezEvent.LinkedEzClip != null)
         {
-            TimelineEzEventsHelper.TimelineGoToTime(director, (float) ezEvent.LinkedEzClip.LinkedTimelineClip.start, false);
+            director.time = ezEvent.LinkedEzClip.LinkedTimelineClip.start;
         }
         if (resumeThen)
         {

@@ -228,7 +228,7 @@ public class TimelineTests
 		sphere.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		var skipped = MainScene.Obj("Skipped", null, typeof(ParticleSystem));
 		var t = Timelines.EzEventsTimeline(director, Timelines.Clip(0, 1, m, "MoveMyObject", null, null, sphere, Vector3.zero, new Vector3(4, 0, 0)),
-			Timelines.Clip(1, 1, m, "ColorMyObject", null, null, sphere, Color.black, Color.white), Timelines.Clip(2, 0.1, m, "PauseTimeline", null, 0.5f, true, false),
+			Timelines.Clip(1, 1, m, "ColorMyObject", null, null, sphere, Color.black, Color.white), Timelines.Clip(2, 0.1, m, "PauseTimeline", null, 0.5f, true, true),
 			Timelines.Clip(2.2, 0.1, m, "GoToTime", 3f, false), Timelines.Clip(2.5, 0.2, m, "StartEmission", skipped), Timelines.Clip(3, 0.2, m, "StartEmission", sphere));
 		Ev(t, 0).OnClipInvocationTime = Ev(t, 1).OnClipInvocationTime = EzEvent.OnClipInvocationTimeEnum.EachFrame;
 		Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
@@ -238,7 +238,7 @@ public class TimelineTests
 		Player.RunSeconds(1f);
 		Assert.Equal(0.5f, sphere.GetComponent<MeshRenderer>().material.color.g, 1);
 		Player.RunSeconds(0.6f);
-		Assert.Equal(PlayState.Paused, director.state);
+		Assert.Equal((PlayState.Paused, 2.0), (director.state, director.time));
 		Player.RunSeconds(0.6f);
 		Assert.Equal(PlayState.Playing, director.state);
 		Player.RunSeconds(0.4f);
