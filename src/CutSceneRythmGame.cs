@@ -803,6 +803,7 @@ public class CutSceneRythmGame : CutSceneBase
         TypeWriter typeWriter = Text_BigMessage.GetComponent<TypeWriter>();
         if (typeWriter != null)
         {
+            typeWriter.OriginalText = text;
             typeWriter.Play(TypeWriter.TimeModeEnum.Scaled);
         }
 

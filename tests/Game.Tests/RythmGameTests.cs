@@ -99,6 +99,12 @@ public class RythmGameTests
 		Assert.False(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
 		Assert.Equal("Slide1_2", rythm.Container_SlidesImages.GetChild(1).GetComponent<Image>().sprite.name);
 		Assert.Contains(Zones(rythm), z => z.CurResult == CutSceneRythmGame.NoteResult.Missed);
+		rythm.Text_BigMessage.gameObject.AddComponent<TypeWriter>();
+		var cd = TimelineTests.Dispatcher();
+		Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.1, rythm, "ShowMessageBig", "Go!", 3f));
+		cd.Director.Play();
+		Player.RunSeconds(0.5f);
+		Assert.Equal("Go!", rythm.Text_BigMessage.text);
 		Assert.True(Player.Click(rythm.Buttons[0].gameObject));
 		Player.Frame(2);
 		Assert.Equal((0, 2), (DialogueLua.GetVariable("rythmGameUnlockedImages").AsInt, DialogueLua.GetVariable("rythmGameTotalImages").AsInt));
