@@ -83,6 +83,7 @@ public class FadeCamera : MonoBehaviour
         CurDirection = DirectionEnum.In;
         time = 0;
         done = false;
+        Main.Instance.GameManager.LevelManager.InputConstraints_Update();
     }
 
     public void FadeOut(float duration, EventHandler callback)
@@ -97,6 +98,7 @@ public class FadeCamera : MonoBehaviour
         CurDirection = DirectionEnum.Out;
         time = 0;
         done = false;
+        Main.Instance.GameManager.LevelManager.InputConstraints_Update();
     }
 
     public void FadeSet(float value)

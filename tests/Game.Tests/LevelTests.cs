@@ -181,7 +181,6 @@ public class LevelTests
 		Assert.True(antonio.transform.position.x > x + 0.1f);
 		Player.ReleaseKey(KeyCode.RightArrow);
 		main.CameraManager.GameCamera.FadeOut(1, null);
-		levels.InputConstraints_Update();
 		Assert.True(main.InputManager.GetAppliedConstraints().IsSet(InputManagement.InputConstraints.ConstraintTypeEnum.Cutscenes));
 		Game.NoExceptions();
 	}
