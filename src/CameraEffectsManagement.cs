@@ -5,7 +5,7 @@ public class CameraEffectsManagement : MonoBehaviour
 {
     public RawImage Img_Fade;
 
-    private Color curColor;
+    public Color curColor { get; private set; }
 
     private void Awake()
     {

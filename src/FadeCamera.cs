@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Fades by drawing a black overlay with a changing alpha through CameraEffectsManagement. An alpha
-/// of 1 is fully black.
+/// Fades by drawing an overlay of CameraEffectsManagement's colour (black until one is set) with a
+/// changing alpha. An alpha of 1 fully covers the view.
 /// </summary>
 [RequireComponent(typeof(CameraEffectsManagement))]
 public class FadeCamera : MonoBehaviour
@@ -104,7 +104,7 @@ public class FadeCamera : MonoBehaviour
     public void FadeSet(float value)
     {
         curValue = value;
-        cameraEffectsManager.SetBgColor(new Color(0, 0, 0, value), true);
+        cameraEffectsManager.SetBgColor(new Color(cameraEffectsManager.curColor.r, cameraEffectsManager.curColor.g, cameraEffectsManager.curColor.b, value), true);
     }
 
     public void Stop()

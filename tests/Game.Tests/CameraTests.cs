@@ -184,7 +184,7 @@ public class CameraTests
 	}
 
 	[Fact]
-	public void FadeOfNoDurationEndsAtOnceAndTheOverlayKeepsItsAlphaUnlessAsked()
+	public void FadeOfNoDurationEndsAtOnceAndTheOverlayKeepsItsAlphaUnlessAskedAndItsColourThroughFades()
 	{
 		var main = LoadAct();
 		Player.RunSeconds(1.5f);
@@ -202,6 +202,9 @@ public class CameraTests
 		Game.NoExceptions();
 		Assert.Equal(new Color(1, 0, 0, 0.3f), img.color);
 		Assert.True(img.enabled);
+		level.CurSection.CurZone.Camera_FadeOut(0.2f, false);
+		Player.RunSeconds(0.3f);
+		Assert.Equal(new Color(1, 0, 0, 1), img.color);
 	}
 
 	[Fact]
