@@ -31,7 +31,7 @@ public class TransformNoiseManagement : MonoBehaviour
 
     private Transform originalParent;
 
-    void Start()
+    void Awake()
     {
         this.setBaseValues();
     }

@@ -247,6 +247,8 @@ public class CameraTests
 			bool on = light.enabled;
 			float alpha = sign.alpha;
 			Player.Frame();
+			Assert.InRange(noisy.localPosition.x, 0.98f, 1.02f);
+			Assert.InRange(noisy.localPosition.y, 0.98f, 1.02f);
 			Assert.Equal(main.GuiManager.BlinkState, light.enabled);
 			if (on != light.enabled) lightToggles++;
 			if (alpha != sign.alpha) signToggles++;
