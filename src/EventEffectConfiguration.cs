@@ -326,8 +326,7 @@ public class EventEffectConfiguration
 
                 if (Random)
                 {
-                    // Random.value can return 1.0, which makes the index equal to Sounds.Length.
-                    finalSound = Sounds[(int)(Sounds.Length * UnityEngine.Random.value)];
+                    finalSound = Sounds[UnityEngine.Random.Range(0, Sounds.Length)];
                 }
                 else
                 {

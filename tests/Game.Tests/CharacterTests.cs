@@ -237,7 +237,7 @@ public class CharacterTests
 			var antonio = zone.GetComponentInParent<Level>().GetComponentInChildren<Character>();
 			walkDust = MainScene.Obj("WalkDust", antonio.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 			idleSparkle = MainScene.Obj("IdleSparkle", antonio.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-			var step = new EventEffectConfiguration.EffectExecutor.SoundConfiguration { Loop = true, Sounds = new[] { new EventEffectConfiguration.EffectExecutor.SoundConfiguration.SoundParams { SfxName = "PHONE_INCOMING_ALERT" } } };
+			var step = new EventEffectConfiguration.EffectExecutor.SoundConfiguration { Loop = true, Random = true, Sounds = new[] { new EventEffectConfiguration.EffectExecutor.SoundConfiguration.SoundParams { SfxName = "PHONE_INCOMING_ALERT" } } };
 			antonio.FxManager.EffectsConfig = new[]
 			{
 				new EventEffectConfiguration { EffectTriggerType = EventEffectConfiguration.EffectTriggerTypeEnum.StateEnter, State = StateMachineBase.StatesEnum.Character_Move, EffectExecutions = new[] { new EventEffectConfiguration.EffectExecutor { ParticleSystems = new[] { walkDust }, SoundConfigs = new[] { step } } } },
@@ -250,6 +250,7 @@ public class CharacterTests
 		for (int i = 0; i < 60; i++) { Player.Frame(); sparkled.Add(idleSparkle.isPlaying); }
 		Assert.Contains(true, sparkled);
 		Assert.Contains(false, sparkled);
+		UnityEngine.Random.InitState(24917099); // its first Random.value is 1, as Unity's can be: the random pick must stay in range
 		Player.PressKey(KeyCode.RightArrow);
 		Player.Frame(5);
 		Assert.True(walkDust.isPlaying);
