@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Fades by drawing a black overlay with a changing alpha through CameraEffectsManagement. An alpha
-/// of 1 is fully black.
+/// Fades by drawing an overlay of CameraEffectsManagement's colour (black until one is set) with a
+/// changing alpha. An alpha of 1 fully covers the view.
 /// </summary>
 [RequireComponent(typeof(CameraEffectsManagement))]
 public class FadeCamera : MonoBehaviour
@@ -83,6 +83,7 @@ public class FadeCamera : MonoBehaviour
         CurDirection = DirectionEnum.In;
         time = 0;
         done = false;
+        Main.Instance.GameManager.LevelManager.InputConstraints_Update();
     }
 
     public void FadeOut(float duration, EventHandler callback)
@@ -97,12 +98,13 @@ public class FadeCamera : MonoBehaviour
         CurDirection = DirectionEnum.Out;
         time = 0;
         done = false;
+        Main.Instance.GameManager.LevelManager.InputConstraints_Update();
     }
 
     public void FadeSet(float value)
     {
         curValue = value;
-        cameraEffectsManager.SetBgColor(new Color(0, 0, 0, value), true);
+        cameraEffectsManager.SetBgColor(new Color(cameraEffectsManager.curColor.r, cameraEffectsManager.curColor.g, cameraEffectsManager.curColor.b, value), true);
     }
 
     public void Stop()

@@ -184,7 +184,7 @@ public class CameraTests
 	}
 
 	[Fact]
-	public void FadeOfNoDurationEndsAtOnceAndTheOverlayKeepsItsAlphaUnlessAsked()
+	public void FadeOfNoDurationEndsAtOnceAndTheOverlayKeepsItsAlphaUnlessAskedAndItsColourThroughFades()
 	{
 		var main = LoadAct();
 		Player.RunSeconds(1.5f);
@@ -202,6 +202,9 @@ public class CameraTests
 		Game.NoExceptions();
 		Assert.Equal(new Color(1, 0, 0, 0.3f), img.color);
 		Assert.True(img.enabled);
+		level.CurSection.CurZone.Camera_FadeOut(0.2f, false);
+		Player.RunSeconds(0.3f);
+		Assert.Equal(new Color(1, 0, 0, 1), img.color);
 	}
 
 	[Fact]
@@ -244,6 +247,8 @@ public class CameraTests
 			bool on = light.enabled;
 			float alpha = sign.alpha;
 			Player.Frame();
+			Assert.InRange(noisy.localPosition.x, 0.98f, 1.02f);
+			Assert.InRange(noisy.localPosition.y, 0.98f, 1.02f);
 			Assert.Equal(main.GuiManager.BlinkState, light.enabled);
 			if (on != light.enabled) lightToggles++;
 			if (alpha != sign.alpha) signToggles++;
