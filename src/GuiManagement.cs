@@ -607,6 +607,7 @@ public class GuiManagement
 			DialogueManager.ConversationController.ConversationView.FinishedSubtitleHandler -= onDialogue_FinishedSubtitle;
 		}
 		DialogueManager.StopConversation();
+		Main.Instance.GameManager.LevelManager.InputConstraints_RequesterRemove(DialogueManager.instance.gameObject);
 	}
 
     bool debug_TimeMultiplierActive;

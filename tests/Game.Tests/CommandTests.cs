@@ -174,13 +174,18 @@ public class CommandTests
 		talk.ActorID = 2;
 		talk.ConversantID = 3;
 		foreach (var entry in talk.dialogueEntries) (entry.ActorID, entry.ConversantID) = (3, 2);
-		var cd = Play(main, cd => new[] { At(cd, 0.1, "Dialogue_StartConversation", "TEST/COMMAND", 0, GuiManagement.DialogConversationUiTypeEnum.Overlay, true) });
+		var cd = Play(main, cd => new[] { At(cd, 0.1, "Dialogue_StartConversation", "TEST/COMMAND", 0, GuiManagement.DialogConversationUiTypeEnum.Overlay, true), At(cd, 1.2, "Dialogue_StartConversation", "TEST/COMMAND", 0, GuiManagement.DialogConversationUiTypeEnum.Overlay, false), At(cd, 1.7, "Dialogue_CurrentConversationClose") });
 		Player.RunSeconds(0.5f);
 		Assert.True(main.GuiManager.Dialogue_IsConversationPlaying("TEST/COMMAND"));
 		Assert.Equal(PlayState.Paused, cd.Director.state);
 		Player.RunSeconds(4.5f);
 		Assert.False(main.GuiManager.Dialogue_IsConversationPlaying("TEST/COMMAND"));
 		Assert.Equal(PlayState.Playing, cd.Director.state);
+		Player.RunSeconds(0.5f);
+		Assert.True(main.GuiManager.Dialogue_IsConversationPlaying("TEST/COMMAND"));
+		Player.RunSeconds(0.5f);
+		Assert.False(main.GuiManager.Dialogue_IsConversationPlaying("TEST/COMMAND"));
+		Assert.Equal(InputManagement.InputConstraints.ConstraintTypeEnum.None, main.InputManager.GetAppliedConstraints().Get());
 		Game.NoExceptions();
 	}
 
