@@ -584,6 +584,7 @@ public class GuiManagement
 	public void Dialogue_SystemDoReset()
     {
         Dialogue_StopConversations(false);
+        eventHandler_DialogueConversationStepCompleted = eventHandler_DialogueConversationAllCompleted = null;
     }
 
     public void Dialogue_StopConversations(bool raiseEvents)

@@ -247,6 +247,11 @@ public class AnchorTests
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Game.NoExceptions();
 		Assert.True(gui.Dialogue_IsConversationPlaying("TEST/RECAP"));
+		main.LoadManager.UnloadCurrentLevel(null);
+		Player.RunSeconds(1);
+		Game.LoadAct(main);
+		Game.NoExceptions();
+		Assert.False(main.GameManager.GameProgressManager.GetVariable(VariableEnum.Atto1_SilviaMetBand).Values[0].BoolValue);
 	}
 
 	[Theory]
