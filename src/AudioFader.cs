@@ -15,8 +15,8 @@ public class AudioFader : MonoBehaviour
     public void Init()
     {
         linkedAudioObj = GetComponent<AudioObjBase>();
-        // The volume read at Init becomes the target of FadeIn, so Init must run before any fade
-        // lowers the volume.
+        // The volume read at Init, then the one a fade out starts from, is the target of FadeIn
+        // and the volume restored after a faded stop.
         originalVolume = linkedAudioObj.Volume;
     }
     public void FadeIn(float startVolume, float duration)
@@ -33,6 +33,7 @@ public class AudioFader : MonoBehaviour
     public void FadeOut(float duration, bool stopAfterFade = true)
     {
         this.stopAfterFadeOut = stopAfterFade;
+        originalVolume = linkedAudioObj.Volume;
         Fade(0.0f, duration);
     }
 

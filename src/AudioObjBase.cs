@@ -72,6 +72,7 @@ public class AudioObjBase : MonoBehaviour
 
         linkedManager = Main.Instance.AudioManager.GetSoundFxManager();
         source = GetComponent<AudioSource>();
+        _volume = source.volume;
         clipLenght = source.clip.length;
         audioFader = GetComponent<AudioFader>();
         audioFader.Init();

@@ -92,7 +92,7 @@ public class AudioTests
 		Player.Frame();
 		Game.NoExceptions();
 		Assert.True(source.isPlaying);
-		Assert.Equal(0.5f, source.volume, 3);
+		Assert.Equal(0.3f, source.volume, 3);
 	}
 
 	[Fact]
@@ -159,6 +159,11 @@ public class AudioTests
 		go.AddComponent<AudioObjSoundEffectSelf>();
 		go.SetActive(true);
 		Assert.True(source.isPlaying);
+		Assert.Equal(0.5f, source.volume);
+		Commands(main).Audio_StopSoundFx(go, 0.5f);
+		Player.RunSeconds(0.6f);
+		Assert.False(go.activeSelf);
+		go.SetActive(true);
 		Assert.Equal(0.5f, source.volume);
 		Commands(main).Audio_SetSoundFxVolume(go, 0.25f);
 		Assert.Equal(0.25f, source.volume);
