@@ -400,6 +400,10 @@ public class AudioManagement : MonoBehaviour
             if (ao != null)
             {
                 ao.Play(0, loop, volume);
+                if (fadeDuration > 0)
+                {
+                    ao.Fade(0.0f, volume, fadeDuration);
+                }
             }
 
             AddToAudioPlayingList(ao);
@@ -435,6 +439,10 @@ public class AudioManagement : MonoBehaviour
             if (ao != null)
             {
                 ao.Play(0, loop, volume);
+                if (fadeDuration > 0)
+                {
+                    ao.Fade(0.0f, volume, fadeDuration);
+                }
             }
 
             AddToAudioPlayingList(ao);
@@ -683,9 +691,9 @@ public class AudioManagement : MonoBehaviour
         return musicManager.Play(name, startTime, loop, restart, fadeDuration, volume);
     }
 
-    public AudioObjSoundEffect PlaySoundFx(string name, bool? loop = null, float volume = 1)
+    public AudioObjSoundEffect PlaySoundFx(string name, bool? loop = null, float fadeInTime = 0, float volume = 1)
     {
-        return soundFxManager.Play(name, loop, 0, volume);
+        return soundFxManager.Play(name, loop, fadeInTime, volume);
     }
 
     public AudioObjSoundEffect PlaySoundFx(string name, Vector3 pos, bool? loop = null, float volume = 1)

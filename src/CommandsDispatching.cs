@@ -247,9 +247,7 @@ public class CommandsDispatching : MonoBehaviour
     }
     public virtual void Audio_PlaySoundFx(string audioName, float fadeTime, float volume)
     {
-        // The fade time is not forwarded in this overload; only the volume reaches the audio
-        // manager.
-        Main.Instance.AudioManager.PlaySoundFx(audioName, false, volume: volume);
+        Main.Instance.AudioManager.PlaySoundFx(audioName, false, fadeInTime: fadeTime, volume: volume);
     }
     public virtual void Audio_StopSoundFx(UnityEngine.Object audioObj, float fadeTime)
     {

@@ -129,6 +129,20 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void EffectCommandFadesTheEffectInToItsVolume()
+	{
+		var main = Boot();
+		Game.LoadAct(main);
+		Commands(main).Audio_PlaySoundFx("STEP", 0.4f, 0.8f);
+		var source = main.AudioManager.GetSoundFxManager().PlayingAudioList[0].GetComponent<AudioSource>();
+		Player.RunSeconds(0.2f);
+		Assert.InRange(source.volume, 0.3f, 0.6f);
+		Player.RunSeconds(0.2f);
+		Game.NoExceptions();
+		Assert.InRange(source.volume, 0.8f, 0.85f);
+	}
+
+	[Fact]
 	public void EffectOnADeactivatedHostIsStoppedAndPooled()
 	{
 		var main = Boot();
