@@ -199,9 +199,10 @@ public class GuiPanel_MainMenu_Root : GuiPanel
         Btn_Credits.gameObject.SetActive(Main.Instance.GameManager.GameProgressManager.CurGameStatus.GameDataVar.ReachedLevelID >= Main.Instance.GameConfig.MaxUnlockableLevelIndex);
         if (string.IsNullOrEmpty(CurSelectedLanguage))
         {
-            // First refresh falls back to the system language code in lower case; the setter calls
-            // RefreshGui again, which stops once the language is not empty.
-            CurSelectedLanguage = Helpers.Get2LetterISOCodeFromSystemLanguage(Application.systemLanguage).ToLower();
+            // First refresh takes the saved language, else the system language code in lower case;
+            // the setter calls RefreshGui again, which stops once the language is not empty.
+            string savedLanguage = Main.Instance.GameManager.GameProgressManager.CurGameStatus.GameDataVar.Language;
+            CurSelectedLanguage = string.IsNullOrEmpty(savedLanguage) ? Helpers.Get2LetterISOCodeFromSystemLanguage(Application.systemLanguage).ToLower() : savedLanguage;
         }
     }
 

@@ -97,6 +97,10 @@ public class DialogueTests
 		gui.Dialogue_StartConversation("TEST/TALK");
 		Game.NoExceptions();
 		Assert.Equal("Ciao", Ui(main, UiType.CharactersTalk).conversationUIElements.defaultNPCSubtitlePanel.subtitleText.text);
+		main.GameManager.GameProgressManager.SaveGameStatus();
+		var file = Player.PrefsFile;
+		main = Game.Boot(m => Player.PrefsFile = file);
+		Assert.Equal("Sì", main.GuiManager.Dialogue_GetConversationText("GAME/WORDS/YES"));
 	}
 
 	[Fact]
