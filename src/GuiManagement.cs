@@ -584,6 +584,7 @@ public class GuiManagement
 	public void Dialogue_SystemDoReset()
     {
         Dialogue_StopConversations(false);
+        eventHandler_DialogueConversationStepCompleted = eventHandler_DialogueConversationAllCompleted = null;
     }
 
     public void Dialogue_StopConversations(bool raiseEvents)
@@ -607,6 +608,7 @@ public class GuiManagement
 			DialogueManager.ConversationController.ConversationView.FinishedSubtitleHandler -= onDialogue_FinishedSubtitle;
 		}
 		DialogueManager.StopConversation();
+		Main.Instance.GameManager.LevelManager.InputConstraints_RequesterRemove(DialogueManager.instance.gameObject);
 	}
 
     bool debug_TimeMultiplierActive;

@@ -92,7 +92,7 @@ public class AudioTests
 		Player.Frame();
 		Game.NoExceptions();
 		Assert.True(source.isPlaying);
-		Assert.Equal(0.5f, source.volume, 3);
+		Assert.Equal(0.3f, source.volume, 3);
 	}
 
 	[Fact]
@@ -129,6 +129,20 @@ public class AudioTests
 	}
 
 	[Fact]
+	public void EffectCommandFadesTheEffectInToItsVolume()
+	{
+		var main = Boot();
+		Game.LoadAct(main);
+		Commands(main).Audio_PlaySoundFx("STEP", 0.4f, 0.8f);
+		var source = main.AudioManager.GetSoundFxManager().PlayingAudioList[0].GetComponent<AudioSource>();
+		Player.RunSeconds(0.2f);
+		Assert.InRange(source.volume, 0.3f, 0.6f);
+		Player.RunSeconds(0.2f);
+		Game.NoExceptions();
+		Assert.InRange(source.volume, 0.8f, 0.85f);
+	}
+
+	[Fact]
 	public void EffectOnADeactivatedHostIsStoppedAndPooled()
 	{
 		var main = Boot();
@@ -159,6 +173,11 @@ public class AudioTests
 		go.AddComponent<AudioObjSoundEffectSelf>();
 		go.SetActive(true);
 		Assert.True(source.isPlaying);
+		Assert.Equal(0.5f, source.volume);
+		Commands(main).Audio_StopSoundFx(go, 0.5f);
+		Player.RunSeconds(0.6f);
+		Assert.False(go.activeSelf);
+		go.SetActive(true);
 		Assert.Equal(0.5f, source.volume);
 		Commands(main).Audio_SetSoundFxVolume(go, 0.25f);
 		Assert.Equal(0.25f, source.volume);
