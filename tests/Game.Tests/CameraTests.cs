@@ -39,7 +39,7 @@ public class CameraTests
 	public void CameraFollowsTheMainCharacterWithTheZoneSettings()
 	{
 		Color sky = new Color(0.2f, 0.4f, 0.6f);
-		var main = LoadAct(zone => { zone.ZoneCameraSettings.BackgroundColor = sky; zone.ZoneCameraSettings.Zoom = 12; zone.ZoneCameraSettings.ScreenXY = new Vector2(0.4f, 0.8f); });
+		var main = LoadAct(zone => { zone.ZoneCameraSettings.BackgroundColor = sky; zone.ZoneCameraSettings.Zoom = 12; zone.ZoneCameraSettings.ScreenXY = new Vector2(0.4f, 0.8f); zone.ZoneCameraSettings.Confines.points = new[] { new Vector2(-20, -10), new Vector2(20, -10), new Vector2(20, 30), new Vector2(-20, 30) }; });
 		Player.Frame();
 		Game.NoExceptions();
 		var game = main.CameraManager.GameCamera;
@@ -48,27 +48,28 @@ public class CameraTests
 		Assert.Equal(main.GameManager.LevelManager.CurLevel.CurSection.CurZone.ZoneCameraSettings.Confines, vcam.GetComponent<CinemachineConfiner>().m_BoundingShape2D);
 		Assert.Equal(sky, game.CameraObj.backgroundColor);
 		Assert.Equal(12f, vcam.FramingTransposer.m_CameraDistance);
-		Assert.Equal(0.4f, vcam.FramingTransposer.m_ScreenX);
-		Assert.Equal(0.8f, vcam.FramingTransposer.m_ScreenY);
-		Assert.Equal(new Vector3(antonio.transform.position.x, antonio.transform.position.y, antonio.transform.position.z - 12), game.transform.position);
+		// Antonio shows at the zone's screen position (Y from the top), 12 in front of the camera.
+		Vector3 shown = game.CameraObj.WorldToViewportPoint(antonio.transform.position);
+		Assert.True(new Vector3(0.4f, 0.2f, 12) == shown, "shown at " + shown);
 		string log = Game.Log(() => antonio.SetPosition(new Vector2(3, 0)));
 		Assert.Contains("CAMERA VCamDefault (GameVirtualCamera) TELEPORT DELTA", log);
 		Player.Frame();
-		Assert.Equal(antonio.transform.position.x, game.transform.position.x, 3);
+		// The view stops at the confines' right edge.
+		Assert.Equal(20f, game.CameraObj.ViewportToWorldPoint(new Vector3(1, 0, 12)).x, 3);
 	}
 
 	[Fact]
 	public void SwitchingCharacterBlendsTheCameraOverTheBlendTime()
 	{
-		var main = LoadAct(zone => ActScene.Character(CharactersNameEnum.Silvia, zone.transform).transform.position = new Vector3(6, 0, 0));
+		var main = LoadAct(zone => ActScene.Character(CharactersNameEnum.Silvia, zone.transform).transform.position = new Vector3(2, 0, 0));
 		var camera = main.CameraManager.GameCamera.transform;
 		float from = camera.position.x;
 		main.GameManager.LevelManager.CurLevel.CurSection.CurZone.MainChar_SetCurrent(CharactersNameEnum.Silvia, false, 1f);
 		Player.RunSeconds(0.1f);
-		Assert.InRange(camera.position.x, from + 1, 4f);
+		Assert.InRange(camera.position.x, from + 1, 1f);
 		Player.RunSeconds(1f);
 		Game.NoExceptions();
-		Assert.Equal(6f, camera.position.x, 2);
+		Assert.Equal(2f, camera.position.x, 2);
 	}
 
 	static GameVirtualCamera VirtualCamera(string name, Transform parent)
@@ -79,7 +80,7 @@ public class CameraTests
 	static PolygonCollider2D Confines(string name, Transform parent)
 	{
 		var confines = MainScene.Obj(name, parent, typeof(PolygonCollider2D)).GetComponent<PolygonCollider2D>();
-		confines.points = new[] { new Vector2(-5, -5), new Vector2(5, -5), new Vector2(5, 5), new Vector2(-5, 5) };
+		confines.points = new[] { new Vector2(-30, -20), new Vector2(30, -20), new Vector2(30, 20), new Vector2(-30, 20) };
 		return confines;
 	}
 
@@ -105,26 +106,34 @@ public class CameraTests
 		var game = main.CameraManager.GameCamera;
 		var brain = game.GetComponent<CinemachineBrain>();
 		var cam = cs.VirtualCameras[0];
+		var from = game.transform.position;
 		cs.VirtualCamera_CutSceneGivePriority(0, 1.5f);
 		Player.Frame();
 		Assert.Same(cam.VirtualCamera, brain.ActiveVirtualCamera);
-		Assert.Equal(1.5f, brain.m_DefaultBlend.m_Time);
 		Assert.Equal(Color.red, game.CameraObj.backgroundColor);
+		// The camera blends there over 1.5 s, eased: halfway at 0.75 s.
+		Assert.Equal(from, game.transform.position);
+		Player.RunSeconds(0.75f);
+		Assert.Equal((from.x + 10) / 2, game.transform.position.x, 2);
+		Player.RunSeconds(1f);
 		Assert.Equal(new Vector3(10, 5, -20), game.transform.position);
 		cs.CutScene_VirtualCamera_SetFollowCharacter(0, CharactersNameEnum.Antonio, 2f);
 		cs.VirtualCamera_TeleportToFollowPosition(CameraGame.VirtualCameraTypeEnum.Current);
 		Player.Frame();
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter.transform.position;
-		Assert.Equal(new Vector3(antonio.x, antonio.y, antonio.z - 8), game.transform.position);
+		// The settings' screen position (0.5, 0.9 from the top) puts Antonio 8 below the centre of a view 10 high.
+		Assert.True(new Vector3(antonio.x, antonio.y + 8, antonio.z - 8) == game.transform.position, "camera at " + game.transform.position);
 		cs.CutScene_VirtualCamera_SetConfines(0, other.gameObject);
 		Assert.Same(other, cam.GetComponent<CinemachineConfiner>().m_BoundingShape2D);
 		cs.VirtualCamera_SetConfinesActiveStatus(false);
 		Assert.False(cam.GetComponent<CinemachineConfiner>().enabled || game.VirtualCamera_Default.GetComponent<CinemachineConfiner>().enabled);
 		cs.VirtualCamera_CutSceneRemoveAllPriority(0.5f);
 		Player.Frame();
-		Game.NoExceptions();
 		Assert.Same(game.VirtualCamera_Default.VirtualCamera, brain.ActiveVirtualCamera);
-		Assert.Equal(0.5f, brain.m_DefaultBlend.m_Time);
+		Assert.Equal(antonio.z - 8, game.transform.position.z);
+		Player.RunSeconds(0.5f);
+		Game.NoExceptions();
+		Assert.Equal(antonio.z - 14, game.transform.position.z, 3);
 		Assert.Equal(14f, game.VirtualCamera_Default.FramingTransposer.m_CameraDistance);
 		Assert.False(cam.FramingTransposer.enabled);
 	}

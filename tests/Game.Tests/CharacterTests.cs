@@ -74,7 +74,8 @@ public class CharacterTests
 		Assert.Equal(1, silvia.RendererLayerOrderID);
 		Assert.False(actors.First(a => a.Name == "Antonio").IsPlayer);
 		Assert.True(actors.First(a => a.Name == "Silvia").IsPlayer);
-		Assert.Equal(4f, main.CameraManager.GameCamera.CameraObj.transform.position.x, 1);
+		// Silvia is at 4; the camera stops where its view (17.8 half wide) meets the zone's confines at 20.
+		Assert.Equal(2.2f, main.CameraManager.GameCamera.CameraObj.transform.position.x, 1);
 		Player.PressKey(KeyCode.RightArrow);
 		Player.Frame(10);
 		Assert.True(silvia.transform.position.x > 4.2f);
@@ -94,7 +95,8 @@ public class CharacterTests
 		Assert.Equal(new Vector3(6, 0, 0), antonio.transform.position);
 		Assert.Equal(1, teleports);
 		Player.Frame(5);
-		Assert.Equal(6f, main.CameraManager.GameCamera.CameraObj.transform.position.x, 1);
+		// At the zone's confines, as Antonio at 6 is past 2.2.
+		Assert.Equal(2.2f, main.CameraManager.GameCamera.CameraObj.transform.position.x, 1);
 		silvia.SetPosition(new Vector2(2, 3), false);
 		Assert.Equal(new Vector3(2, 3, 0), silvia.transform.position);
 		Assert.Equal(1, teleports);
