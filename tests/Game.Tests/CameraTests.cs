@@ -268,14 +268,14 @@ public class CameraTests
 		var main = Game.Boot();
 		var canvas = MainScene.Ui("OverlayCanvas", null, typeof(Canvas), typeof(CanvasScalerWithRect), typeof(CanvasScreenSpaceCameraFix)).GetComponent<Canvas>();
 		canvas.renderMode = RenderMode.ScreenSpaceOverlay;
-		canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 500);
 		var overlay = MainScene.Ui("Overlay", canvas.transform, typeof(OverlayRectAspectRatioFixer)).GetComponent<OverlayRectAspectRatioFixer>();
 		overlay.Cam = main.CameraManager.GameCamera.CameraObj;
-		Player.ScreenWidth = 1440;
+		Player.ScreenWidth = 2560;
 		Player.Frame(2);
 		Game.NoExceptions();
 		Assert.Same(main.CameraManager.GameCamera.CameraObj, canvas.worldCamera);
 		Assert.Same(canvas.worldCamera, canvas.GetComponent<CanvasScalerWithRect>().RenderCamera);
-		Assert.Equal(new Vector2(0, -125), overlay.GetComponent<RectTransform>().sizeDelta);
+		// The overlay canvas has the screen's size; the pillarboxed viewport is 3/4 of its width.
+		Assert.Equal(new Vector2(-640, 0), overlay.GetComponent<RectTransform>().sizeDelta);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Canvas, CanvasGroup and RectTransformUtility: canvas data and the screen-to-rect-plane math.
+// Stand-in for UnityEngine's Canvas, CanvasGroup and RectTransformUtility: canvas data, the canvas's fit to the screen or its camera, and the screen-to-rect-plane math.
 namespace UnityEngine
 {
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -12,9 +12,10 @@ namespace UnityEngine
 		public float planeDistance = 100f;
 		void OnEnable() { Fit(); }
 		void LateUpdate() { Fit(); }
-		// A Screen Space - Camera canvas faces its camera at planeDistance, scaled so that its rect fills the view.
+		// A Screen Space - Overlay canvas has the screen's size; a Screen Space - Camera canvas faces its camera at planeDistance, scaled so that its rect fills the view.
 		void Fit()
 		{
+			if (renderMode == RenderMode.ScreenSpaceOverlay) ((RectTransform)transform).sizeDelta = new Vector2(Screen.width, Screen.height);
 			if (renderMode != RenderMode.ScreenSpaceCamera || worldCamera == null) return;
 			Vector3 top = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 1f, planeDistance)), bottom = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 0f, planeDistance));
 			transform.position = worldCamera.ViewportToWorldPoint(new Vector3(0.5f, 0.5f, planeDistance));
