@@ -351,6 +351,7 @@ namespace StandIn
 			Broadcast("Update");
 			RunCoroutines(PhaseUpdate);
 			Broadcast("LateUpdate");
+			Camera.RenderAll();
 			Broadcast("OnGUI");
 			endHook();
 			RunCoroutines(PhaseEnd);

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine Camera (orthographic and perspective screen/viewport/world conversions), Graphics and GL (no-ops).
+// Stand-in for UnityEngine Camera (orthographic and perspective screen/viewport/world conversions; a render step that draws nothing but calls OnRenderImage), Graphics and GL (no-ops).
 using System;
+using System.Reflection;
+using StandIn;
 
 namespace UnityEngine
 {
@@ -23,7 +25,22 @@ namespace UnityEngine
 				return null;
 			}
 		}
-		public void Render() { }
+		// Draws nothing; then hands a source and a destination texture to OnRenderImage of the enabled behaviours on the camera's object.
+		public void Render()
+		{
+			foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+			{
+				MethodInfo m = b.isActiveAndEnabled ? b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null) : null;
+				try { m?.Invoke(b, new object[] { new RenderTexture(), new RenderTexture() }); }
+				catch (Exception e) { World.Report(e); }
+			}
+		}
+		// The frame's render step, after LateUpdate: every enabled camera renders.
+		internal static void RenderAll()
+		{
+			foreach (Behaviour b in World.behaviours.ToArray())
+				if (b is Camera c && c.isActiveAndEnabled) c.Render();
+		}
 		float HalfHeight(float z) => orthographic ? orthographicSize : z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
 		Vector3 Forward => transform.rotation * new Vector3(0f, 0f, 1f);
 		public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
