@@ -134,6 +134,29 @@ public class TimelineTests
 	}
 
 	[Fact]
+	public void OverlappingBlenderClipsCrossFadeWithWeightsAddingUpToOne()
+	{
+		Game.Boot();
+		var cd = Dispatcher();
+		var faded = MainScene.Obj("Faded", null, typeof(CanvasGroup));
+		var track = Timelines.EzEventsTimeline(cd.Director).CreateTrack<TimelineTransformBlenderTrack>();
+		foreach (var (start, alpha) in new[] { (0.0, 0.8f), (0.5, 0.6f) })
+		{
+			var fade = Blender(faded.transform);
+			fade.tweenAlphaEnable = true;
+			fade.startAlpha = fade.endAlpha = alpha;
+			var clip = track.CreateDefaultClip();
+			clip.start = start;
+			clip.duration = 1;
+			((TimelineTransformBlenderClip)clip.asset).behaviourTemplate.BlendersContainer = new TimelineTransformBlenderContainer { Blenders = new[] { fade } };
+		}
+		cd.Director.Play();
+		Player.RunSeconds(0.75f);
+		Assert.Equal(0.7f, faded.GetComponent<CanvasGroup>().alpha, 1);
+		Game.NoExceptions();
+	}
+
+	[Fact]
 	public void ABlenderTrackDisabledByTheTimelineCommandStopsWriting()
 	{
 		Game.Boot();

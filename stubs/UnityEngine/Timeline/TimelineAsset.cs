@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Timeline.TimelineAsset: tracks built in code, compiled into a graph whose clip weights follow the time.
+// Stand-in for UnityEngine.Timeline.TimelineAsset: tracks built in code, compiled into a graph whose clip weights follow the time (cross-fading over overlaps where clips blend).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,7 +65,13 @@ namespace UnityEngine.Timeline
 				{
 					var clip = track.Value[i];
 					bool active = t >= clip.start && (t < clip.end || (t >= end && clip.end >= end));
-					mixer.SetInputWeight(i, active ? 1f : 0f);
+					double w = active ? 1 : 0, fadeIn = track.Value.Take(i).Select(c => c.end).DefaultIfEmpty(clip.start).Max(), fadeOut = i + 1 < track.Value.Count ? track.Value[i + 1].start : clip.end;
+					if (active && clip.asset is ITimelineClipAsset a && (a.clipCaps & ClipCaps.Blending) != 0)
+					{
+						// cross-fade over the overlaps with the clips before and after: linear weights that add up to 1
+						w *= (t < fadeIn ? (t - clip.start) / (fadeIn - clip.start) : 1) * (t > fadeOut && fadeOut < clip.end ? (clip.end - t) / (clip.end - fadeOut) : 1);
+					}
+					mixer.SetInputWeight(i, (float)w);
 					var input = mixer.GetInput(i);
 					if (active && !input.IsNull())
 					{

@@ -11,6 +11,7 @@ namespace UnityEngine.Timeline
 
 	public interface ITimelineClipAsset
 	{
+		ClipCaps clipCaps { get; }
 	}
 
 	public interface IPropertyCollector
