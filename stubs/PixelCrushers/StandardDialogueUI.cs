@@ -57,6 +57,9 @@ namespace PixelCrushers.DialogueSystem
 		public virtual void ShowResponses(Subtitle subtitle, Response[] responses, float timeout)
 		{
 			var menu = conversationUIElements.defaultMenuPanel;
+			// The menu panel first gets the portrait of the player actor who says the responses (the sprite's rect stays empty: nothing is rendered).
+			var portrait = DialogueManager.MasterDatabase.GetActor(responses[0].destinationEntry.ActorID)?.portrait;
+			if (menu != null && menu.pcImage != null) menu.pcImage.sprite = portrait != null ? Sprite.Create(portrait, default, new Vector2(0.5f, 0.5f)) : null;
 			if (menu != null) menu.ShowResponses(subtitle, responses, transform);
 		}
 

@@ -107,6 +107,7 @@ public class DialogueTests
 		var db = DialogueManager.MasterDatabase;
 		Assert.True(db.GetActor("Antonio").IsPlayer);
 		Assert.False(db.GetActor("Player").IsPlayer);
+		db.GetActor("Antonio").portrait = new Texture2D(8, 8);
 		var c = Talk("TEST/CHOICE", "Coffee or tea?", "", "Coffee", "", "Tea", "", "Here is your tea.", "", "Thanks", "");
 		foreach (int i in new[] { 1, 2, 4 }) c.dialogueEntries[i].ActorID = 2;
 		c.dialogueEntries[0].outgoingLinks.Add(new Link(c.id, 0, c.id, 2));
@@ -121,6 +122,7 @@ public class DialogueTests
 		Assert.Equal(new[] { "Coffee", "Tea" }, menu.buttons.Where(b => b.gameObject.activeSelf).Select(b => b.text));
 		Assert.Equal(TextAnchor.MiddleCenter, menu.buttons[0].label.uiText.alignment);
 		Assert.True(menu.Img_CentralPortrait.transform.parent.gameObject.activeSelf && !menu.pcImage.enabled);
+		Assert.Same(db.GetActor("Antonio").portrait, menu.Img_CentralPortrait.sprite?.texture);
 		Player.Click(menu.buttons[1].gameObject);
 		Assert.Equal(before + 1, score.FloatValue);
 		Assert.Equal("Here is your tea.", ui.conversationUIElements.defaultNPCSubtitlePanel.subtitleText.text);
