@@ -244,6 +244,7 @@ public class TimelineTests
 		Time.timeScale = 1;
 		var director = go.AddComponent<PlayableDirector>();
 		director.playOnAwake = false;
+		director.initialTime = 0.3;
 		var m = go.AddComponent<MyPlayableDirectorManager>();
 		m.OutputText = MainScene.Ui("Log", null, typeof(Text)).GetComponent<Text>();
 		m.SphereMoveCurve = AnimationCurve.Linear(0, 0, 1, 1);
@@ -257,9 +258,9 @@ public class TimelineTests
 		Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
 		go.SetActive(true);
 		Player.RunSeconds(0.5f);
-		Assert.Equal(2, sphere.transform.position.x, 0);
+		Assert.Equal(3, sphere.transform.position.x, 0);
 		Player.RunSeconds(1f);
-		Assert.Equal(0.5f, sphere.GetComponent<MeshRenderer>().material.color.g, 1);
+		Assert.Equal(0.8f, sphere.GetComponent<MeshRenderer>().material.color.g, 1);
 		Player.RunSeconds(0.6f);
 		Assert.Equal((PlayState.Paused, 2.0), (director.state, director.time));
 		Player.RunSeconds(0.6f);

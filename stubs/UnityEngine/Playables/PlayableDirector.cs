@@ -69,6 +69,7 @@ namespace UnityEngine.Playables
 			}
 			if (!graph.IsValid())
 			{
+				m_Time = initialTime;
 				Build();
 			}
 			if (m_State != PlayState.Playing)
