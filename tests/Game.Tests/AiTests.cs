@@ -16,15 +16,16 @@ public class AiTests
 	[Fact]
 	public void GoToDestinationWalksToTheAnchorFacesItsWayAndReportsArrival()
 	{
-		var main = Game.Boot();
-		var level = Game.LoadAct(main);
+		AnchorPoint anchor = null;
+		var main = Game.Boot(m => Player.RegisterScene(m.GameConfig.SceneConfiguration.LevelsConfig.Atti[0].SceneName, () =>
+		{
+			anchor = MainScene.Obj("Anchor", ActScene.Build(0).GetComponentInChildren<Zone>().transform, typeof(AnchorPoint)).GetComponent<AnchorPoint>();
+			anchor.transform.position = new Vector3(1, 0, 0);
+			anchor.MainPointReachDir = AnchorPoint.InteractionEnum.Left;
+		}));
+		Game.LoadAct(main);
 		var ai = main.GameManager.AiManager;
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
-		var anchor = new GameObject("Anchor").AddComponent<AnchorPoint>();
-		anchor.transform.SetParent(level.CurSection.CurZone.transform);
-		anchor.transform.position = new Vector3(1, 0, 0);
-		anchor.MainPointReachDir = AnchorPoint.InteractionEnum.Left;
-		anchor.Init();
 		var back = new GameObject("Back").transform;
 		AISequence next = null;
 		bool arrived = false;

@@ -142,12 +142,8 @@ public class CommandTests
 	[Fact]
 	public void CharacterGoToBlocksTheTimelineUntilTheCharacterArrives()
 	{
-		var main = Game.Boot();
-		var level = Game.LoadAct(main);
-		var zone = level.CurSection.CurZone;
-		var dest = MainScene.Obj("Dest", zone.transform, typeof(AnchorPoint)).GetComponent<AnchorPoint>();
-		dest.transform.position = new Vector3(1, 0, 0);
-		dest.Init();
+		AnchorPoint dest = null;
+		var main = Load(zone => { dest = MainScene.Obj("Dest", zone.transform, typeof(AnchorPoint)).GetComponent<AnchorPoint>(); dest.transform.position = new Vector3(1, 0, 0); });
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
 		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_GoTo", Chars.Antonio, dest.gameObject, false, Vector3.zero, Entity.MoveTypeEnum.Walk, true) });
 		Player.RunSeconds(0.3f);

@@ -220,7 +220,6 @@ public class GuiTests
 			element.DragLimitsXRightEnabled = true;
 			element.DragLocalLimitsBottomRight = new Vector2(300, 0);
 		});
-		element.Init();
 		string log = "";
 		element.AddDragBeginListener((s, e) => log += "begin ");
 		element.AddDragEndListener((s, e) => log += "end ");
@@ -279,21 +278,5 @@ public class GuiTests
 		area.GetComponent<UiGraphicBlank>().raycastTarget = false;
 		Assert.False(Player.Click(area));
 		Assert.Equal(1, clicks);
-	}
-
-	[Fact]
-	public void ProgressCircularShowsValueTextAndParticles()
-	{
-		var main = Game.Boot();
-		var progress = MainScene.Ui("Progress", Canvas(main), typeof(GuiProgressCircular)).GetComponent<GuiProgressCircular>();
-		progress.ImgProgress = MainScene.Ui("Img", progress.transform, typeof(Image)).GetComponent<Image>();
-		progress.TextProgress = MainScene.Ui("Text", progress.transform, typeof(Text)).GetComponent<Text>();
-		progress.ParticleFx_0 = MainScene.Obj("Fx", progress.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
-		progress.SetProgressValue(0.25f);
-		progress.SetProgressText("25%");
-		progress.StartParticleFx_0();
-		Assert.Equal(0.25f, progress.ImgProgress.fillAmount);
-		Assert.Equal("25%", progress.TextProgress.text);
-		Assert.True(progress.ParticleFx_0.isPlaying);
 	}
 }

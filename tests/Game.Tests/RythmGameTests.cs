@@ -70,7 +70,7 @@ public class RythmGameTests
 		Assert.Equal(1, rythm.CurSequenceIndex);
 		Assert.True(rythm.Container_SlidesImages.GetChild(0).gameObject.activeSelf);
 		Assert.Equal("Second slide", rythm.Text_SmallMessage.text);
-		Assert.Equal((1f, "0 / 2"), (rythm.ProgressUI.ImgProgress.fillAmount, rythm.ProgressUI.TextProgress.text));
+		Assert.Equal((1f, "0 / 2", true), (rythm.ProgressUI.ImgProgress.fillAmount, rythm.ProgressUI.TextProgress.text, rythm.ProgressUI.ParticleFx_0.isPlaying));
 		Assert.Equal(PlayState.Paused, rythm.Director.state);
 
 		Assert.Equal(CutSceneRythmGame.NoteResult.Success, TapNextNote(main, rythm).CurResult);

@@ -212,19 +212,21 @@ public class TimelineTests
 	[Fact]
 	public void AnAnchorClickRunsItsContainersAndItsConditionResultsGateTheInteraction()
 	{
-		Game.Boot();
-		var cd = Dispatcher();
-		var go = new GameObject("Anchor");
-		go.SetActive(false);
-		var anchor = go.AddComponent<AnchorPointInteractible>();
-		anchor.InteractInputMode = AnchorPointInteractible.InteractInputEnum.Click;
-		anchor.Btn_Interact = MainScene.Button("Btn_Interact", go.transform);
-		TimelineEzEventsContainer Container(string method, params object[] args) => new TimelineEzEventsContainer { TargetGameObject = cd.gameObject, Events = new[] { Timelines.Event(cd, method, args) } };
-		anchor.Events_InteractCondition = Container("GameProgress_IsVariable_Bool", V.Atto1_PosterWatched);
-		anchor.Events_OnClick = Container("GameProgress_SetVariableOperation_Number", V.Atto1_BusArrived, Op.ADD, 1f, false);
-		anchor.Events_OnInteract = Container("GameProgress_SetVariableOperation_Number", V.Atto1_AtrioTalkedToBullies, Op.ADD, 1f, false);
-		go.SetActive(true);
-		anchor.Init();
+		AnchorPointInteractible anchor = null;
+		Game.LoadAct(Game.Boot(m => Player.RegisterScene(m.GameConfig.SceneConfiguration.LevelsConfig.Atti[0].SceneName, () =>
+		{
+			var zone = ActScene.Build(0).GetComponentInChildren<Zone>();
+			var go = MainScene.Obj("Anchor", zone.transform);
+			go.SetActive(false);
+			anchor = go.AddComponent<AnchorPointInteractible>();
+			anchor.InteractInputMode = AnchorPointInteractible.InteractInputEnum.Click;
+			anchor.Btn_Interact = MainScene.Button("Btn_Interact", go.transform);
+			TimelineEzEventsContainer Container(string method, params object[] args) => new TimelineEzEventsContainer { TargetGameObject = zone.gameObject, Events = new[] { Timelines.Event(zone, method, args) } };
+			anchor.Events_InteractCondition = Container("GameProgress_IsVariable_Bool", V.Atto1_PosterWatched);
+			anchor.Events_OnClick = Container("GameProgress_SetVariableOperation_Number", V.Atto1_BusArrived, Op.ADD, 1f, false);
+			anchor.Events_OnInteract = Container("GameProgress_SetVariableOperation_Number", V.Atto1_AtrioTalkedToBullies, Op.ADD, 1f, false);
+			go.SetActive(true);
+		})));
 		Player.Click(anchor.Btn_Interact.gameObject);
 		Assert.Equal(1, Num(V.Atto1_BusArrived));
 		Assert.Equal(0, Num(V.Atto1_AtrioTalkedToBullies));
