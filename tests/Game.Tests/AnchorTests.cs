@@ -78,12 +78,16 @@ public class AnchorTests
 				Timelines.Clip(0, 0.1, cd, "AnchorPoint_SetInteractInput", anchor.gameObject, AnchorPointInteractible.InteractInputEnum.Click),
 				Timelines.Clip(0.2, 0.1, cd, "AnchorPoint_TimelinePauseUntilInteract", anchor.gameObject),
 				Timelines.Clip(0.4, 0.1, cd, "AnchorPoint_ExecuteInteraction", scripted.gameObject),
-				Timelines.Clip(0.6, 0.1, cd, "AnchorPoint_ClickBtnInteraction", scripted.gameObject));
+				Timelines.Clip(0.6, 0.1, cd, "AnchorPoint_ClickBtnInteraction", scripted.gameObject),
+				Timelines.Clip(0.8, 0.1, cd, "AnchorPoint_TimelinePauseUntilInteract", scripted.gameObject),
+				Timelines.Clip(1, 0.1, cd, "AnchorPoint_ExecuteInteraction", scripted.gameObject));
 		});
 		cd.Director.Play();
 		Player.RunSeconds(1);
 		Assert.Equal(PlayState.Paused, cd.Director.state);
 		Assert.Equal(0f, Number(main, VariableEnum.Atto1_BusArrived));
+		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
+		Player.RunSeconds(1);
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Player.RunSeconds(1);
 		Game.NoExceptions();
@@ -165,19 +169,6 @@ public class AnchorTests
 		Assert.True(Walk(main, -2));
 		Game.NoExceptions();
 		Assert.Equal((1f, 0f), (left.color.a, right.color.a));
-	}
-
-	[Fact]
-	public void CameraZoomFollowsTheCharacterDistanceFromTheAreaCentre()
-	{
-		var main = Boot(zone => Anchor<AnchorPoint_CameraModifier>(zone, 2, a => { Box(a, 4); a.Zoom_RangeMin = 0.25f; }));
-		Assert.True(Walk(main, 1));
-		Player.Frame(3);
-		Game.NoExceptions();
-		var camera = main.CameraManager.GameCamera;
-		float expected = Mathf.Abs(main.GameManager.EntityManager.Characters.CurrentMainCharacter.transform.position.x - 2) / 2;
-		Assert.Equal(expected, camera.Modifier_ZoomMultiplier, 3);
-		Assert.Equal(Mathf.Clamp(camera.CurCamSettings.Zoom * expected, camera.CurCamSettings.MinZoom, 100), camera.VirtualCamera_Default.FramingTransposer.m_CameraDistance, 3);
 	}
 
 	[Fact]

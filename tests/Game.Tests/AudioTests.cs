@@ -198,7 +198,7 @@ public class AudioTests
 	}
 
 	[Fact]
-	public void MenuPausesAudioAndTheListenerFollowsTheCharacter()
+	public void MenuPausesTimeAndAudioAndTheListenerFollowsTheCharacter()
 	{
 		var main = Boot();
 		var listener = main.AudioManager.GetComponent<AudioListener>().transform;
@@ -213,12 +213,14 @@ public class AudioTests
 		float time = source.time;
 		Player.RunSeconds(1f);
 		Assert.True(AudioListener.pause);
+		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal(time, source.time);
 		Assert.True(source.isPlaying);
 		Player.Click(main.MainMenuManager.Panel_MainMenu.Panel_Pages[0].GetComponent<GuiPanel_MainMenu_Root>().Btn_GameResume.gameObject);
 		Player.RunSeconds(1f);
 		Game.NoExceptions();
 		Assert.False(AudioListener.pause);
+		Assert.Equal(1f, Time.timeScale);
 		Assert.True(source.time > time + 0.9f);
 	}
 

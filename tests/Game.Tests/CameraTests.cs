@@ -221,7 +221,7 @@ public class CameraTests
 	{
 		Transform icon = null, label = null, noisy = null, scroller = null;
 		SpriteRenderer light = null;
-		CanvasGroup sign = null;
+		CanvasGroup sign = null, badge = null;
 		var main = LoadAct(zone =>
 		{
 			icon = MainScene.Obj("Icon", zone.transform, typeof(ConstantSizeScaler)).transform;
@@ -235,6 +235,7 @@ public class CameraTests
 			light = MainScene.Obj("Light", zone.transform, typeof(SpriteRenderer), typeof(Blinker)).GetComponent<SpriteRenderer>();
 			sign = MainScene.Ui("Sign", zone.transform, typeof(CanvasGroup), typeof(Blinker)).GetComponent<CanvasGroup>();
 			sign.GetComponent<Blinker>().Mode = Blinker.ModeEnum.Custom;
+			badge = MainScene.Ui("Badge", zone.transform, typeof(CanvasGroup), typeof(Blinker)).GetComponent<CanvasGroup>();
 		});
 		Player.Frame();
 		Assert.Equal(Vector3.one * 2, icon.localScale);
@@ -259,6 +260,7 @@ public class CameraTests
 			Assert.InRange(noisy.localPosition.x, 0.98f, 1.02f);
 			Assert.InRange(noisy.localPosition.y, 0.98f, 1.02f);
 			Assert.Equal(main.GuiManager.BlinkState, light.enabled);
+			Assert.Equal(main.GuiManager.BlinkState ? 1f : 0f, badge.alpha);
 			if (on != light.enabled) lightToggles++;
 			if (alpha != sign.alpha) signToggles++;
 		}

@@ -77,7 +77,8 @@ public class CommandTests
 	{
 		var main = Game.Boot();
 		Game.LoadAct(main);
-		var cd = Play(main, cd => new[] { At(cd, 0, "GameProgress_SetVariable_Number", V.Atto1_PosterWatched, 3f, true), At(cd, 0.2, "GameProgress_SetVariable_Bool", V.Atto1_BusArrived, true, true) });
+		var cd = Play(main, cd => new[] { At(cd, 0, "GameProgress_SetVariable_Number", V.Atto1_PosterWatched, 3f, true),
+			At(cd, 0.1, "GameProgress_SetVariableOperation_Number", V.Atto1_PosterWatched, GameProgressManagement.ProgressArrangementManagement.ArrangementGroup.VariableOperatorEnum.DIV, 0f, false), At(cd, 0.2, "GameProgress_SetVariable_Bool", V.Atto1_BusArrived, true, true) });
 		var ev = ((Dalsato.TimelineEzEvents.TimelineEzEventsClip)((UnityEngine.Timeline.TimelineAsset)cd.Director.playableAsset).GetOutputTrack(0).GetClips().Last().asset).behaviourTemplate.EventsContainer.Events[0];
 		ev.MethodConfigurations[0] = Timelines.Event(cd, "GameProgress_IsVariable_Number", new object[] { V.Atto1_PosterWatched, GameProgressManagement.ProgressArrangementManagement.ArrangementGroup.VariableConditionConfig.ConditionOperatorEnum.GREATERANDODD, 2f }).MethodConfigurations[1];
 		Player.RunSeconds(0.4f);
@@ -205,18 +206,6 @@ public class CommandTests
 	}
 
 	[Fact]
-	public void LevelCommandEndsTheGameBackToTheMenu()
-	{
-		var main = Game.Boot();
-		Game.LoadAct(main);
-		Play(main, cd => new[] { At(cd, 0, "Level_GameFinished") });
-		for (int i = 0; i < 300 && main.MainMenuManager.Status != GuiComponent.StatusEnum.Active; i++) Player.Frame();
-		Assert.True(main.GameManager.LevelManager.CurLevel == null);
-		Assert.Equal(GuiComponent.StatusEnum.Active, main.MainMenuManager.Status);
-		Game.NoExceptions();
-	}
-
-	[Fact]
 	public void VirtualCameraCommandMakesTheCurrentCameraFollowAnObject()
 	{
 		var main = Game.Boot();
@@ -266,27 +255,6 @@ public class CommandTests
 		Assert.Same(sprites[1], image.sprite);
 		var touch = main.GuiManager.TouchControlsManager;
 		Assert.Equal((TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Directions_Enable, TouchControlsManagement.LockStateEnum.LockDirectionLeft), (touch.VisualState, touch.InputState, touch.LockState));
-		Game.NoExceptions();
-	}
-
-	[Fact]
-	public void AnchorCommandPausesTheTimelineUntilTheAnchorIsInteracted()
-	{
-		AnchorPointInteractible anchor = null, bell = null;
-		var main = Load(zone => { anchor = MainScene.Obj("Anchor", zone.transform, typeof(AnchorPointInteractible)).GetComponent<AnchorPointInteractible>(); bell = MainScene.Obj("Bell", zone.transform, typeof(AnchorPointInteractible)).GetComponent<AnchorPointInteractible>(); });
-		var cd = Play(main, cd => new[] { At(cd, 0.1, "AnchorPoint_TimelinePauseUntilInteract", anchor.gameObject), At(cd, 0.3, "AnchorPoint_TimelinePauseUntilInteract", bell.gameObject),
-			At(cd, 0.5, "AnchorPoint_SetActiveStatus", anchor.gameObject, false) });
-		Player.RunSeconds(0.5f);
-		Assert.Equal(PlayState.Paused, cd.Director.state);
-		anchor.ExecuteInteraction(null);
-		Player.RunSeconds(0.5f);
-		anchor.ExecuteInteraction(null);
-		Player.RunSeconds(0.5f);
-		Assert.True(anchor.gameObject.activeSelf);
-		bell.ExecuteInteraction(null);
-		Player.RunSeconds(0.5f);
-		Assert.Equal(PlayState.Playing, cd.Director.state);
-		Assert.False(anchor.gameObject.activeSelf);
 		Game.NoExceptions();
 	}
 

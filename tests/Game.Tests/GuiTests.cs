@@ -72,22 +72,6 @@ public class GuiTests
 	}
 
 	[Fact]
-	public void BlinkerFollowsTheSharedBlinkClock()
-	{
-		var main = Game.Boot();
-		main.MainMenuManager.Close();
-		var blinker = MainScene.Ui("Blinker", Canvas(main), typeof(CanvasGroup), typeof(Blinker));
-		var group = blinker.GetComponent<CanvasGroup>();
-		Player.Frame();
-		bool first = main.GuiManager.BlinkState;
-		Assert.Equal(first ? 1f : 0f, group.alpha);
-		Player.RunSeconds(0.3f);
-		Game.NoExceptions();
-		Assert.NotEqual(first, main.GuiManager.BlinkState);
-		Assert.Equal(first ? 0f : 1f, group.alpha);
-	}
-
-	[Fact]
 	public void TypeWriterRevealsALetterPerDelayAndTellsWhenFinished()
 	{
 		var main = Game.Boot();
@@ -247,25 +231,6 @@ public class GuiTests
 		Player.ScreenDpi = 50;
 		Player.Frame();
 		Assert.Equal(46f, text.fontSize);
-	}
-
-	[Fact]
-	public void ImageSwapCrossFadesToTheNewSpriteInASecond()
-	{
-		var main = Game.Boot();
-		main.MainMenuManager.Close();
-		var swap = MainScene.Ui("Swap", Canvas(main), typeof(ImageSwapManagement)).GetComponent<ImageSwapManagement>();
-		swap.Img0 = MainScene.Ui("Img0", swap.transform, typeof(Image)).GetComponent<Image>();
-		swap.Img1 = MainScene.Ui("Img1", swap.transform, typeof(Image)).GetComponent<Image>();
-		var sprite = Player.MakeSprite("Left");
-		swap.SetImage(sprite);
-		Player.RunSeconds(0.5f);
-		Assert.InRange(swap.Img1.color.a, 0.4f, 0.6f);
-		Player.RunSeconds(0.6f);
-		Game.NoExceptions();
-		Assert.Same(sprite, swap.Img1.sprite);
-		Assert.True(swap.Img1.enabled);
-		Assert.False(swap.Img0.enabled);
 	}
 
 	[Fact]

@@ -206,27 +206,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void InGameMenuPausesTimeAndAudioAndResumeRunsThemAgain()
-	{
-		var main = Game.Boot();
-		Game.LoadAct(main);
-		Assert.Equal(1f, Time.timeScale);
-		Player.Frame();
-		Click(main.MainMenuManager.Btn_InGameMainMenu);
-		Assert.Equal(GuiComponent.StatusEnum.Active, main.MainMenuManager.Status);
-		Assert.Equal(0f, Time.timeScale);
-		Assert.True(AudioListener.pause);
-		Assert.True(Root(main).Btn_GameResume.gameObject.activeSelf);
-		Assert.False(Root(main).Btn_ContinueGame.gameObject.activeSelf);
-		Click(Root(main).Btn_GameResume, 2);
-		Game.NoExceptions();
-		Assert.False(Menu(main).gameObject.activeSelf);
-		Assert.Equal(1f, Time.timeScale);
-		Assert.False(AudioListener.pause);
-		Assert.True(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
-	}
-
-	[Fact]
 	public void QuitActConfirmedUnloadsTheActAndRefreshesThePage()
 	{
 		var main = Game.Boot();

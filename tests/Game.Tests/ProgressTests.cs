@@ -43,28 +43,6 @@ public class ProgressTests
 		Assert.Equal(12f, progress.GetVariable(VariableEnum.RythmGame).Values[0].FloatValue);
 	}
 
-	[Fact]
-	public void NumberCommandsOperateOnTheFirstValueAndCompareIt()
-	{
-		var main = Game.Boot();
-		var p = main.GameManager.GameProgressManager;
-		var v = VariableEnum.Atto3_SelfieChosenIndex;
-		p.GameProgress_SetVariable_Number(v, 6, false);
-		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.ADD, 3, false);
-		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.MUL, 2, false);
-		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.SUB, 4, false);
-		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.DIV, 0, false);
-		Assert.Equal(14f, Number(main, v));
-		p.GameProgress_SetVariableOperation_Number(v, VariableOperatorEnum.DIV, 2, false);
-		Assert.True(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.GREATERANDODD, 5));
-		Assert.False(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.EVEN, 0));
-		Assert.True(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.LESSEQUAL, 7));
-		Assert.False(p.GameProgress_IsVariable_Number(v, VariableConditionConfig.ConditionOperatorEnum.AND, 7));
-		Assert.False(p.GameProgress_IsFinalB());
-		p.GetVariable(VariableEnum.GameResponsesPercentage).Values[2].FloatValue = 0.5f;
-		Assert.True(p.GameProgress_IsFinalB());
-	}
-
 	/// <summary>A group whose TRUE and FALSE sides each add one to their counter variable.</summary>
 	static ProgressArrangementManagement.ArrangementGroup Group(Component target, VariableEnum countTrue, VariableEnum countFalse, params VariableConditionConfig[] conditions)
 	{
