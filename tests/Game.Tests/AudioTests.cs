@@ -221,6 +221,7 @@ public class AudioTests
 		Game.NoExceptions();
 		Assert.False(AudioListener.pause);
 		Assert.Equal(1f, Time.timeScale);
+		Assert.True(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
 		Assert.True(source.time > time + 0.9f);
 	}
 
