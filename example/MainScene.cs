@@ -93,7 +93,7 @@ public static class MainScene
 		vcam.tag = CameraGame.Tag_VirtualCameraDefault;
 		vcam.GetComponent<CinemachineFramingTransposer>().m_CameraDistance = 10;
 		game.VirtualCamera_Default = vcam.GetComponent<GameVirtualCamera>();
-		var blender = Obj("FollowBlender", go.transform, typeof(VirtualCameraFollowBlending)).GetComponent<VirtualCameraFollowBlending>();
+		var blender = Obj("FollowBlender", main.transform, typeof(VirtualCameraFollowBlending)).GetComponent<VirtualCameraFollowBlending>();
 		blender.DummyTarget = Obj("DummyTarget", blender.transform).transform;
 		game.VirtualCameraFollowBlender = blender;
 		game.CurCamSettings = (CameraGame.LiveCameraSettings)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CameraGame.LiveCameraSettings));

@@ -116,9 +116,13 @@ public class CommandTests
 	public void GuiPanelCommandOpensAPanelAndBlocksUntilItIsOpen()
 	{
 		var main = Game.Boot();
-		var panel = MainScene.Panel<GuiPanel>("Panel_Test", GameObject.Find("Canvas").transform, GuiPanel.PanelGroupIdEnum.C);
-		panel.Init();
-		var cd = Play(main, cd => new[] { At(cd, 0.1, "GuiPanel_SetStatus", panel.gameObject, GuiComponent.StatusEnum.Active, true), At(cd, 1, "Timeline_PlayControl", CommandsDispatching.TimelinePlayStatusEnum.Pause) });
+		GuiPanel panel = null;
+		var cd = CutSceneTests.LoadActWith<CutSceneBase>(main, c =>
+		{
+			panel = MainScene.Panel<GuiPanel>("Panel_Test", c.transform, GuiPanel.PanelGroupIdEnum.C);
+			Timelines.EzEventsTimeline(c.Director, At(c, 0.1, "GuiPanel_SetStatus", panel.gameObject, GuiComponent.StatusEnum.Active, true), At(c, 1, "Timeline_PlayControl", CommandsDispatching.TimelinePlayStatusEnum.Pause));
+		});
+		main.GameManager.LevelManager.CutScenesManager.ExecuteCutScene(0, cd, null, null);
 		Player.RunSeconds(0.5f);
 		Assert.Equal(GuiComponent.StatusEnum.Active, panel.CurStatus);
 		Assert.Equal(PlayState.Playing, cd.Director.state);

@@ -219,6 +219,10 @@ public class MenuTests
 		Assert.False(main.LoadManager.CurActiveLevelScene.isLoaded);
 		Assert.False(Root(main).Btn_QuitAct.gameObject.activeSelf);
 		Assert.False(Root(main).Btn_GameResume.gameObject.activeSelf);
+		var camera = Camera.main.transform.position;
+		Player.RunSeconds(0.1f);
+		Assert.Equal(camera, Camera.main.transform.position);
+		Assert.Equal(camera, main.AudioManager.GetComponent<AudioListener>().transform.position);
 	}
 
 	/// <summary>A panel of the canvas with the given transition, initialised as a parent panel inits its own.</summary>
