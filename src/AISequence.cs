@@ -39,8 +39,7 @@ public class AISequence
         B,
     }
     /// <summary>
-    /// Actors are compared by reference. A new Actor wrapper never equals one already in the list,
-    /// so the IndexOf check in AddActor does not prevent the same entity being added twice.
+    /// Actors are compared by reference, so AddActor checks the list by entity before adding one.
     /// </summary>
     public class Actor
     {
@@ -143,7 +142,7 @@ public class AISequence
             actorsDict.Add(actorCategory, new List<Actor>());
         }
         Actor newActor = new Actor(entity);
-        if (newActor.Entity != null && actorsDict[actorCategory].IndexOf(newActor) == -1)
+        if (newActor.Entity != null && !ContainsActor(actorCategory, entity))
         {
             actorsDict[actorCategory].Add(newActor);
         }

@@ -30,6 +30,7 @@ public class AiTests
 		AISequence next = null;
 		bool arrived = false;
 		var seq = GoTo(main, antonio, anchor, (s, e) => { arrived = true; next = GoTo(main, antonio, back, null); });
+		seq.AddActor(AISequence.AiActorCategoryEnum.A, antonio);	// listed once, however often it is added
 		Player.Frame(10);
 		Assert.Equal(StateMachineBase.StatesEnum.Character_Move, antonio.CurState);
 		Assert.Same(seq, ai.GetSequence(antonio));
