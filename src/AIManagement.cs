@@ -34,13 +34,18 @@ public class AIManagement
     public void DoFixedUpdate()
     {
         // Indexed loop, because a sequence that completes inside Evaluate removes itself from this
-        // list during the pass.
+        // list during the pass; the index then steps back, so the sequence that moves into its
+        // slot is still evaluated.
         for (int seqI = 0; seqI < aiSequences.Count; seqI++)
         {
             AISequence seq = aiSequences[seqI];
             if (seq.Evaluate() && aiSequences.Contains(seq))
             {
                 seq.Execute(null);
+            }
+            else if (!aiSequences.Contains(seq))
+            {
+                seqI--;
             }
         }
     }

@@ -47,6 +47,27 @@ public class AiTests
 	}
 
 	[Fact]
+	public void CharactersWalkingAlikeReportArrivalInTheSameStep()
+	{
+		Character silvia = null;
+		var main = Game.Boot(m => Player.RegisterScene(m.GameConfig.SceneConfiguration.LevelsConfig.Atti[0].SceneName, () =>
+		{
+			silvia = ActScene.Character(EntityManagement_Characters.CharactersNameEnum.Silvia, ActScene.Build(0).GetComponentInChildren<Zone>().transform);
+			silvia.transform.position = new Vector3(2, 0, 0);
+		}));
+		Game.LoadAct(main);
+		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
+		float antonioAt = -1, silviaAt = -1;
+		var middle = new GameObject("Middle").transform;
+		GoTo(main, antonio, middle, (s, e) => antonioAt = Time.time);
+		GoTo(main, silvia, middle, (s, e) => silviaAt = Time.time);
+		for (int i = 0; i < 600 && silviaAt < 0; i++) Player.Frame();
+		Game.NoExceptions();
+		Assert.True(silviaAt > 0);
+		Assert.Equal(antonioAt, silviaAt);
+	}
+
+	[Fact]
 	public void AbortingTheCharactersSequenceStopsTheWalkAndDropsIt()
 	{
 		var main = Game.Boot();
