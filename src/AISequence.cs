@@ -353,7 +353,8 @@ public class AISequence
         private set
         {
             // Setting the flag to true fires the listeners once, clears them, and removes the
-            // sequence from the manager. _isCompleted itself is never stored.
+            // sequence from the manager.
+            _isCompleted = value;
             if (value == true)
             {
                 eventHandlerSequenceCompleted?.Invoke(this, null);

@@ -37,6 +37,7 @@ public class AiTests
 		for (int i = 0; i < 600 && !arrived; i++) Player.Frame();
 		Game.NoExceptions();
 		Assert.True(arrived);
+		Assert.True(seq.IsCompleted);
 		Assert.InRange(antonio.transform.position.x, 0.75f, 1.25f);
 		Assert.Equal(0f, antonio.transform.position.y, 3);
 		Assert.True(antonio.SkeletonAnim.Skeleton.FlipX);
