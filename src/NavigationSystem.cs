@@ -55,7 +55,7 @@ public class NavigationSystem : MonoBehaviour
             }
             _destinationPos = value;
             destinationAssignmentTime = Time.time;
-            calculateAndUpdatePath();
+            UpdateNav();
         }
     }
     /// <summary>
