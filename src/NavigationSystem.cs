@@ -49,12 +49,12 @@ public class NavigationSystem : MonoBehaviour
         {
             // Only a changed destination is logged, but the timestamp and the path are refreshed
             // on every assignment.
+            destinationAssignmentTime = Time.time;
             if (value != _destinationPos)
             {
                 DEBUG.Log(DEBUG.TypeEnum.AI, "(<b>" + linkedEntity.name + "</b>) AiNavigation set Destination: " + value + "  curTime: " + destinationAssignmentTime, linkedEntity);
             }
             _destinationPos = value;
-            destinationAssignmentTime = Time.time;
             UpdateNav();
         }
     }
