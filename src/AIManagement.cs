@@ -16,7 +16,8 @@ public class AIManagement
         AISequence.Init();
     }
     /// <summary>
-    /// The sequence is only queued here. DoFixedUpdate starts it once its phase conditions pass.
+    /// The sequence is only queued here. Its creator starts it with Execute, and DoFixedUpdate
+    /// advances it once its phase conditions pass.
     /// </summary>
     public AISequence AddNewSequence(AISequence.AiSequenceTypeEnum seqType, Object destinationObj, bool ignoreEntityBounds, Entity.MoveTypeEnum moveType)
     {

@@ -260,8 +260,8 @@ public class AISequence
             case AiSequenceTypeEnum.GoToDestination:
                 switch (_curPhaseIndex)
                 {
-                    // Execute runs after nextPhase, so the first Evaluate has already raised the
-                    // index to 1 by this point.
+                    // Phase 0 is started by the sequence's creator. DoFixedUpdate runs Execute
+                    // only after nextPhase, for the phases that follow.
                     case 0:
                         for (int i = 0; i < actorsDict[AiActorCategoryEnum.A].Count; i++)
                         {
