@@ -27,10 +27,10 @@ public class AnchorPoint_CollisionTrigger : AnchorPointInteractible
         // binds tighter than ||.
         if (!triggeredEnteredOnce && !InteractOnce || !interactedOnce)
         {
-            // A collider without a Character reaches filterInteraction as null.
+            // A collider without a Character is ignored, as in the Stay handlers.
             Character ch = collision.GetComponent<Character>();
 
-            if (filterInteraction(ch))
+            if (ch != null && filterInteraction(ch))
             {
                 if (OnEnter_MoveToBorders)
                 {

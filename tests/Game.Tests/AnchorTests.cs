@@ -132,6 +132,7 @@ public class AnchorTests
 				a.CharactersFiltering = new[] { CharactersNameEnum.Silvia };
 				a.Events_OnInteract = Count(a, VariableEnum.Atto1_PosterWatched);
 			});
+			Crate(zone, 6);
 		});
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
 		foreach (var (x, pushedTo) in new[] { (-0.5f, -1.25f), (0.5f, 1.25f) })
@@ -336,6 +337,14 @@ public class AnchorTests
 		box.isTrigger = true;
 		box.size = new Vector2(width, 2);
 		box.offset = new Vector2(0, 1);
+	}
+
+	/// <summary>A box with a rigidbody but no Character, standing at x.</summary>
+	static GameObject Crate(Zone zone, float x)
+	{
+		var crate = MainScene.Obj("Crate", zone.transform, typeof(BoxCollider2D), typeof(Rigidbody2D));
+		crate.transform.localPosition = new Vector3(x, 1, 0);
+		return crate;
 	}
 
 	/// <summary>Walks the main character to x with an AI sequence; true once it arrived.</summary>
