@@ -210,8 +210,8 @@ public class AnchorPointInteractible : AnchorPoint
             }
         }
 
-        // The anchor hides even when the conditions refused the interaction.
-        if (HideOnInteract)
+        // The anchor hides only when the interaction ran.
+        if (result && HideOnInteract)
         {
             gameObject.SetActive(false);
         }

@@ -46,6 +46,7 @@ public class AnchorTests
 		{
 			a.Events_InteractCondition = Events(a, "GameProgress_IsVariable_Bool", VariableEnum.Atto1_BusArrived);
 			a.Events_OnInteract = Count(a, VariableEnum.Atto1_PosterWatched);
+			a.HideOnInteract = true;
 		}));
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Assert.Equal(0f, Number(main, VariableEnum.Atto1_PosterWatched));
@@ -60,6 +61,7 @@ public class AnchorTests
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_PosterWatched));
+		Assert.False(anchor.gameObject.activeSelf);
 	}
 
 	[Fact]
