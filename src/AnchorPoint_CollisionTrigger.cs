@@ -63,14 +63,16 @@ public class AnchorPoint_CollisionTrigger : AnchorPointInteractible
 
     public override bool ExecuteInteraction(Object obj)
     {
-        if (InteractOnce)
+        bool result = base.ExecuteInteraction(obj);
+
+        if (InteractOnce && result)
         {
-            // A one-shot trigger turns its collider off before running, so no further enter or
-            // stay events arrive.
+            // A one-shot trigger turns its collider off once it has run, so no further enter or
+            // stay events arrive; a refused one stays armed.
             boxCollider2D.enabled = false;
         }
 
-        return base.ExecuteInteraction(obj);
+        return result;
     }
 
 

@@ -105,8 +105,13 @@ public class AnchorTests
 			Box(a, 2);
 			a.InteractOnce = true;
 			a.CharactersFiltering = new[] { CharactersNameEnum.CURRENT };
+			a.Events_InteractCondition = Events(a, "GameProgress_IsVariable_Bool", VariableEnum.Atto1_PosterWatched);
 			a.Events_OnInteract = Count(a, VariableEnum.Atto1_BusArrived);
 		}));
+		Assert.True(Walk(main, 3));
+		Assert.Equal(0f, Number(main, VariableEnum.Atto1_BusArrived));
+		main.GameManager.GameProgressManager.SetVariable(VariableEnum.Atto1_PosterWatched, true);
+		Assert.True(Walk(main, -3));
 		Assert.True(Walk(main, 3));
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_BusArrived));
 		Assert.True(Walk(main, -3));
