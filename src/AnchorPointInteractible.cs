@@ -179,6 +179,10 @@ public class AnchorPointInteractible : AnchorPoint
 
     public virtual bool ExecuteInteraction(UnityEngine.Object obj)
     {
+        // A one-shot anchor refuses every interaction after its first.
+        if (InteractOnce && interactedOnce)
+            return false;
+
         bool result = true;
 
         // Any condition that returns false cancels the interaction. Results that are not bool are

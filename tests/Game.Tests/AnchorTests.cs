@@ -116,6 +116,7 @@ public class AnchorTests
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_BusArrived));
 		Assert.True(Walk(main, -3));
 		Assert.True(Walk(main, 3));
+		Assert.True(Player.Click(trigger.Btn_Interact.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_BusArrived));
 		Assert.False(trigger.GetComponent<BoxCollider2D>().enabled);
