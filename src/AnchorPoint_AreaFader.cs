@@ -75,13 +75,16 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
                     color = new Color(renderer.material.color.r, renderer.material.color.g, renderer.material.color.b, renderer.material.color.a);
                 }
 
-                // Entities fade through CurAlpha, so the colour lerp is only applied to non-Entity
-                // renderers. When ColorEnable is off, the renderer's current colour is written
-                // back as it was.
+                // Entities fade through CurAlpha, so the colour lerp and the alpha are only applied
+                // to non-Entity renderers. With ColorEnable and AlphaEnable off, the renderer's
+                // current colour is written back as it was.
                 if (ent == null)
                 {
                     if (ColorEnable)
                         color = Color.Lerp(ColorHide, color_show, timeNorm);
+
+                    if (AlphaEnable)
+                        color.a = timeNorm;
                 }
 
                 if (ent != null)

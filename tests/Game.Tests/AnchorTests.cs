@@ -168,7 +168,7 @@ public class AnchorTests
 			left = MainScene.Obj("Left", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 			right = MainScene.Obj("Right", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 			a.FadeObjs_Left = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { left.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
-			a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
+			a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, AlphaEnable = true };
 			a.OnInit_SetSide = AnchorPoint_AreaFader.DirEnum.Left;
 		}));
 		Assert.Equal((1f, 0f), (left.color.a, right.color.a));
