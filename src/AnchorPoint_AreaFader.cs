@@ -231,9 +231,9 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
 
         Character ch = collision.GetComponent<Character>();
 
-        // Leaving snaps the fade to the side last seen, so a fast exit never leaves a half-faded
-        // state.
-        if (lastInteractedObject == ch)
+        // The tracked character leaving snaps the fade to the side last seen, so a fast exit never
+        // leaves a half-faded state.
+        if (ch != null && lastInteractedObject == ch)
         {
             finish();
         }

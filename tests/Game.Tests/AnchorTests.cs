@@ -161,17 +161,31 @@ public class AnchorTests
 	[Fact]
 	public void AreaFaderFadesEachSideWithTheCharacterSide()
 	{
-		SpriteRenderer left = null, right = null;
-		var main = Boot(zone => Anchor<AnchorPoint_AreaFader>(zone, 2, a =>
+		SpriteRenderer left = null, right = null, far = null;
+		GameObject crate = null;
+		var main = Boot(zone =>
 		{
-			Box(a, 4);
-			left = MainScene.Obj("Left", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			right = MainScene.Obj("Right", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			a.FadeObjs_Left = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { left.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
-			a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, AlphaEnable = true };
-			a.OnInit_SetSide = AnchorPoint_AreaFader.DirEnum.Left;
-		}));
-		Assert.Equal((1f, 0f), (left.color.a, right.color.a));
+			Anchor<AnchorPoint_AreaFader>(zone, 2, a =>
+			{
+				Box(a, 4);
+				left = MainScene.Obj("Left", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				right = MainScene.Obj("Right", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				a.FadeObjs_Left = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { left.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
+				a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, AlphaEnable = true };
+				a.OnInit_SetSide = AnchorPoint_AreaFader.DirEnum.Left;
+			});
+			Anchor<AnchorPoint_AreaFader>(zone, 8, a =>
+			{
+				Box(a, 2);
+				far = MainScene.Obj("Far", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				a.FadeObjs_Right.TargetGameObject = new[] { far.gameObject };
+				a.FadeObjs_Right.AlphaEnable = true;
+			});
+			crate = Crate(zone, 8);
+		});
+		crate.transform.position = new Vector3(20, 1, 0);
+		Player.Frame(3);
+		Assert.Equal((1f, 0f, 1f), (left.color.a, right.color.a, far.color.a));
 		Assert.True(Walk(main, 3));
 		Player.RunSeconds(0.5f);
 		Assert.Equal((0f, 1f), (left.color.a, right.color.a));
