@@ -179,6 +179,10 @@ public class AnchorPointInteractible : AnchorPoint
 
     public virtual bool ExecuteInteraction(UnityEngine.Object obj)
     {
+        // A one-shot anchor refuses every interaction after its first.
+        if (InteractOnce && interactedOnce)
+            return false;
+
         bool result = true;
 
         // Any condition that returns false cancels the interaction. Results that are not bool are
@@ -210,8 +214,8 @@ public class AnchorPointInteractible : AnchorPoint
             }
         }
 
-        // The anchor hides even when the conditions refused the interaction.
-        if (HideOnInteract)
+        // The anchor hides only when the interaction ran.
+        if (result && HideOnInteract)
         {
             gameObject.SetActive(false);
         }

@@ -46,6 +46,7 @@ public class AnchorTests
 		{
 			a.Events_InteractCondition = Events(a, "GameProgress_IsVariable_Bool", VariableEnum.Atto1_BusArrived);
 			a.Events_OnInteract = Count(a, VariableEnum.Atto1_PosterWatched);
+			a.HideOnInteract = true;
 		}));
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Assert.Equal(0f, Number(main, VariableEnum.Atto1_PosterWatched));
@@ -60,6 +61,7 @@ public class AnchorTests
 		Assert.True(Player.Click(anchor.Btn_Interact.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_PosterWatched));
+		Assert.False(anchor.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -103,12 +105,18 @@ public class AnchorTests
 			Box(a, 2);
 			a.InteractOnce = true;
 			a.CharactersFiltering = new[] { CharactersNameEnum.CURRENT };
+			a.Events_InteractCondition = Events(a, "GameProgress_IsVariable_Bool", VariableEnum.Atto1_PosterWatched);
 			a.Events_OnInteract = Count(a, VariableEnum.Atto1_BusArrived);
 		}));
+		Assert.True(Walk(main, 3));
+		Assert.Equal(0f, Number(main, VariableEnum.Atto1_BusArrived));
+		main.GameManager.GameProgressManager.SetVariable(VariableEnum.Atto1_PosterWatched, true);
+		Assert.True(Walk(main, -3));
 		Assert.True(Walk(main, 3));
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_BusArrived));
 		Assert.True(Walk(main, -3));
 		Assert.True(Walk(main, 3));
+		Assert.True(Player.Click(trigger.Btn_Interact.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(1f, Number(main, VariableEnum.Atto1_BusArrived));
 		Assert.False(trigger.GetComponent<BoxCollider2D>().enabled);
@@ -132,6 +140,7 @@ public class AnchorTests
 				a.CharactersFiltering = new[] { CharactersNameEnum.Silvia };
 				a.Events_OnInteract = Count(a, VariableEnum.Atto1_PosterWatched);
 			});
+			Crate(zone, 6);
 		});
 		var antonio = main.GameManager.EntityManager.Characters.CurrentMainCharacter;
 		foreach (var (x, pushedTo) in new[] { (-0.5f, -1.25f), (0.5f, 1.25f) })
@@ -152,17 +161,31 @@ public class AnchorTests
 	[Fact]
 	public void AreaFaderFadesEachSideWithTheCharacterSide()
 	{
-		SpriteRenderer left = null, right = null;
-		var main = Boot(zone => Anchor<AnchorPoint_AreaFader>(zone, 2, a =>
+		SpriteRenderer left = null, right = null, far = null;
+		GameObject crate = null;
+		var main = Boot(zone =>
 		{
-			Box(a, 4);
-			left = MainScene.Obj("Left", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			right = MainScene.Obj("Right", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-			a.FadeObjs_Left = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { left.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
-			a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
-			a.OnInit_SetSide = AnchorPoint_AreaFader.DirEnum.Left;
-		}));
-		Assert.Equal((1f, 0f), (left.color.a, right.color.a));
+			Anchor<AnchorPoint_AreaFader>(zone, 2, a =>
+			{
+				Box(a, 4);
+				left = MainScene.Obj("Left", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				right = MainScene.Obj("Right", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				a.FadeObjs_Left = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { left.gameObject }, ColorEnable = true, ColorShow = Color.white, ColorHide = Color.clear };
+				a.FadeObjs_Right = new AnchorPoint_AreaFader.FadeObjectsConfiguration { TargetGameObject = new[] { right.gameObject }, AlphaEnable = true };
+				a.OnInit_SetSide = AnchorPoint_AreaFader.DirEnum.Left;
+			});
+			Anchor<AnchorPoint_AreaFader>(zone, 8, a =>
+			{
+				Box(a, 2);
+				far = MainScene.Obj("Far", zone.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				a.FadeObjs_Right.TargetGameObject = new[] { far.gameObject };
+				a.FadeObjs_Right.AlphaEnable = true;
+			});
+			crate = Crate(zone, 8);
+		});
+		crate.transform.position = new Vector3(20, 1, 0);
+		Player.Frame(3);
+		Assert.Equal((1f, 0f, 1f), (left.color.a, right.color.a, far.color.a));
 		Assert.True(Walk(main, 3));
 		Player.RunSeconds(0.5f);
 		Assert.Equal((0f, 1f), (left.color.a, right.color.a));
@@ -336,6 +359,14 @@ public class AnchorTests
 		box.isTrigger = true;
 		box.size = new Vector2(width, 2);
 		box.offset = new Vector2(0, 1);
+	}
+
+	/// <summary>A box with a rigidbody but no Character, standing at x.</summary>
+	static GameObject Crate(Zone zone, float x)
+	{
+		var crate = MainScene.Obj("Crate", zone.transform, typeof(BoxCollider2D), typeof(Rigidbody2D));
+		crate.transform.localPosition = new Vector3(x, 1, 0);
+		return crate;
 	}
 
 	/// <summary>Walks the main character to x with an AI sequence; true once it arrived.</summary>
