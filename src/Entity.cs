@@ -150,7 +150,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
     public void InitRendererAndColor()
     {
         SkeletonAnim = GetComponentInChildren<Spine.Unity.SkeletonAnimation>(true);
-        MainMeshRenderer = GetComponent<MeshRenderer>();
+        MainMeshRenderer = GetComponentInChildren<MeshRenderer>(true);
         tintColorSupported = checkFillColorSupported();
         if (UseDefaultTintColor)
             CurTintColor = DefaultTintColor;

@@ -29,12 +29,21 @@ public class CharacterTests
 	[Fact]
 	public void LoadedActRegistersAndInitialisesItsCharacters()
 	{
-		Character silvia = null;
-		var main = Load(zone => silvia = Npc(zone, CharactersNameEnum.Silvia, 3));
+		Character silvia = null, clara = null;
+		var main = Load(zone =>
+		{
+			silvia = Npc(zone, CharactersNameEnum.Silvia, 3);
+			// Clara's skeleton and the mesh drawing it sit on a child.
+			var parts = new[] { typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController) };
+			clara = MainScene.Obj("Clara", zone.transform, parts).GetComponent<Character>();
+			ActScene.Skeleton(MainScene.Obj("Body", clara.transform), "Idle");
+		});
 		var chars = main.GameManager.EntityManager.Characters;
 		var antonio = chars.CurrentMainCharacter;
 		Player.Frame(5);
 		Game.NoExceptions();
+		Assert.True(clara.Initialized);
+		Assert.Same(clara.SkeletonAnim.GetComponent<MeshRenderer>(), clara.MainMeshRenderer);
 		Assert.Same(silvia, chars.GetCharacter(CharactersNameEnum.Silvia));
 		Assert.Same(antonio, chars.GetCharacter(CharactersNameEnum.CURRENT));
 		Assert.Equal(Character.CharacterTypeEnum.Main, antonio.CharacterType);
