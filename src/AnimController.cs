@@ -357,10 +357,8 @@ public class AnimController : MonoBehaviour
             currentTrackEntry.AttachmentThreshold = 0;
             
             this.lastAnimChangeTime = Time.time;
+            linkedEntity.SkeletonAnim.AnimationState.TimeScale = speedFactor;
         }
-        
-        // Runs even without a SkeletonAnim, so it throws in that case.
-        linkedEntity.SkeletonAnim.AnimationState.TimeScale = speedFactor;
     }
 
     public TrackEntry PlayAnim(int trackIndex, string animName, bool enqueue, bool loop)

@@ -29,21 +29,26 @@ public class CharacterTests
 	[Fact]
 	public void LoadedActRegistersAndInitialisesItsCharacters()
 	{
-		Character silvia = null, clara = null;
+		Character silvia = null, clara = null, pietro = null;
 		var main = Load(zone =>
 		{
 			silvia = Npc(zone, CharactersNameEnum.Silvia, 3);
-			// Clara's skeleton and the mesh drawing it sit on a child.
+			// Clara's skeleton and the mesh drawing it sit on a child, Pietro has a mesh and no skeleton.
 			var parts = new[] { typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController) };
 			clara = MainScene.Obj("Clara", zone.transform, parts).GetComponent<Character>();
 			ActScene.Skeleton(MainScene.Obj("Body", clara.transform), "Idle");
+			pietro = MainScene.Obj("Pietro", zone.transform, parts.Append(typeof(MeshRenderer)).ToArray()).GetComponent<Character>();
+			pietro.GetComponent<MeshRenderer>().material = Player.MakeMaterial("Mesh", false);
+			var idle = new AnimController.AnimStateMachineGroup { Group = AnimController.AnimStateMachineGroupEnum.AnmGrp_Idle, AnimEntries = new[] { new AnimController.AnimStateMachineGroup.AnimEntry { State = AnimController.AnimStateMachineEnum.Anm_Idle, AnimName = "Idle" } } };
+			pietro.GetComponent<StateMachineCharacter>().StatesConfig = new[] { new StateConfig { StateType = StateMachineBase.StatesEnum.Character_Idle, AnimConfiguration = new AnimController.AnimationsConfiguration { AnimStatesMachineGroups = new[] { idle } } } };
 		});
 		var chars = main.GameManager.EntityManager.Characters;
 		var antonio = chars.CurrentMainCharacter;
 		Player.Frame(5);
 		Game.NoExceptions();
-		Assert.True(clara.Initialized);
+		Assert.True(clara.Initialized && pietro.Initialized);
 		Assert.Same(clara.SkeletonAnim.GetComponent<MeshRenderer>(), clara.MainMeshRenderer);
+		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, pietro.CurState);
 		Assert.Same(silvia, chars.GetCharacter(CharactersNameEnum.Silvia));
 		Assert.Same(antonio, chars.GetCharacter(CharactersNameEnum.CURRENT));
 		Assert.Equal(Character.CharacterTypeEnum.Main, antonio.CharacterType);
