@@ -341,7 +341,8 @@ public abstract class Entity : MonoBehaviour, IDebugable
 		statesMachine.enabled = (stateMachine && !_isAttachedTo );
 		SetCurState(setState, true);
 		mainCollider.isTrigger = !(collisions && !_isAttachedTo );
-		aiController.enabled = ai && stateMachine && !_isAttachedTo;
+		if (aiController)
+			aiController.enabled = ai && stateMachine && !_isAttachedTo;
 	}
 	/// <summary>
 	/// Disabling forces the None state before the machine is switched off.

@@ -33,7 +33,7 @@ public class CharacterTests
 		var main = Load(zone =>
 		{
 			silvia = Npc(zone, CharactersNameEnum.Silvia, 3);
-			// Clara's skeleton and the mesh drawing it sit on a child, Pietro has a mesh and no skeleton.
+			// No AI on either; Clara's skeleton and the mesh drawing it sit on a child, Pietro has a mesh and no skeleton.
 			var parts = new[] { typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController) };
 			clara = MainScene.Obj("Clara", zone.transform, parts).GetComponent<Character>();
 			ActScene.Skeleton(MainScene.Obj("Body", clara.transform), "Idle");
@@ -49,6 +49,9 @@ public class CharacterTests
 		Assert.True(clara.Initialized && pietro.Initialized);
 		Assert.Same(clara.SkeletonAnim.GetComponent<MeshRenderer>(), clara.MainMeshRenderer);
 		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, pietro.CurState);
+		UnityEngine.Object.Destroy(clara.gameObject);
+		Player.Frame();
+		Game.NoExceptions();
 		Assert.Same(silvia, chars.GetCharacter(CharactersNameEnum.Silvia));
 		Assert.Same(antonio, chars.GetCharacter(CharactersNameEnum.CURRENT));
 		Assert.Equal(Character.CharacterTypeEnum.Main, antonio.CharacterType);
