@@ -760,7 +760,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
 			skeletonAnimation = target.GetComponent<Spine.Unity.SkeletonAnimation>();
 
 			SetParent(target, worldPosStay, alignPosition, alignOrientation);
-            if (alignOrientation)
+            if (alignOrientation && skeletonAnimation != null)
             {
                 SkeletonAnim.Skeleton.FlipX = skeletonAnimation.Skeleton.FlipX;
             }

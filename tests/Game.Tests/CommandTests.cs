@@ -281,13 +281,14 @@ public class CommandTests
 		var chars = main.GameManager.EntityManager.Characters;
 		var antonio = chars.CurrentMainCharacter;
 		var zoneObj = main.GameManager.LevelManager.CurLevel.CurSection.CurZone.gameObject;
-		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, bench, true, false, false),
+		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, bench, true, false, true),
 			At(cd, 0.4, "MainChar_Detach", Chars.Antonio, zoneObj, false, GameManagement.SiblingPosEnum.None, true), At(cd, 0.6, "MainChar_SetPopupIcon", Chars.Silvia, 1, true, -1f, true, true),
 			At(cd, 0.8, "MainChar_ActiveStatus", Chars.Antonio, false, false), At(cd, 1, "MainChar_SetPopupIcon", Chars.Silvia, 0, true, 1f, false, true),
 			At(cd, 1.2, "MainChar_ActiveStatus", Chars.Antonio, true, false) });
 		Player.RunSeconds(0.3f);
 		Assert.Same(silvia, chars.CurrentMainCharacter);
 		Assert.Same(bench.transform, antonio.transform.parent);
+		Assert.True(antonio.GetComponent<Collider2D>().isTrigger);
 		Player.RunSeconds(0.4f);
 		Assert.Same(zoneObj.transform, antonio.transform.parent);
 		Assert.Equal(PlayState.Paused, cd.Director.state);
