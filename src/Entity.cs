@@ -560,11 +560,11 @@ public abstract class Entity : MonoBehaviour, IDebugable
 	}
 	public virtual float GetAnimCurrentTime(AnimController.AnimStateMachineEnum anm)
 	{
-		return animationController.GetCurrentAnimCurrentTime();
+		return animationController.GetCurrentAnimState() == anm ? animationController.GetCurrentAnimCurrentTime() : -1;
 	}
 	public virtual float GetAnimCurrentNormalizedTime(AnimController.AnimStateMachineEnum anm)
 	{
-		return animationController.GetCurrentAnimCurrentNormalizedTime();
+		return animationController.GetCurrentAnimState() == anm ? animationController.GetCurrentAnimCurrentNormalizedTime() : -1;
 	}
 	public virtual void SetAiCommand( AIbase.AiCommandDefinition.AiCommnadEnum command, AISequence.AiActorCategoryEnum actorType, Object destinationObj, bool ignoreEntityBounds, MoveTypeEnum moveType = MoveTypeEnum.Walk)
     {
