@@ -103,8 +103,9 @@ public class Character : Entity
     }
 
     /// <summary>
-    /// Init runs after scale, parent and rotation are applied so its stored original transform and
-    /// bounds reflect them; the type passed in then overrides the one Init derived from the zone.
+    /// Init runs after scale and parent are applied so its stored original transform and bounds
+    /// reflect them, and before the facing, which needs the skeleton Init finds; the type passed in
+    /// then overrides the one Init derived from the zone.
     /// </summary>
     static public Character Spawn(Character prefab, CharacterTypeEnum charType, string name, Transform parent, UnityEngine.Object obj, Vector2? pos=null, Vector2? rot=null, Vector2? scale=null)
     {
@@ -116,9 +117,9 @@ public class Character : Entity
         }
         if (parent != null)
             chr.SetParent(parent);
+        chr.Init(obj);
         if (rot != null)
             chr.SetRotation(rot.Value);
-        chr.Init(obj);
         chr.CharacterType = charType;
         chr.name = name;
         // Position is applied through the rigidbody, so it takes effect on the next physics step.

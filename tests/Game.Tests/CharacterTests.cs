@@ -29,10 +29,11 @@ public class CharacterTests
 	[Fact]
 	public void LoadedActRegistersAndInitialisesItsCharacters()
 	{
-		Character silvia = null, clara = null, pietro = null;
+		Character silvia = null, clara = null, pietro = null, prefab = null;
 		var main = Load(zone =>
 		{
 			silvia = Npc(zone, CharactersNameEnum.Silvia, 3);
+			prefab = ActScene.Character(CharactersNameEnum.Johnny, MainScene.Prefabs);
 			// No AI on either; Clara's skeleton and the mesh drawing it sit on a child, Pietro has a mesh and no skeleton.
 			var parts = new[] { typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController) };
 			clara = MainScene.Obj("Clara", zone.transform, parts).GetComponent<Character>();
@@ -49,6 +50,8 @@ public class CharacterTests
 		Assert.True(clara.Initialized && pietro.Initialized);
 		Assert.Same(clara.SkeletonAnim.GetComponent<MeshRenderer>(), clara.MainMeshRenderer);
 		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, pietro.CurState);
+		var johnny = Character.Spawn(prefab, Character.CharacterTypeEnum.Npc, "Johnny", silvia.transform.parent, silvia.LinkedToZone, new Vector2(1, 0), new Vector2(-1, 0));
+		Assert.True(johnny.Initialized && johnny.SkeletonAnim.Skeleton.FlipX);
 		UnityEngine.Object.Destroy(clara.gameObject);
 		Player.Frame();
 		Game.NoExceptions();
