@@ -338,11 +338,11 @@ public abstract class Entity : MonoBehaviour, IDebugable
 	/// </summary>
 	public virtual void SetGlobalState( bool stateMachine, bool ai, bool collisions, StatesEnum setState )
 	{
-		statesMachine.enabled = (stateMachine && !_isAttachedTo );
+		statesMachine.enabled = (stateMachine && !_isAttached );
 		SetCurState(setState, true);
-		mainCollider.isTrigger = !(collisions && !_isAttachedTo );
+		mainCollider.isTrigger = !(collisions && !_isAttached );
 		if (aiController)
-			aiController.enabled = ai && stateMachine && !_isAttachedTo;
+			aiController.enabled = ai && stateMachine && !_isAttached;
 	}
 	/// <summary>
 	/// Disabling forces the None state before the machine is switched off.

@@ -282,6 +282,7 @@ public class CommandTests
 		var antonio = chars.CurrentMainCharacter;
 		var zoneObj = main.GameManager.LevelManager.CurLevel.CurSection.CurZone.gameObject;
 		var cd = Play(main, cd => new[] { At(cd, 0, "MainChar_SetCurrent", Chars.Silvia, false, 0f), At(cd, 0.2, "MainChar_AttachTo", Chars.Antonio, bench, true, false, true),
+			At(cd, 0.25, "Char_SetGlobalState", zoneObj, true, true, true, StateMachineBase.StatesEnum.Character_Idle, true),
 			At(cd, 0.4, "MainChar_Detach", Chars.Antonio, zoneObj, false, GameManagement.SiblingPosEnum.None, true), At(cd, 0.6, "MainChar_SetPopupIcon", Chars.Silvia, 1, true, -1f, true, true),
 			At(cd, 0.8, "MainChar_ActiveStatus", Chars.Antonio, false, false), At(cd, 1, "MainChar_SetPopupIcon", Chars.Silvia, 0, true, 1f, false, true),
 			At(cd, 1.2, "MainChar_ActiveStatus", Chars.Antonio, true, false) });
