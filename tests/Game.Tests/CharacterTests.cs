@@ -285,8 +285,8 @@ public class CharacterTests
 		for (int i = 0; i < 150; i++) { Player.Frame(); if (stride.isPlaying) strides.Add(antonio.SkeletonAnim.AnimationState.GetCurrent(0).AnimationTime / 2); }
 		Assert.InRange(strides.Min(), 0.5f, 0.55f);
 		Assert.InRange(strides.Max(), 0.85f, 0.92f);
-		// While walking, the idle animation has no time of its own.
 		Assert.Equal(antonio.GetCurrentAnimCurrentTime(), antonio.GetAnimCurrentTime(AnimController.AnimStateMachineEnum.Anm_Move));
+		// While walking, the idle animation has no time of its own.
 		Assert.Equal((-1f, -1f), (antonio.GetAnimCurrentTime(AnimController.AnimStateMachineEnum.Anm_Idle), antonio.GetAnimCurrentNormalizedTime(AnimController.AnimStateMachineEnum.Anm_Idle)));
 		Player.ReleaseKey(KeyCode.RightArrow);
 		Player.Frame(3);
