@@ -150,7 +150,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
     public void InitRendererAndColor()
     {
         SkeletonAnim = GetComponentInChildren<Spine.Unity.SkeletonAnimation>(true);
-        MainMeshRenderer = GetComponent<MeshRenderer>();
+        MainMeshRenderer = GetComponentInChildren<MeshRenderer>(true);
         tintColorSupported = checkFillColorSupported();
         if (UseDefaultTintColor)
             CurTintColor = DefaultTintColor;
@@ -338,10 +338,11 @@ public abstract class Entity : MonoBehaviour, IDebugable
 	/// </summary>
 	public virtual void SetGlobalState( bool stateMachine, bool ai, bool collisions, StatesEnum setState )
 	{
-		statesMachine.enabled = (stateMachine && !_isAttachedTo );
+		statesMachine.enabled = (stateMachine && !_isAttached );
 		SetCurState(setState, true);
-		mainCollider.isTrigger = !(collisions && !_isAttachedTo );
-		aiController.enabled = ai && stateMachine && !_isAttachedTo;
+		mainCollider.isTrigger = !(collisions && !_isAttached );
+		if (aiController)
+			aiController.enabled = ai && stateMachine && !_isAttached;
 	}
 	/// <summary>
 	/// Disabling forces the None state before the machine is switched off.
@@ -559,11 +560,11 @@ public abstract class Entity : MonoBehaviour, IDebugable
 	}
 	public virtual float GetAnimCurrentTime(AnimController.AnimStateMachineEnum anm)
 	{
-		return animationController.GetCurrentAnimCurrentTime();
+		return animationController.GetCurrentAnimState() == anm ? animationController.GetCurrentAnimCurrentTime() : -1;
 	}
 	public virtual float GetAnimCurrentNormalizedTime(AnimController.AnimStateMachineEnum anm)
 	{
-		return animationController.GetCurrentAnimCurrentNormalizedTime();
+		return animationController.GetCurrentAnimState() == anm ? animationController.GetCurrentAnimCurrentNormalizedTime() : -1;
 	}
 	public virtual void SetAiCommand( AIbase.AiCommandDefinition.AiCommnadEnum command, AISequence.AiActorCategoryEnum actorType, Object destinationObj, bool ignoreEntityBounds, MoveTypeEnum moveType = MoveTypeEnum.Walk)
     {
@@ -759,7 +760,7 @@ public abstract class Entity : MonoBehaviour, IDebugable
 			skeletonAnimation = target.GetComponent<Spine.Unity.SkeletonAnimation>();
 
 			SetParent(target, worldPosStay, alignPosition, alignOrientation);
-            if (alignOrientation)
+            if (alignOrientation && skeletonAnimation != null)
             {
                 SkeletonAnim.Skeleton.FlipX = skeletonAnimation.Skeleton.FlipX;
             }

@@ -29,11 +29,31 @@ public class CharacterTests
 	[Fact]
 	public void LoadedActRegistersAndInitialisesItsCharacters()
 	{
-		Character silvia = null;
-		var main = Load(zone => silvia = Npc(zone, CharactersNameEnum.Silvia, 3));
+		Character silvia = null, clara = null, pietro = null, prefab = null;
+		var main = Load(zone =>
+		{
+			silvia = Npc(zone, CharactersNameEnum.Silvia, 3);
+			prefab = ActScene.Character(CharactersNameEnum.Johnny, MainScene.Prefabs);
+			// No AI on either; Clara's skeleton and the mesh drawing it sit on a child, Pietro has a mesh and no skeleton.
+			var parts = new[] { typeof(Character), typeof(CapsuleCollider2D), typeof(Rigidbody2D), typeof(StateMachineCharacter), typeof(AnimController) };
+			clara = MainScene.Obj("Clara", zone.transform, parts).GetComponent<Character>();
+			ActScene.Skeleton(MainScene.Obj("Body", clara.transform), "Idle");
+			pietro = MainScene.Obj("Pietro", zone.transform, parts.Append(typeof(MeshRenderer)).ToArray()).GetComponent<Character>();
+			pietro.GetComponent<MeshRenderer>().material = Player.MakeMaterial("Mesh", false);
+			var idle = new AnimController.AnimStateMachineGroup { Group = AnimController.AnimStateMachineGroupEnum.AnmGrp_Idle, AnimEntries = new[] { new AnimController.AnimStateMachineGroup.AnimEntry { State = AnimController.AnimStateMachineEnum.Anm_Idle, AnimName = "Idle" } } };
+			pietro.GetComponent<StateMachineCharacter>().StatesConfig = new[] { new StateConfig { StateType = StateMachineBase.StatesEnum.Character_Idle, AnimConfiguration = new AnimController.AnimationsConfiguration { AnimStatesMachineGroups = new[] { idle } } } };
+		});
 		var chars = main.GameManager.EntityManager.Characters;
 		var antonio = chars.CurrentMainCharacter;
 		Player.Frame(5);
+		Game.NoExceptions();
+		Assert.True(clara.Initialized && pietro.Initialized);
+		Assert.Same(clara.SkeletonAnim.GetComponent<MeshRenderer>(), clara.MainMeshRenderer);
+		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, pietro.CurState);
+		var johnny = Character.Spawn(prefab, Character.CharacterTypeEnum.Npc, "Johnny", silvia.transform.parent, silvia.LinkedToZone, new Vector2(1, 0), new Vector2(-1, 0));
+		Assert.True(johnny.Initialized && johnny.SkeletonAnim.Skeleton.FlipX);
+		UnityEngine.Object.Destroy(clara.gameObject);
+		Player.Frame();
 		Game.NoExceptions();
 		Assert.Same(silvia, chars.GetCharacter(CharactersNameEnum.Silvia));
 		Assert.Same(antonio, chars.GetCharacter(CharactersNameEnum.CURRENT));
@@ -265,6 +285,9 @@ public class CharacterTests
 		for (int i = 0; i < 150; i++) { Player.Frame(); if (stride.isPlaying) strides.Add(antonio.SkeletonAnim.AnimationState.GetCurrent(0).AnimationTime / 2); }
 		Assert.InRange(strides.Min(), 0.5f, 0.55f);
 		Assert.InRange(strides.Max(), 0.85f, 0.92f);
+		Assert.Equal(antonio.GetCurrentAnimCurrentTime(), antonio.GetAnimCurrentTime(AnimController.AnimStateMachineEnum.Anm_Move));
+		// While walking, the idle animation has no time of its own.
+		Assert.Equal((-1f, -1f), (antonio.GetAnimCurrentTime(AnimController.AnimStateMachineEnum.Anm_Idle), antonio.GetAnimCurrentNormalizedTime(AnimController.AnimStateMachineEnum.Anm_Idle)));
 		Player.ReleaseKey(KeyCode.RightArrow);
 		Player.Frame(3);
 		Assert.False(walkDust.isPlaying);
