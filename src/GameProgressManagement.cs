@@ -352,6 +352,8 @@ public class GameProgressManagement : CommandsDispatching
                 currentDictionary = obj;
 
                 foreach (var kvp in currentDictionary) {
+                    // A saved variable no longer among the defaults is kept as saved.
+                    if (!defaultDictionary.ContainsKey(kvp.Key)) continue;
                     // Saved arrays are trimmed or padded to the default length. Array.Resize pads
                     // with nulls, which the loop below replaces with new values.
                     if (kvp.Value.Values.Length != defaultDictionary[kvp.Key].Values.Length) Array.Resize(ref kvp.Value.Values, defaultDictionary[kvp.Key].Values.Length);

@@ -31,6 +31,7 @@ public class ProgressTests
 		{
 			Player.PrefsFile = file;
 			Defaults(m)[VariableEnum.Atto1_PosterWatched].Permanent = true;
+			Defaults(m).Remove(VariableEnum.Atto1_SilviaMetBand);
 		});
 		progress = main.GameManager.GameProgressManager;
 		Game.NoExceptions();
