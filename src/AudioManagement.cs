@@ -83,11 +83,11 @@ public class AudioManagement : MonoBehaviour
         }
 
         /// <summary>
-        /// Skips duplicates, so an object played twice shows up once in the list.
+        /// Skips null and duplicates, so an object played twice shows up once in the list.
         /// </summary>
         public virtual void AddToAudioPlayingList(AudioObjBase audioObject)
         {
-            if (!PlayingAudioList.Contains(audioObject))
+            if (audioObject != null && !PlayingAudioList.Contains(audioObject))
             {
                 PlayingAudioList.Add(audioObject);
             }
@@ -391,8 +391,7 @@ public class AudioManagement : MonoBehaviour
         }
 
         /// <summary>
-        /// The object is added to the list even when Pop returned null, so a null entry can end up
-        /// in it; DoReset later removes those.
+        /// Returns null, and lists nothing, when Pop finds no object for the name.
         /// </summary>
         public AudioObjSoundEffect Play(string name, bool? loop = null, float fadeDuration = 0, float volume = 1)
         {

@@ -96,11 +96,15 @@ public class AudioTests
 	}
 
 	[Fact]
-	public void UnknownMusicIsLoggedAndPlaysNothing()
+	public void UnknownMusicIsLoggedAndAnUnknownEffectPlaysNothing()
 	{
 		var main = Boot();
 		string log = Game.Log(() => Commands(main).Audio_PlayMusic("NOPE", false, 0, 1));
+		Commands(main).Audio_PlaySoundFx("NOPE", 0, 1);
+		main.AudioManager.SoundFxFadeOut(null, 1);
+		main.AudioManager.SoundFxFadeIn(null, 1);
 		Game.NoExceptions();
+		Assert.Empty(main.AudioManager.GetSoundFxManager().PlayingAudioList);
 		Assert.Contains("Music: NOPE not found", log);
 		Assert.Equal(0, Container(main, "musicManager", true).childCount);
 	}
