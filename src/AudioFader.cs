@@ -32,13 +32,15 @@ public class AudioFader : MonoBehaviour
 
     public void FadeOut(float duration, bool stopAfterFade = true)
     {
-        this.stopAfterFadeOut = stopAfterFade;
         originalVolume = linkedAudioObj.Volume;
         Fade(0.0f, duration);
+        this.stopAfterFadeOut = stopAfterFade;
     }
 
     public void Fade(float destVolume, float duration)
     {
+        // Only a fade out asked to stop stops the sound; any other fade clears the request.
+        stopAfterFadeOut = false;
         fadingOut = (destVolume < linkedAudioObj.Volume);
         destinationVolume = destVolume;
         fadeDuration = duration;

@@ -93,6 +93,11 @@ public class AudioTests
 		Game.NoExceptions();
 		Assert.True(source.isPlaying);
 		Assert.Equal(0.3f, source.volume, 3);
+		Commands(main).Audio_MusicSetVolume("THEME", 1f);
+		Commands(main).Audio_MusicFadeIn("THEME", 1f);
+		Player.RunSeconds(1f);
+		Assert.True(source.isPlaying);
+		Assert.InRange(source.volume, 0.28f, 0.3f);
 	}
 
 	[Fact]
