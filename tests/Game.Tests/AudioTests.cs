@@ -93,14 +93,23 @@ public class AudioTests
 		Game.NoExceptions();
 		Assert.True(source.isPlaying);
 		Assert.Equal(0.3f, source.volume, 3);
+		Commands(main).Audio_MusicSetVolume("THEME", 1f);
+		Commands(main).Audio_MusicFadeIn("THEME", 1f);
+		Player.RunSeconds(1f);
+		Assert.True(source.isPlaying);
+		Assert.InRange(source.volume, 0.28f, 0.3f);
 	}
 
 	[Fact]
-	public void UnknownMusicIsLoggedAndPlaysNothing()
+	public void UnknownMusicIsLoggedAndAnUnknownEffectPlaysNothing()
 	{
 		var main = Boot();
 		string log = Game.Log(() => Commands(main).Audio_PlayMusic("NOPE", false, 0, 1));
+		Commands(main).Audio_PlaySoundFx("NOPE", 0, 1);
+		main.AudioManager.SoundFxFadeOut(null, 1);
+		main.AudioManager.SoundFxFadeIn(null, 1);
 		Game.NoExceptions();
+		Assert.Empty(main.AudioManager.GetSoundFxManager().PlayingAudioList);
 		Assert.Contains("Music: NOPE not found", log);
 		Assert.Equal(0, Container(main, "musicManager", true).childCount);
 	}
