@@ -103,6 +103,7 @@ public class GuiDragAndDropElementBase : GuiComponent, IBeginDragHandler, IDragH
 		if (HoverGameObject != null) HoverGameObject.gameObject.SetActive(false);
 		canvasGroup.blocksRaycasts = true;
 		originalAlpha = canvasGroup.alpha;
+		parentScrollRect = GetComponentInParent<ScrollRect>();
 
 		// cache child objects in gui-element to object-array
 		if (OnDragShowOnlyObjects.Length > 0) hideObjectsOnDrag = new List<Transform>();
@@ -218,7 +219,7 @@ public class GuiDragAndDropElementBase : GuiComponent, IBeginDragHandler, IDragH
 		
 		if (DragDisabled || DragMode == DragModeEnum.None) {
 			// When dragging is off, the drag events are passed on to the parent ScrollRect so the
-			// list can still scroll. parentScrollRect is never assigned in the code shown here.
+			// list can still scroll.
 			if (parentScrollRect != null) parentScrollRect.SendMessage("OnBeginDrag", eventData);
 			return; 
 		}
@@ -272,8 +273,7 @@ public class GuiDragAndDropElementBase : GuiComponent, IBeginDragHandler, IDragH
 
 	public virtual void OnDrag(PointerEventData eventData) {
 		// exceptions
-		if (IsDragging == false) return;
-		if (DragDisabled || DragMode == DragModeEnum.None) {
+		if (IsDragging == false || DragDisabled || DragMode == DragModeEnum.None) {
 			if (parentScrollRect != null) parentScrollRect.SendMessage("OnDrag", eventData);
 			return;
 		}
@@ -385,9 +385,9 @@ public class GuiDragAndDropElementBase : GuiComponent, IBeginDragHandler, IDragH
 	public virtual void OnEndDrag(PointerEventData eventData) {
        
 		// exceptions
-		if (IsDragging == false) return;
-
-		if (DragDisabled || DragMode == DragModeEnum.None) {
+		// A drag that did not begin here went to the parent ScrollRect; one that did is finished
+		// even if dragging was disabled meanwhile.
+		if (IsDragging == false) {
 			if (parentScrollRect != null) parentScrollRect.SendMessage("OnEndDrag", eventData);
 			return;
 		}

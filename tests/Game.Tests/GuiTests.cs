@@ -196,9 +196,12 @@ public class GuiTests
 	{
 		var main = Game.Boot();
 		GuiDragAndDropElementBase element = null;
+		ScrollRect list = null;
 		Panel(main, t =>
 		{
-			element = MainScene.Ui("Element", t, typeof(Image), typeof(GuiDragAndDropElementBase)).GetComponent<GuiDragAndDropElementBase>();
+			list = MainScene.Ui("List", t, typeof(ScrollRect)).GetComponent<ScrollRect>();
+			list.content = MainScene.Ui("Content", list.transform).GetComponent<RectTransform>();
+			element = MainScene.Ui("Element", list.content, typeof(Image), typeof(GuiDragAndDropElementBase)).GetComponent<GuiDragAndDropElementBase>();
 			element.DragMode = GuiDragAndDropElementBase.DragModeEnum.Move;
 			element.DragLockY = true;
 			element.DragLimitsXRightEnabled = true;
@@ -217,6 +220,16 @@ public class GuiTests
 		Assert.Equal(300f, element.transform.localPosition.x, 2);
 		Assert.Equal(0f, element.transform.localPosition.y, 2);
 		Assert.False(element.IsDragging);
+		// A ghost drag disabled by its limit listener still ends; later drags scroll the list.
+		element.DragMode = GuiDragAndDropElementBase.DragModeEnum.Ghost;
+		element.AddDragPositionLimitRightReachedListener((s, e) => element.DragDisabled = true);
+		Player.Drag(element.gameObject, new Vector2(1460, 700), new Vector2(1560, 700), 2, p => Player.SetMouse(p, true));
+		Player.Drag(element.gameObject, new Vector2(1460, 700), new Vector2(1460, 500), 2, p => Player.SetMouse(p, true));
+		Player.Frame();
+		Game.NoExceptions();
+		Assert.Equal(1, list.content.childCount);
+		Assert.True(!element.IsDragging && element.GetComponent<CanvasGroup>().blocksRaycasts);
+		Assert.Equal(new Vector2(0, -200), list.content.anchoredPosition);
 	}
 
 	[Fact]

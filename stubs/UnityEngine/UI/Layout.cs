@@ -7,7 +7,13 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		public float verticalNormalizedPosition;
+		public RectTransform content;
+		[System.NonSerialized] bool dragging;
 		public virtual void CalculateLayoutInputVertical() { }
+		// A drag moves the content with the pointer.
+		public virtual void OnBeginDrag(PointerEventData eventData) { dragging = true; }
+		public virtual void OnDrag(PointerEventData eventData) { if (dragging && content != null) content.anchoredPosition += eventData.delta; }
+		public virtual void OnEndDrag(PointerEventData eventData) { dragging = false; }
 	}
 
 	[RequireComponent(typeof(RectTransform))]
