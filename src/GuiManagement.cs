@@ -198,9 +198,9 @@ public class GuiManagement
 						{
 							if (openComponent.CurStatus == GuiComponent.StatusEnum.Active || openComponent.GetCurTransitionDirection() == GuiTransitionManagement.TransitionDirectionEnum.Opening)
 							{
-								// The caller's completion callback is also passed to each panel
-								// closed here, so it may run more than once.
-								openComponent.SetStatus(null, GuiComponent.StatusEnum.Deactivated, completionCallback, skipTransition);
+								// The caller's completion callback belongs to the panel opened
+								// below, so the panels closed here get none.
+								openComponent.SetStatus(null, GuiComponent.StatusEnum.Deactivated, null, skipTransition);
 
 								// Removing at i and stepping i back keeps the loop from skipping
 								// the next panel after the list shifts.

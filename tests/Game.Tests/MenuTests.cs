@@ -294,10 +294,12 @@ public class MenuTests
 		var first = Panel(main, GuiPanel.PanelGroupIdEnum.C);
 		var second = Panel(main, GuiPanel.PanelGroupIdEnum.C);
 		second.InvertStatusIfSame = true;
+		int completed = 0;
 		main.GuiManager.SetPanelStatus(null, first, GuiComponent.StatusEnum.Active);
 		Player.Frame();
-		main.GuiManager.SetPanelStatus(null, second, GuiComponent.StatusEnum.Active);
+		main.GuiManager.SetPanelStatus(null, second, GuiComponent.StatusEnum.Active, (s, e) => completed++);
 		Player.Frame();
+		Assert.Equal(1, completed);
 		Assert.False(first.gameObject.activeSelf);
 		Assert.Equal(GuiComponent.StatusEnum.Active, second.CurStatus);
 		Assert.True(Menu(main).gameObject.activeSelf);
