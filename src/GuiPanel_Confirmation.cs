@@ -55,12 +55,14 @@ public class GuiPanel_Confirmation : GuiPanel
 
     void btnPressed_Yes()
     {
-        // The action runs before the panel closes, so it may open another dialog. A reconfigured
-        // dialog would then lose its new actions in clearActions.
+        // The action runs before the panel closes, so it may open another dialog. A dialog it
+        // configured anew stays open with its new actions.
+        System.Action action = actionYes;
         if (actionYes != null)
         {
             actionYes();
         }
+        if (!ReferenceEquals(actionYes, action)) return;
 
         Main.Instance.GuiManager.SetPanelStatus(BtnYes, Main.Instance.GuiManager.Panel_Confirmation, StatusEnum.Deactivated);
 
@@ -69,10 +71,12 @@ public class GuiPanel_Confirmation : GuiPanel
 
     void btnPressed_No()
     {
+        System.Action action = actionNo;
         if (actionNo != null)
         {
             actionNo();
         }
+        if (!ReferenceEquals(actionNo, action)) return;
 
         Main.Instance.GuiManager.SetPanelStatus(BtnNo, Main.Instance.GuiManager.Panel_Confirmation, StatusEnum.Deactivated);
 

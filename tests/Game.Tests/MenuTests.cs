@@ -331,5 +331,11 @@ public class MenuTests
 		Assert.Equal(1, ok);
 		Assert.Equal(1, no);
 		Assert.False(confirmation.gameObject.activeSelf);
+		main.GuiManager.ShowConfirmationDialog(() => main.GuiManager.ShowConfirmationDialog(() => ok++, null, true, "Again?"), null, false);
+		Click(confirmation.BtnYes);
+		Assert.Equal("Again?", confirmation.TextMessage.text);
+		Click(confirmation.BtnYes);
+		Assert.Equal(2, ok);
+		Assert.False(confirmation.gameObject.activeSelf);
 	}
 }
