@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 
 [RequireComponent(typeof (Toggle))]
-public class GuiButtonToggle : GuiComponent, IPointerUpHandler {
+public class GuiButtonToggle : GuiComponent, IPointerClickHandler {
     public enum OperateModeEnum {
         Button,
         Checkmark
@@ -128,9 +128,10 @@ public class GuiButtonToggle : GuiComponent, IPointerUpHandler {
 
 
     /// <summary>
-    /// Fires on every pointer release over the control, whether or not the selection changed.
+    /// Fires on every click on the control, after the Toggle has applied it, whether or not the
+    /// selection changed.
     /// </summary>
-    public void OnPointerUp(PointerEventData eventData) {
+    public void OnPointerClick(PointerEventData eventData) {
         if (pointerClickCallback != null) {
             pointerClickCallback(this);
         }

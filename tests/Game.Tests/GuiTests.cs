@@ -145,7 +145,7 @@ public class GuiTests
 	}
 
 	[Fact]
-	public void ButtonToggleReportsItsSelectionAndReleaseAndTintsItsImages()
+	public void ButtonToggleReportsItsSelectionAndClickAndTintsItsImages()
 	{
 		var main = Game.Boot();
 		GuiButtonToggle toggle = null;
@@ -159,12 +159,14 @@ public class GuiTests
 		});
 		Player.Frame();
 		string log = "";
-		toggle.Configure(new object[] { null, null, null, (Action<GuiButtonToggle>)(b => log += "on "), (Action<GuiButtonToggle>)(b => log += "up ") });
+		toggle.Configure(new object[] { null, null, null, (Action<GuiButtonToggle>)(b => log += "on "), (Action<GuiButtonToggle>)(b => log += "click:" + b.Selected + " ") });
 		Player.Click(toggle.gameObject);
 		Player.Click(toggle.gameObject);
+		Player.PointerDown(toggle.gameObject);
+		Player.PointerUp(toggle.transform.parent.gameObject);
 		toggle.Selected = true;
 		Game.NoExceptions();
-		Assert.Equal("up on up on ", log);
+		Assert.Equal("on click:True click:False on ", log);
 		Assert.Equal(Color.red, toggle.GetComponent<Image>().color);
 		Assert.True(toggle.Selected);
 	}
