@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -85,8 +86,8 @@ public class GuiTransitionManagement : MonoBehaviour
                 {
                     // Every clip already on the Animation is removed first, so that only the In
                     // and Out clips remain and their enumeration order can map onto the direction
-                    // values.
-                    foreach (AnimationState state in linkedLegacyAnimController)
+                    // values. The states are listed before removing, as removing shifts the rest.
+                    foreach (AnimationState state in linkedLegacyAnimController.Cast<AnimationState>().ToList())
                     {
                         linkedLegacyAnimController.RemoveClip(state.name);
                     }

@@ -232,7 +232,8 @@ public class MenuTests
 		var transition = panel.GetComponent<GuiTransitionManagement>();
 		if (legacyClip > 0)
 		{
-			panel.gameObject.AddComponent<Animation>();
+			var animation = panel.gameObject.AddComponent<Animation>();
+			foreach (var old in new[] { "Idle", "Flash" }) animation.AddClip(Player.MakeAnimationClip(old, 2), old);
 			transition.LegacyTransitionIn.TransitionAnim = Player.MakeAnimationClip("In", legacyClip);
 			transition.LegacyTransitionOut.TransitionAnim = Player.MakeAnimationClip("Out", legacyClip);
 		}

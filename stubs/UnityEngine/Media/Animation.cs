@@ -110,7 +110,8 @@ namespace UnityEngine
 			}
 		}
 		public void Sample() { }
-		public IEnumerator GetEnumerator() => new List<AnimationState>(States).GetEnumerator();
+		// Walks the states by index, so a state removed meanwhile shifts the rest.
+		public IEnumerator GetEnumerator() { for (int i = 0; i < States.Count; i++) yield return States[i]; }
 		void Start() { if (playAutomatically && clip != null) Play(); }
 		void Update()
 		{
