@@ -328,9 +328,8 @@ public class DialogueSystem_PhoneChatDialogueUI : DialogueSystem_CustomizedBase 
                 dialogueEntriesRecords.Add(dialogueEntry);
                 curGO.AddListener_AnimFinished(onChatItemAnimFinished);
             } else {
-                // History items appear at once, so Busy is released straight away.
+                // History items appear at once and leave Busy to the first live bubble.
                 curGO.PlayShowAnim(true);
-                Busy = false;
             }
 
             //Make stuff update in a second

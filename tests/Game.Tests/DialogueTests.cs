@@ -159,6 +159,7 @@ public class DialogueTests
 		var phone = (DialogueSystem_PhoneChatDialogueUI)Ui(main, UiType.CharactersPhoneChat);
 		Assert.Equal((silvia.portrait, "Silvia"), (phone.Img_ConversantPortrait.texture, phone.Text_ConversantName.text));
 		Assert.Equal(new[] { "Yesterday", "Are you there?" }, Bubbles(phone));
+		Assert.False(phone.Btn_Continue.gameObject.activeSelf);
 		Player.RunSeconds(2.1f);
 		Player.Click(phone.Btn_Continue.gameObject);
 		Player.RunSeconds(0.1f);
