@@ -35,6 +35,7 @@ public class GuiUiFrameAnimation : MonoBehaviour
     public void Play()
     {
         CurFrame = 0;
+        nextFrameTime = Time.time + charDelay;
         isPlaying = true;
     }
 

@@ -108,9 +108,11 @@ public class GuiTests
 		go.SetActive(true);
 		Assert.True(anim.Frames[0].enabled && !anim.Frames[1].enabled);
 		anim.Play();
+		Player.Frame();
+		Assert.Equal(0, anim.CurFrame);
 		Player.RunSeconds(0.25f);
-		Assert.Equal(3, anim.CurFrame);
-		Assert.True(anim.Frames[3].enabled && !anim.Frames[0].enabled);
+		Assert.Equal(2, anim.CurFrame);
+		Assert.True(anim.Frames[2].enabled && !anim.Frames[0].enabled);
 		anim.Stop();
 		anim.UpdateMode = GuiUiFrameAnimation.UpdateModeEnum.Manual;
 		anim.SetNormalizedTime(0.5f);
