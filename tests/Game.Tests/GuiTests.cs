@@ -108,9 +108,11 @@ public class GuiTests
 		go.SetActive(true);
 		Assert.True(anim.Frames[0].enabled && !anim.Frames[1].enabled);
 		anim.Play();
+		Player.Frame();
+		Assert.Equal(0, anim.CurFrame);
 		Player.RunSeconds(0.25f);
-		Assert.Equal(3, anim.CurFrame);
-		Assert.True(anim.Frames[3].enabled && !anim.Frames[0].enabled);
+		Assert.Equal(2, anim.CurFrame);
+		Assert.True(anim.Frames[2].enabled && !anim.Frames[0].enabled);
 		anim.Stop();
 		anim.UpdateMode = GuiUiFrameAnimation.UpdateModeEnum.Manual;
 		anim.SetNormalizedTime(0.5f);
@@ -145,7 +147,7 @@ public class GuiTests
 	}
 
 	[Fact]
-	public void ButtonToggleReportsItsSelectionAndReleaseAndTintsItsImages()
+	public void ButtonToggleReportsItsSelectionAndClickAndTintsItsImages()
 	{
 		var main = Game.Boot();
 		GuiButtonToggle toggle = null;
@@ -159,12 +161,14 @@ public class GuiTests
 		});
 		Player.Frame();
 		string log = "";
-		toggle.Configure(new object[] { null, null, null, (Action<GuiButtonToggle>)(b => log += "on "), (Action<GuiButtonToggle>)(b => log += "up ") });
+		toggle.Configure(new object[] { null, null, null, (Action<GuiButtonToggle>)(b => log += "on "), (Action<GuiButtonToggle>)(b => log += "click:" + b.Selected + " ") });
 		Player.Click(toggle.gameObject);
 		Player.Click(toggle.gameObject);
+		Player.PointerDown(toggle.gameObject);
+		Player.PointerUp(toggle.transform.parent.gameObject);
 		toggle.Selected = true;
 		Game.NoExceptions();
-		Assert.Equal("up on up on ", log);
+		Assert.Equal("on click:True click:False on ", log);
 		Assert.Equal(Color.red, toggle.GetComponent<Image>().color);
 		Assert.True(toggle.Selected);
 	}
@@ -196,9 +200,12 @@ public class GuiTests
 	{
 		var main = Game.Boot();
 		GuiDragAndDropElementBase element = null;
+		ScrollRect list = null;
 		Panel(main, t =>
 		{
-			element = MainScene.Ui("Element", t, typeof(Image), typeof(GuiDragAndDropElementBase)).GetComponent<GuiDragAndDropElementBase>();
+			list = MainScene.Ui("List", t, typeof(ScrollRect)).GetComponent<ScrollRect>();
+			list.content = MainScene.Ui("Content", list.transform).GetComponent<RectTransform>();
+			element = MainScene.Ui("Element", list.content, typeof(Image), typeof(GuiDragAndDropElementBase)).GetComponent<GuiDragAndDropElementBase>();
 			element.DragMode = GuiDragAndDropElementBase.DragModeEnum.Move;
 			element.DragLockY = true;
 			element.DragLimitsXRightEnabled = true;
@@ -217,6 +224,16 @@ public class GuiTests
 		Assert.Equal(300f, element.transform.localPosition.x, 2);
 		Assert.Equal(0f, element.transform.localPosition.y, 2);
 		Assert.False(element.IsDragging);
+		// A ghost drag disabled by its limit listener still ends; later drags scroll the list.
+		element.DragMode = GuiDragAndDropElementBase.DragModeEnum.Ghost;
+		element.AddDragPositionLimitRightReachedListener((s, e) => element.DragDisabled = true);
+		Player.Drag(element.gameObject, new Vector2(1460, 700), new Vector2(1560, 700), 2, p => Player.SetMouse(p, true));
+		Player.Drag(element.gameObject, new Vector2(1460, 700), new Vector2(1460, 500), 2, p => Player.SetMouse(p, true));
+		Player.Frame();
+		Game.NoExceptions();
+		Assert.Equal(1, list.content.childCount);
+		Assert.True(!element.IsDragging && element.GetComponent<CanvasGroup>().blocksRaycasts);
+		Assert.Equal(new Vector2(0, -200), list.content.anchoredPosition);
 	}
 
 	[Fact]

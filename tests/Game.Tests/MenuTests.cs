@@ -232,7 +232,8 @@ public class MenuTests
 		var transition = panel.GetComponent<GuiTransitionManagement>();
 		if (legacyClip > 0)
 		{
-			panel.gameObject.AddComponent<Animation>();
+			var animation = panel.gameObject.AddComponent<Animation>();
+			foreach (var old in new[] { "Idle", "Flash" }) animation.AddClip(Player.MakeAnimationClip(old, 2), old);
 			transition.LegacyTransitionIn.TransitionAnim = Player.MakeAnimationClip("In", legacyClip);
 			transition.LegacyTransitionOut.TransitionAnim = Player.MakeAnimationClip("Out", legacyClip);
 		}
@@ -294,10 +295,12 @@ public class MenuTests
 		var first = Panel(main, GuiPanel.PanelGroupIdEnum.C);
 		var second = Panel(main, GuiPanel.PanelGroupIdEnum.C);
 		second.InvertStatusIfSame = true;
+		int completed = 0;
 		main.GuiManager.SetPanelStatus(null, first, GuiComponent.StatusEnum.Active);
 		Player.Frame();
-		main.GuiManager.SetPanelStatus(null, second, GuiComponent.StatusEnum.Active);
+		main.GuiManager.SetPanelStatus(null, second, GuiComponent.StatusEnum.Active, (s, e) => completed++);
 		Player.Frame();
+		Assert.Equal(1, completed);
 		Assert.False(first.gameObject.activeSelf);
 		Assert.Equal(GuiComponent.StatusEnum.Active, second.CurStatus);
 		Assert.True(Menu(main).gameObject.activeSelf);
@@ -328,6 +331,12 @@ public class MenuTests
 		Game.NoExceptions();
 		Assert.Equal(1, ok);
 		Assert.Equal(1, no);
+		Assert.False(confirmation.gameObject.activeSelf);
+		main.GuiManager.ShowConfirmationDialog(() => main.GuiManager.ShowConfirmationDialog(() => ok++, null, true, "Again?"), null, false);
+		Click(confirmation.BtnYes);
+		Assert.Equal("Again?", confirmation.TextMessage.text);
+		Click(confirmation.BtnYes);
+		Assert.Equal(2, ok);
 		Assert.False(confirmation.gameObject.activeSelf);
 	}
 }
