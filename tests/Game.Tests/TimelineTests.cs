@@ -231,6 +231,7 @@ public class TimelineTests
 		Assert.Equal(1, Num(V.Atto1_BusArrived));
 		Assert.Equal(0, Num(V.Atto1_AtrioTalkedToBullies));
 		Main.Instance.GameManager.GameProgressManager.SetVariable(V.Atto1_PosterWatched, true, false);
+		anchor.Events_InteractCondition.Events = anchor.Events_InteractCondition.Events.Concat(anchor.Events_InteractCondition.Events).ToArray();
 		Player.Click(anchor.Btn_Interact.gameObject);
 		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Assert.Equal(1, Num(V.Atto1_AtrioTalkedToBullies));

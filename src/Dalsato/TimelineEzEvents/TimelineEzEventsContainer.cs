@@ -46,8 +46,8 @@ namespace Dalsato.TimelineEzEvents
 
         public void Init()
         {
-            // results is sized when Init runs; events added after that run through the branch that
-            // keeps no results.
+            // results is sized when Init runs; InvokeEvents resizes it for events added or removed
+            // after that.
             results = new object[Events.Length];
             for (int i = 0; i < Events.Length; i++)
             {
@@ -59,6 +59,7 @@ namespace Dalsato.TimelineEzEvents
         {
             if (results != null)
             {
+                Array.Resize(ref results, Events.Length);
                 for (int i = 0; i < Events.Length; i++)
                     if (Events[i].IsEnabled)
                         results[i] = Events[i].Invoke(new FrameData(), 0);
