@@ -258,7 +258,7 @@ public class TimelineTests
 			Timelines.Clip(1, 1, m, "ColorMyObject", null, null, sphere, Color.black, Color.white), Timelines.Clip(2, 0.1, m, "PauseTimeline", null, 0.5f, true, true),
 			Timelines.Clip(2.2, 0.1, m, "GoToTime", 3f, false), Timelines.Clip(2.5, 0.2, m, "StartEmission", skipped), Timelines.Clip(3, 0.2, m, "StartEmission", sphere));
 		Ev(t, 0).OnClipInvocationTime = Ev(t, 1).OnClipInvocationTime = EzEvent.OnClipInvocationTimeEnum.EachFrame;
-		Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
+		Ev(t, 0).MethodConfigurations[0] = Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
 		go.SetActive(true);
 		Player.RunSeconds(0.5f);
 		Assert.Equal(3, sphere.transform.position.x, 0);

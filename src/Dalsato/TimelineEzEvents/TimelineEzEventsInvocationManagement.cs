@@ -14,7 +14,7 @@ namespace Dalsato.TimelineEzEvents
         EzEvent linkedEvent;
 
         object[][] cachedInvokeArgs;
-        int frameDataArgPos = -1;
+        int[] frameDataArgPos = { -1, -1, -1 };
         public FrameData CurrentFrameData;
 
         public TimelineEzEventsInvocationManagement(EzEvent evt, TimelineEzEventsHelper.BehaviourMethodData behaviourConditionMethodData, TimelineEzEventsHelper.BehaviourMethodData behaviourMethodData, TimelineEzEventsHelper.BehaviourMethodData behaviourAlternateMethodData)
@@ -85,7 +85,7 @@ namespace Dalsato.TimelineEzEvents
                         }
                         else if (param.ParameterType == typeof(UnityEngine.Playables.FrameData))
                         {
-                            frameDataArgPos = p;
+                            frameDataArgPos[methodIndex] = p;
 
                             cachedInvokeArgs[methodIndex][p] = CurrentFrameData;
                         }
@@ -116,9 +116,9 @@ namespace Dalsato.TimelineEzEvents
                 }
                 else
                 {
-                    if (linkedEvent.OnClipInvocationTime == EzEvent.OnClipInvocationTimeEnum.EachFrame && frameDataArgPos > -1 && frameDataArgPos < cachedInvokeArgs[methodIndex].Length)
+                    if (linkedEvent.OnClipInvocationTime == EzEvent.OnClipInvocationTimeEnum.EachFrame && frameDataArgPos[methodIndex] > -1 && frameDataArgPos[methodIndex] < cachedInvokeArgs[methodIndex].Length)
                     {
-                        cachedInvokeArgs[methodIndex][frameDataArgPos] = CurrentFrameData;
+                        cachedInvokeArgs[methodIndex][frameDataArgPos[methodIndex]] = CurrentFrameData;
                     }
 
                     result = mi.Invoke(target, cachedInvokeArgs[methodIndex]);
