@@ -25,7 +25,7 @@ public class TimelineTests
 
 	public static float Num(V v) => Main.Instance.GameManager.GameProgressManager.GetVariable(v).Values[0].FloatValue;
 	static EzEvent Ev(TimelineAsset t, int clip) => ((TimelineEzEventsClip)t.GetOutputTracks().First().GetClips().ElementAt(clip).asset).behaviourTemplate.EventsContainer.Events[0];
-	static (double, double, Component, string, object[]) Add(CommandsDispatching cd, double start, double duration, V v) => Timelines.Clip(start, duration, cd, "GameProgress_SetVariableOperation_Number", v, Op.ADD, 1f, false);
+	static (double, double, Component, string, object[]) Add(Component cd, double start, double duration, V v) => Timelines.Clip(start, duration, cd, "GameProgress_SetVariableOperation_Number", v, Op.ADD, 1f, false);
 
 	[Fact]
 	public void ClipEventsFireOnEnterOnceEachFrameLateWhenSkippedAndAgainAfterALoop()
@@ -59,7 +59,9 @@ public class TimelineTests
 		Game.Boot();
 		var cd = Dispatcher();
 		var t = Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.2, cd, "Timeline_GotoTime", 2.0, false), Add(cd, 1, 0.5, V.Atto1_PosterWatched),
-			Add(cd, 2, 0.5, V.Atto1_BusArrived), Add(cd, 3, 1, V.Atto1_AtrioTalkedToBullies));
+			Add(cd, 2, 0.5, V.Atto1_BusArrived), Add(cd, 3, 1, V.Atto1_AtrioTalkedToBullies), Add(Main.Instance.GameManager.GameProgressManager, 0, 4, V.TotalZoneTravels));
+		t.GetOutputTrack(1).muted = true;
+		((TimelineEzEventsClip)t.GetOutputTrack(0).GetClips().ElementAt(2).asset).behaviourTemplate.EventsContainer.ClipTimeSnap = true;
 		cd.Director.Play();
 		Player.RunSeconds(0.2f);
 		Assert.InRange(cd.Director.time, 2, 2.3);

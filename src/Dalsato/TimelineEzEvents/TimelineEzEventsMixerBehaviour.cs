@@ -127,7 +127,7 @@ namespace Dalsato.TimelineEzEvents
                 {
                     TimelineEzEventsTrack track = (LinkedToTrack.timelineAsset.GetOutputTrack(t) as TimelineEzEventsTrack);
 
-                    if (track != null && track != LinkedToTrack)
+                    if (track != null && track != LinkedToTrack && track.MixerBehaviour != null)
                     {
                         track.MixerBehaviour.directorLastTime = director.time;
                     }
