@@ -50,6 +50,11 @@ public class TimelineTests
 		Player.RunSeconds(0.3f);
 		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Assert.Equal(1, Num(V.Atto1_AtrioTalkedToBullies));
+		cd.Director.Stop();
+		cd.Director.SetGenericBinding(t.GetOutputTrack(0), null);
+		cd.Director.Play();
+		Player.RunSeconds(0.3f);
+		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Game.NoExceptions();
 	}
 

@@ -149,6 +149,8 @@ namespace Dalsato.TimelineEzEvents
                 // Exposed references are stored on the director before method lookup, for every
                 // slot, even slots that have no handler.
                 InitExposedReferences(director, eventIndex, i, clip);
+                // A slot that resolves nothing below keeps no method from an earlier Init.
+                MethodConfigurations[i].InvocationData = default(TimelineEzEventsHelper.BehaviourMethodData);
 
                 if (eventsContainer.TargetGameObject != null &&
                     !string.IsNullOrEmpty(MethodConfigurations[i].HandlerKey))
@@ -174,6 +176,7 @@ namespace Dalsato.TimelineEzEvents
 
             // The condition slot alone does not create a manager; at least one of the methods in
             // slots 1 or 2 must resolve.
+            InvocationManager = null;
             if (MethodConfigurations[1].InvocationData.HasData() || MethodConfigurations[2].InvocationData.HasData())
             {
                 InvocationManager = new TimelineEzEventsInvocationManagement(this,
