@@ -150,8 +150,9 @@ public class TimelineTests
 		foreach (var (start, alpha) in new[] { (0.0, 0.8f), (0.5, 0.6f) })
 		{
 			var fade = Blender(faded.transform);
-			fade.tweenAlphaEnable = true;
+			fade.tweenAlphaEnable = fade.tweenPositionEnable = fade.tweenScaleEnable = fade.tweenRotationEnable = true;
 			fade.startAlpha = fade.endAlpha = alpha;
+			fade.StartEndPosition = fade.StartEndScale = fade.StartEndRotationAngles = Vec(Vector3.one * alpha * 10, Vector3.one * alpha * 10);
 			var clip = track.CreateDefaultClip();
 			clip.start = start;
 			clip.duration = 1;
@@ -160,6 +161,9 @@ public class TimelineTests
 		cd.Director.Play();
 		Player.RunSeconds(0.75f);
 		Assert.Equal(0.7f, faded.GetComponent<CanvasGroup>().alpha, 1);
+		Assert.Equal(7, faded.transform.localPosition.x, 0);
+		Assert.Equal(7, faded.transform.localScale.y, 0);
+		Assert.Equal(7, faded.transform.localEulerAngles.x, 0);
 		Game.NoExceptions();
 	}
 

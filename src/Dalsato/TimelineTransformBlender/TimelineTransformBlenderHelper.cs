@@ -381,7 +381,7 @@ namespace Dalsato.TimelineTransformBlender
             switch (blender.tweenPositionMode)
             {
               case TimelineTransformBlender.TransformOperatingModeEnum.StartToEnd:
-                blendData.Position.Vector += Vector3.Lerp(blender.StartEndPosition.StartVector, blender.StartEndPosition.EndVector, clipTimeCurved);
+                blendData.Position.Vector += Vector3.Lerp(blender.StartEndPosition.StartVector, blender.StartEndPosition.EndVector, clipTimeCurved) * inputWeight;
                 break;
               case TimelineTransformBlender.TransformOperatingModeEnum.FixedValue:
                 // Writes the fixed position without weighting and discards the sum from earlier
@@ -399,7 +399,7 @@ namespace Dalsato.TimelineTransformBlender
             switch (blender.tweenScaleMode)
             {
               case TimelineTransformBlender.TransformOperatingModeEnum.StartToEnd:
-                blendData.LocalScale.Vector += Vector3.Lerp(blender.StartEndScale.StartVector, blender.StartEndScale.EndVector, clipTimeCurved);
+                blendData.LocalScale.Vector += Vector3.Lerp(blender.StartEndScale.StartVector, blender.StartEndScale.EndVector, clipTimeCurved) * inputWeight;
                 break;              
               case TimelineTransformBlender.TransformOperatingModeEnum.FixedValue:
                  blendData.LocalScale.Vector = blender.StartEndScale.StartVector;
@@ -415,7 +415,7 @@ namespace Dalsato.TimelineTransformBlender
             switch (blender.tweenRotationMode)
             {
               case TimelineTransformBlender.TransformOperatingModeEnum.StartToEnd:
-                blendData.LocalRotationAngles.Vector += Vector3.Lerp(blender.StartEndRotationAngles.StartVector, blender.StartEndRotationAngles.EndVector, clipTimeCurved);
+                blendData.LocalRotationAngles.Vector += Vector3.Lerp(blender.StartEndRotationAngles.StartVector, blender.StartEndRotationAngles.EndVector, clipTimeCurved) * inputWeight;
                 break;             
               case TimelineTransformBlender.TransformOperatingModeEnum.FixedValue:
                 blendData.LocalRotationAngles.Vector = blender.StartEndRotationAngles.StartVector;
