@@ -46,6 +46,7 @@ namespace Dalsato.TimelineTransformBlender
                         , TimelineTransformBlenderClip clip )
         {
             LinkedToBlendersContainer = blendersContainer;
+            LinkedToPlayableDirector = director;
             LinkedToTrack = track;
             LinkedToClip  = clip;
             
