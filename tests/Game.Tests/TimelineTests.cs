@@ -25,7 +25,7 @@ public class TimelineTests
 
 	public static float Num(V v) => Main.Instance.GameManager.GameProgressManager.GetVariable(v).Values[0].FloatValue;
 	static EzEvent Ev(TimelineAsset t, int clip) => ((TimelineEzEventsClip)t.GetOutputTracks().First().GetClips().ElementAt(clip).asset).behaviourTemplate.EventsContainer.Events[0];
-	static (double, double, Component, string, object[]) Add(CommandsDispatching cd, double start, double duration, V v) => Timelines.Clip(start, duration, cd, "GameProgress_SetVariableOperation_Number", v, Op.ADD, 1f, false);
+	static (double, double, Component, string, object[]) Add(Component cd, double start, double duration, V v) => Timelines.Clip(start, duration, cd, "GameProgress_SetVariableOperation_Number", v, Op.ADD, 1f, false);
 
 	[Fact]
 	public void ClipEventsFireOnEnterOnceEachFrameLateWhenSkippedAndAgainAfterALoop()
@@ -50,6 +50,11 @@ public class TimelineTests
 		Player.RunSeconds(0.3f);
 		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Assert.Equal(1, Num(V.Atto1_AtrioTalkedToBullies));
+		cd.Director.Stop();
+		cd.Director.SetGenericBinding(t.GetOutputTrack(0), null);
+		cd.Director.Play();
+		Player.RunSeconds(0.3f);
+		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Game.NoExceptions();
 	}
 
@@ -59,7 +64,9 @@ public class TimelineTests
 		Game.Boot();
 		var cd = Dispatcher();
 		var t = Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.2, cd, "Timeline_GotoTime", 2.0, false), Add(cd, 1, 0.5, V.Atto1_PosterWatched),
-			Add(cd, 2, 0.5, V.Atto1_BusArrived), Add(cd, 3, 1, V.Atto1_AtrioTalkedToBullies));
+			Add(cd, 2, 0.5, V.Atto1_BusArrived), Add(cd, 3, 1, V.Atto1_AtrioTalkedToBullies), Add(Main.Instance.GameManager.GameProgressManager, 0, 4, V.TotalZoneTravels));
+		t.GetOutputTrack(1).muted = true;
+		((TimelineEzEventsClip)t.GetOutputTrack(0).GetClips().ElementAt(2).asset).behaviourTemplate.EventsContainer.ClipTimeSnap = true;
 		cd.Director.Play();
 		Player.RunSeconds(0.2f);
 		Assert.InRange(cd.Director.time, 2, 2.3);
@@ -143,8 +150,9 @@ public class TimelineTests
 		foreach (var (start, alpha) in new[] { (0.0, 0.8f), (0.5, 0.6f) })
 		{
 			var fade = Blender(faded.transform);
-			fade.tweenAlphaEnable = true;
+			fade.tweenAlphaEnable = fade.tweenPositionEnable = fade.tweenScaleEnable = fade.tweenRotationEnable = true;
 			fade.startAlpha = fade.endAlpha = alpha;
+			fade.StartEndPosition = fade.StartEndScale = fade.StartEndRotationAngles = Vec(Vector3.one * alpha * 10, Vector3.one * alpha * 10);
 			var clip = track.CreateDefaultClip();
 			clip.start = start;
 			clip.duration = 1;
@@ -153,6 +161,9 @@ public class TimelineTests
 		cd.Director.Play();
 		Player.RunSeconds(0.75f);
 		Assert.Equal(0.7f, faded.GetComponent<CanvasGroup>().alpha, 1);
+		Assert.Equal(7, faded.transform.localPosition.x, 0);
+		Assert.Equal(7, faded.transform.localScale.y, 0);
+		Assert.Equal(7, faded.transform.localEulerAngles.x, 0);
 		Game.NoExceptions();
 	}
 
@@ -231,6 +242,7 @@ public class TimelineTests
 		Assert.Equal(1, Num(V.Atto1_BusArrived));
 		Assert.Equal(0, Num(V.Atto1_AtrioTalkedToBullies));
 		Main.Instance.GameManager.GameProgressManager.SetVariable(V.Atto1_PosterWatched, true, false);
+		anchor.Events_InteractCondition.Events = anchor.Events_InteractCondition.Events.Concat(anchor.Events_InteractCondition.Events).ToArray();
 		Player.Click(anchor.Btn_Interact.gameObject);
 		Assert.Equal(2, Num(V.Atto1_BusArrived));
 		Assert.Equal(1, Num(V.Atto1_AtrioTalkedToBullies));
@@ -257,7 +269,7 @@ public class TimelineTests
 			Timelines.Clip(1, 1, m, "ColorMyObject", null, null, sphere, Color.black, Color.white), Timelines.Clip(2, 0.1, m, "PauseTimeline", null, 0.5f, true, true),
 			Timelines.Clip(2.2, 0.1, m, "GoToTime", 3f, false), Timelines.Clip(2.5, 0.2, m, "StartEmission", skipped), Timelines.Clip(3, 0.2, m, "StartEmission", sphere));
 		Ev(t, 0).OnClipInvocationTime = Ev(t, 1).OnClipInvocationTime = EzEvent.OnClipInvocationTimeEnum.EachFrame;
-		Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
+		Ev(t, 0).MethodConfigurations[0] = Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
 		go.SetActive(true);
 		Player.RunSeconds(0.5f);
 		Assert.Equal(3, sphere.transform.position.x, 0);
