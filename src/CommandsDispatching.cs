@@ -750,16 +750,13 @@ public class CommandsDispatching : MonoBehaviour
     public virtual void GuiPanel_SetStatus(UnityEngine.Object obj, GuiComponent.StatusEnum status, bool blockAndResumeTimeline)
     {
         GuiPanel panel = ((GameObject)obj).GetComponent<GuiPanel>();
-        // The resume callback is always passed to the panel change, even when
-        // blockAndResumeTimeline is false, so completing the status change can resume a timeline
-        // paused by another command.
-        Main.Instance.GuiManager.SetPanelStatus(null, panel, status, onSomethingBlockingTimelineCompleted);
-        // Pausing happens after the panel request; if the panel change completes synchronously,
-        // its resume runs first and this pause then holds the timeline.
+        // Pausing happens before the panel request, so a change that completes synchronously
+        // resumes the timeline after it; the resume callback is passed only when blocking.
         if (blockAndResumeTimeline)
         {
             Timeline_PlayControl(TimelinePlayStatusEnum.Pause);
         }
+        Main.Instance.GuiManager.SetPanelStatus(null, panel, status, blockAndResumeTimeline ? new EventHandler(onSomethingBlockingTimelineCompleted) : null);
     }
 
     public virtual void GuiTouchControls_SetState(TouchControlsManagement.VisualStateEnum visualState, TouchControlsManagement.InputStateEnum inputState, TouchControlsManagement.LockStateEnum lockState)

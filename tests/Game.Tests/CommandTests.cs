@@ -121,11 +121,17 @@ public class CommandTests
 		{
 			panel = MainScene.Panel<GuiPanel>("Panel_Test", c.transform, GuiPanel.PanelGroupIdEnum.C);
 			Timelines.EzEventsTimeline(c.Director, At(c, 0.1, "GuiPanel_SetStatus", panel.gameObject, GuiComponent.StatusEnum.Active, true), At(c, 1, "Timeline_PlayControl", CommandsDispatching.TimelinePlayStatusEnum.Pause));
+			var pauseClip = (Dalsato.TimelineEzEvents.TimelineEzEventsClip)((UnityEngine.Timeline.TimelineAsset)c.Director.playableAsset).GetOutputTrack(0).GetClips().Last().asset;
+			pauseClip.behaviourTemplate.EventsContainer.Events = new[] { Timelines.Event(c, "GuiPanel_SetStatus", new object[] { panel.gameObject, GuiComponent.StatusEnum.Deactivated, false }), pauseClip.behaviourTemplate.EventsContainer.Events[0] };
 		});
 		main.GameManager.LevelManager.CutScenesManager.ExecuteCutScene(0, cd, null, null);
 		Player.RunSeconds(0.5f);
 		Assert.Equal(GuiComponent.StatusEnum.Active, panel.CurStatus);
 		Assert.Equal(PlayState.Playing, cd.Director.state);
+		// A non-blocking close leaves the timeline paused by the other clip.
+		Player.RunSeconds(1f);
+		Assert.Equal(GuiComponent.StatusEnum.Deactivated, panel.CurStatus);
+		Assert.Equal(PlayState.Paused, cd.Director.state);
 		Game.NoExceptions();
 	}
 
