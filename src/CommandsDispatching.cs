@@ -1381,9 +1381,9 @@ public class CommandsDispatching : MonoBehaviour
                 case TimelinePlayStatusEnum.Resume:
                     Director.Resume();
                     break;
-                // Play is used for RewindAndStart; rewinding is left to the director's own play
-                // behaviour.
+                // RewindAndStart jumps back to the start, as a time jump does, then plays.
                 case TimelinePlayStatusEnum.RewindAndStart:
+                    Timeline_GotoTime(0, false);
                     Director.Play();
                     break;
             }

@@ -78,6 +78,7 @@ public class CutSceneTests
 	[InlineData(0)]
 	[InlineData(1)]
 	[InlineData(2)]
+	[InlineData(3)]
 	public void ContinueButtonAppliesThePlayTimeOrTrackControlItsCommandArmed(int kind)
 	{
 		var main = Game.Boot();
@@ -88,7 +89,7 @@ public class CutSceneTests
 			btn = Button("Btn", c.transform);
 			c.Buttons = new[] { btn };
 			c.OnExecute_HideBtnContinue = false;
-			var armed = kind == 0 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlPlay", 0, CommandsDispatching.TimelinePlayStatusEnum.Resume)
+			var armed = kind % 3 == 0 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlPlay", 0, kind == 0 ? CommandsDispatching.TimelinePlayStatusEnum.Resume : CommandsDispatching.TimelinePlayStatusEnum.RewindAndStart)
 				: kind == 1 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlTime", 0, 0.45, false)
 				: Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlTrack", 0, 0, true, 0.45f, false);
 			track = EzEventsTimeline(c.Director, armed, Clip(0.5, 0.1, c, "CutScene_Finish")).CreateTrack<TimelineTransformBlenderTrack>();
@@ -100,7 +101,7 @@ public class CutSceneTests
 		Assert.True(Player.Click(btn.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(kind != 1, cs.Director.state == PlayState.Playing);
-		Assert.Equal(kind == 0 ? 0.1 : 0.45, cs.Director.time, 1);
+		Assert.Equal(kind == 0 ? 0.1 : kind == 3 ? 0 : 0.45, cs.Director.time, 1);
 		Assert.Equal(kind != 2, track.IsDisabled);
 	}
 
