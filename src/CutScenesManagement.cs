@@ -96,7 +96,7 @@ public class CutScenesManagement
         if (CutScene_LevelTitle != cutSceneResumeOnFinish)
         {
             // Execute CutScene
-            ExecuteCutScene(Main.Instance.GameManager.LevelManager.CurLevel.Index, CutScene_LevelTitle, null, finishCallback);
+            ExecuteCutScene(Main.Instance.GameManager.LevelManager.CurLevel.Index, CutScene_LevelTitle, cutSceneResumeOnFinish, finishCallback);
 
         }
     }

@@ -261,6 +261,22 @@ public class CutSceneTests
 	}
 
 	[Fact]
+	public void TheLevelTitleResumesTheCutSceneItWasGivenWhenItFinishes()
+	{
+		var main = Game.Boot();
+		var cs = LoadActWith<CutSceneBase>(main, c => EzEventsTimeline(c.Director, Clip(0.1, 0.1, c, "Timeline_PlayControl", CommandsDispatching.TimelinePlayStatusEnum.Pause), Clip(5, 0.1, c, "CutScene_Finish")));
+		var cutScenes = main.GameManager.LevelManager.CutScenesManager;
+		cutScenes.ExecuteCutScene(0, cs);
+		Player.RunSeconds(0.3f);
+		int finished = 0;
+		cutScenes.ExecuteLevelTitleScene(cs, (s, e) => finished++);
+		for (int i = 0; i < 1200 && cutScenes.CutScene_LevelTitle.IsExecuting; i++) Player.Frame();
+		Game.NoExceptions();
+		Assert.Equal(1, finished);
+		Assert.Equal(PlayState.Playing, cs.Director.state);
+	}
+
+	[Fact]
 	public void UnloadingTheActResetsARunningCutSceneWithoutFinishingIt()
 	{
 		var main = Game.Boot();
