@@ -70,7 +70,7 @@ public class CutSceneExamine : CutSceneBase
 
         if (curTemplateConfig.IconDrag != null)
         {
-            curTemplateConfig.IconDrag.gameObject.SetActive(true);
+            curTemplateConfig.IconDrag.gameObject.SetActive(NeedDragToContinue);
         }
     }
 

@@ -122,7 +122,7 @@ public class CutSceneTests
 		Assert.True(template.Root.gameObject.activeInHierarchy);
 		Assert.False(examine.Templates[0].Root.gameObject.activeSelf);
 		Assert.Same(poster, template.Img.sprite);
-		Assert.True(template.IconDrag.gameObject.activeSelf);
+		Assert.False(template.IconDrag.gameObject.activeSelf);
 		Assert.Equal(PlayState.Paused, cs.Director.state);
 		Assert.True(Player.Click(template.Btn_Continue.gameObject));
 		Player.RunSeconds(1);
