@@ -85,9 +85,9 @@ public class MyPlayableDirectorManager : MonoBehaviour
             (ezEvent.LinkedEzClip.LinkedTimelineClip.ToLocalTime(ezEvent.LinkedPlayableDirector.time) /
              ezEvent.LinkedEzClip.LinkedTimelineClip.duration);
         float curveEval = SphereMoveCurve.Evaluate(normalizedTime);
-        // A single material copy is created on the first call and reused, so later frames only
-        // change its colour and do not allocate again.
-        if (tempMaterial == null)
+        // A material copy is created when the object's renderer does not hold the cached one yet
+        // and reused, so later frames on the same object only change its colour.
+        if (tempMaterial == null || myObject.GetComponent<Renderer>().sharedMaterial != tempMaterial)
         {
             // The copy is taken from sharedMaterial so the change of colour does not alter the
             // shared asset that other renderers use.

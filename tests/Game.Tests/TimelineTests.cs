@@ -253,9 +253,11 @@ public class TimelineTests
 		var sphere = MainScene.Obj("Sphere", null, typeof(MeshRenderer), typeof(ParticleSystem));
 		sphere.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		var skipped = MainScene.Obj("Skipped", null, typeof(ParticleSystem));
+		var cube = MainScene.Obj("Cube", null, typeof(MeshRenderer));
+		cube.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
 		var t = Timelines.EzEventsTimeline(director, Timelines.Clip(0, 1, m, "MoveMyObject", null, null, sphere, Vector3.zero, new Vector3(4, 0, 0)),
 			Timelines.Clip(1, 1, m, "ColorMyObject", null, null, sphere, Color.black, Color.white), Timelines.Clip(2, 0.1, m, "PauseTimeline", null, 0.5f, true, true),
-			Timelines.Clip(2.2, 0.1, m, "GoToTime", 3f, false), Timelines.Clip(2.5, 0.2, m, "StartEmission", skipped), Timelines.Clip(3, 0.2, m, "StartEmission", sphere));
+			Timelines.Clip(2.2, 0.1, m, "GoToTime", 3f, false), Timelines.Clip(2.5, 0.2, m, "StartEmission", skipped), Timelines.Clip(3, 0.2, m, "StartEmission", sphere), Timelines.Clip(3.8, 0.2, m, "ColorMyObject", null, null, cube, Color.red, Color.red));
 		Ev(t, 0).OnClipInvocationTime = Ev(t, 1).OnClipInvocationTime = EzEvent.OnClipInvocationTimeEnum.EachFrame;
 		Ev(t, 5).MethodConfigurations[0] = Timelines.Event(m, "CheckMyCondition", new object[] { MyPlayableDirectorManager.ResultEnum.IsTrue }).MethodConfigurations[1];
 		go.SetActive(true);
@@ -271,6 +273,9 @@ public class TimelineTests
 		Assert.True(sphere.GetComponent<ParticleSystem>().isPlaying);
 		Assert.False(skipped.GetComponent<ParticleSystem>().isPlaying);
 		Assert.Contains("MyPlayableDirectorManager.StartEmission", m.OutputText.text);
+		Player.RunSeconds(0.3f);
+		Assert.Equal(Color.red, cube.GetComponent<MeshRenderer>().material.color);
+		Assert.Equal(1f, sphere.GetComponent<MeshRenderer>().material.color.g, 1);
 		Game.NoExceptions();
 	}
 }
