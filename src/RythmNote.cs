@@ -109,7 +109,12 @@ public class RythmNote : MonoBehaviour
         // length.
         originalDeltaNormToTarget = (endDeltaInParent - deltaInParent).normalized;
 
-        Trail.colorGradient.colorKeys[0].color = trail_Color;
+        // The gradient and its keys are copies, so the changed key is written back to the trail.
+        Gradient trailGradient = Trail.colorGradient;
+        GradientColorKey[] trailColorKeys = trailGradient.colorKeys;
+        trailColorKeys[0].color = trail_Color;
+        trailGradient.colorKeys = trailColorKeys;
+        Trail.colorGradient = trailGradient;
         Trail.Clear();
         Trail.emitting = true;
 

@@ -99,6 +99,8 @@ public class RythmGameTests
 		Assert.False(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
 		Assert.Equal("Slide1_2", rythm.Container_SlidesImages.GetChild(1).GetComponent<Image>().sprite.name);
 		Assert.Contains(Zones(rythm), z => z.CurResult == CutSceneRythmGame.NoteResult.Missed);
+		var note = rythm.EmissionManager.Container_NotesPlaying.GetComponentInChildren<RythmNote>();
+		Assert.Equal((Color)MainScene.Get(note, "trail_Color"), note.Trail.colorGradient.colorKeys[0].color);
 		rythm.Text_BigMessage.gameObject.AddComponent<TypeWriter>();
 		var cd = TimelineTests.Dispatcher();
 		Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.1, rythm, "ShowMessageBig", "Go!", 3f));
