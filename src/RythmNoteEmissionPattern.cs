@@ -42,8 +42,8 @@ public class RythmNoteEmissionPattern : MonoBehaviour
     {
         RythmNoteEmissionCoupleGroup group = null;
 
-        // Once the order runs out, the sequence is told and indexing wraps to 0. The index is not
-        // advanced, so the next call returns group 0 again.
+        // Once the order runs out, the sequence is told and indexing wraps to 0. The index is then
+        // advanced, so the next call goes on with the second group of the order.
         if (curGroupSuccessionIndex >= groupSuccessionArr.Length)
         {
             seq.PatternFinished(this);
@@ -52,6 +52,7 @@ public class RythmNoteEmissionPattern : MonoBehaviour
 
             // An empty coupleGroups array makes this indexing throw.
             group = coupleGroups[groupSuccessionArr[curGroupSuccessionIndex]];
+            curGroupSuccessionIndex++;
         }
         else
         {

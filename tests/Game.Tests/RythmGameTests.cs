@@ -86,6 +86,22 @@ public class RythmGameTests
 	}
 
 	[Fact]
+	public void AnEmissionPatternHandsOutItsGroupsInTurnPastTheEndOfItsOrder()
+	{
+		RythmNoteEmissionPattern pattern = null;
+		var main = Game.Boot(m =>
+		{
+			pattern = m.GameManager.LevelManager.CutScenesManager.CutScene_RythmGame.GetComponentInChildren<RythmNoteEmissionPattern>(true);
+			pattern.RandomGroup = false;
+			MainScene.Ui("Group2", pattern.transform, typeof(RythmNoteEmissionCoupleGroup));
+		});
+		var seq = main.GameManager.LevelManager.CutScenesManager.CutScene_RythmGame.EmissionManager.Levels[0].Sequences[0];
+		pattern.Begin();
+		Assert.Equal(new[] { "Group", "Group2", "Group", "Group2", "Group" }, Enumerable.Range(0, 5).Select(_ => pattern.GetCoupleGroup(seq).name));
+		Game.NoExceptions();
+	}
+
+	[Fact]
 	public void RhythmGameCommandInAnActPlaysUntilSkippedThenResumesTheCallingTimeline()
 	{
 		var main = Game.Boot();
