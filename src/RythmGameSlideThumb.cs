@@ -28,6 +28,7 @@ public class RythmGameSlideThumb : MonoBehaviour
 
         Img.enabled = !locked;
         Img_Lock.enabled = locked;
+        _locked = locked;
         // Registers the click on every Init; the page creates each thumbnail once and calls Init
         // once.
         Main.Instance.GuiManager.RegisterButtonPress(Btn, onClick);

@@ -130,7 +130,7 @@ public class MenuTests
 		Assert.Equal(2, acts.RythmGameSlidesContainer.childCount);
 		var thumbs = acts.RythmGameSlidesContainer.GetComponentsInChildren<RythmGameSlideThumb>();
 		Assert.False(thumbs[0].Img_Lock.enabled);
-		Assert.True(thumbs[1].Img_Lock.enabled);
+		Assert.True(thumbs[1].Img_Lock.enabled && thumbs[1].Locked);
 		Assert.Equal("Slide1_1", thumbs[0].Img.texture.name);
 		Assert.Equal("1 / 2", acts.Label_RythmGameProgress.text);
 		Click(acts.Btn_Back, 2);
