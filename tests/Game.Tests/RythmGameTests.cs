@@ -121,6 +121,8 @@ public class RythmGameTests
 		var cd = TimelineTests.Dispatcher();
 		Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.1, rythm, "ShowMessageBig", "Go!", 3f));
 		cd.Director.Play();
+		Player.Frame(2);
+		Assert.Contains(rythm.Text_BigMessage.text, new[] { "", "G", "Go" });
 		Player.RunSeconds(0.5f);
 		Assert.Equal("Go!", rythm.Text_BigMessage.text);
 		Assert.True(Player.Click(rythm.Buttons[0].gameObject));
