@@ -777,9 +777,9 @@ public class CommandsDispatching : MonoBehaviour
     {
         Image image = ((GameObject)imageObj).GetComponent<Image>();
 
-        // The float variable is truncated to an int to index the sprite sheet, so 2.9 selects
-        // sprite 2.
-        int spriteIndex = (int)Main.Instance.GameManager.GameProgressManager.GetVariable(indexFromVar).Values[0].FloatValue;
+        // The float variable is truncated to an int and the offset added to index the sprite
+        // sheet, so 2.9 with offset 1 selects sprite 3.
+        int spriteIndex = (int)Main.Instance.GameManager.GameProgressManager.GetVariable(indexFromVar).Values[0].FloatValue + indexOffset;
 
         // An index outside the Misc sprite array throws.
         image.sprite = Main.Instance.GameManager.LevelManager.CurLevel.TexturesConfig.Misc.Sprites[spriteIndex];

@@ -254,8 +254,8 @@ public class CommandTests
 		var sprites = new[] { Player.MakeSprite("A"), Player.MakeSprite("B") };
 		level.TexturesConfig.Misc.Sprites = sprites;
 		var image = MainScene.Ui("Img", null, typeof(Image)).GetComponent<Image>();
-		main.GameManager.GameProgressManager.SetVariable(V.Atto1_PosterWatched, 1.9f, false);
-		Play(main, cd => new[] { At(cd, 0, "Gui_Image_SetSprite", image.gameObject, V.Atto1_PosterWatched, 0),
+		main.GameManager.GameProgressManager.SetVariable(V.Atto1_PosterWatched, 0.9f, false);
+		Play(main, cd => new[] { At(cd, 0, "Gui_Image_SetSprite", image.gameObject, V.Atto1_PosterWatched, 1),
 			At(cd, 0.1, "GuiTouchControls_SetState", TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Directions_Enable, TouchControlsManagement.LockStateEnum.LockDirectionLeft) });
 		Player.RunSeconds(0.3f);
 		Assert.Same(sprites[1], image.sprite);
