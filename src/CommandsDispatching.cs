@@ -750,16 +750,13 @@ public class CommandsDispatching : MonoBehaviour
     public virtual void GuiPanel_SetStatus(UnityEngine.Object obj, GuiComponent.StatusEnum status, bool blockAndResumeTimeline)
     {
         GuiPanel panel = ((GameObject)obj).GetComponent<GuiPanel>();
-        // The resume callback is always passed to the panel change, even when
-        // blockAndResumeTimeline is false, so completing the status change can resume a timeline
-        // paused by another command.
-        Main.Instance.GuiManager.SetPanelStatus(null, panel, status, onSomethingBlockingTimelineCompleted);
-        // Pausing happens after the panel request; if the panel change completes synchronously,
-        // its resume runs first and this pause then holds the timeline.
+        // Pausing happens before the panel request, so a change that completes synchronously
+        // resumes the timeline after it; the resume callback is passed only when blocking.
         if (blockAndResumeTimeline)
         {
             Timeline_PlayControl(TimelinePlayStatusEnum.Pause);
         }
+        Main.Instance.GuiManager.SetPanelStatus(null, panel, status, blockAndResumeTimeline ? new EventHandler(onSomethingBlockingTimelineCompleted) : null);
     }
 
     public virtual void GuiTouchControls_SetState(TouchControlsManagement.VisualStateEnum visualState, TouchControlsManagement.InputStateEnum inputState, TouchControlsManagement.LockStateEnum lockState)
@@ -780,9 +777,9 @@ public class CommandsDispatching : MonoBehaviour
     {
         Image image = ((GameObject)imageObj).GetComponent<Image>();
 
-        // The float variable is truncated to an int to index the sprite sheet, so 2.9 selects
-        // sprite 2.
-        int spriteIndex = (int)Main.Instance.GameManager.GameProgressManager.GetVariable(indexFromVar).Values[0].FloatValue;
+        // The float variable is truncated to an int and the offset added to index the sprite
+        // sheet, so 2.9 with offset 1 selects sprite 3.
+        int spriteIndex = (int)Main.Instance.GameManager.GameProgressManager.GetVariable(indexFromVar).Values[0].FloatValue + indexOffset;
 
         // An index outside the Misc sprite array throws.
         image.sprite = Main.Instance.GameManager.LevelManager.CurLevel.TexturesConfig.Misc.Sprites[spriteIndex];
@@ -1384,9 +1381,9 @@ public class CommandsDispatching : MonoBehaviour
                 case TimelinePlayStatusEnum.Resume:
                     Director.Resume();
                     break;
-                // Play is used for RewindAndStart; rewinding is left to the director's own play
-                // behaviour.
+                // RewindAndStart jumps back to the start, as a time jump does, then plays.
                 case TimelinePlayStatusEnum.RewindAndStart:
+                    Timeline_GotoTime(0, false);
                     Director.Play();
                     break;
             }

@@ -78,6 +78,7 @@ public class CutSceneTests
 	[InlineData(0)]
 	[InlineData(1)]
 	[InlineData(2)]
+	[InlineData(3)]
 	public void ContinueButtonAppliesThePlayTimeOrTrackControlItsCommandArmed(int kind)
 	{
 		var main = Game.Boot();
@@ -88,7 +89,7 @@ public class CutSceneTests
 			btn = Button("Btn", c.transform);
 			c.Buttons = new[] { btn };
 			c.OnExecute_HideBtnContinue = false;
-			var armed = kind == 0 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlPlay", 0, CommandsDispatching.TimelinePlayStatusEnum.Resume)
+			var armed = kind % 3 == 0 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlPlay", 0, kind == 0 ? CommandsDispatching.TimelinePlayStatusEnum.Resume : CommandsDispatching.TimelinePlayStatusEnum.RewindAndStart)
 				: kind == 1 ? Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlTime", 0, 0.45, false)
 				: Clip(0.1, 0.1, c, "CutScene_BtnTimelineControlTrack", 0, 0, true, 0.45f, false);
 			track = EzEventsTimeline(c.Director, armed, Clip(0.5, 0.1, c, "CutScene_Finish")).CreateTrack<TimelineTransformBlenderTrack>();
@@ -100,7 +101,7 @@ public class CutSceneTests
 		Assert.True(Player.Click(btn.gameObject));
 		Game.NoExceptions();
 		Assert.Equal(kind != 1, cs.Director.state == PlayState.Playing);
-		Assert.Equal(kind == 0 ? 0.1 : 0.45, cs.Director.time, 1);
+		Assert.Equal(kind == 0 ? 0.1 : kind == 3 ? 0 : 0.45, cs.Director.time, 1);
 		Assert.Equal(kind != 2, track.IsDisabled);
 	}
 
@@ -121,7 +122,7 @@ public class CutSceneTests
 		Assert.True(template.Root.gameObject.activeInHierarchy);
 		Assert.False(examine.Templates[0].Root.gameObject.activeSelf);
 		Assert.Same(poster, template.Img.sprite);
-		Assert.True(template.IconDrag.gameObject.activeSelf);
+		Assert.False(template.IconDrag.gameObject.activeSelf);
 		Assert.Equal(PlayState.Paused, cs.Director.state);
 		Assert.True(Player.Click(template.Btn_Continue.gameObject));
 		Player.RunSeconds(1);
@@ -257,6 +258,22 @@ public class CutSceneTests
 		Player.RunSeconds(0.3f);
 		Game.NoExceptions();
 		Assert.False(cs.IsExecuting);
+	}
+
+	[Fact]
+	public void TheLevelTitleResumesTheCutSceneItWasGivenWhenItFinishes()
+	{
+		var main = Game.Boot();
+		var cs = LoadActWith<CutSceneBase>(main, c => EzEventsTimeline(c.Director, Clip(0.1, 0.1, c, "Timeline_PlayControl", CommandsDispatching.TimelinePlayStatusEnum.Pause), Clip(5, 0.1, c, "CutScene_Finish")));
+		var cutScenes = main.GameManager.LevelManager.CutScenesManager;
+		cutScenes.ExecuteCutScene(0, cs);
+		Player.RunSeconds(0.3f);
+		int finished = 0;
+		cutScenes.ExecuteLevelTitleScene(cs, (s, e) => finished++);
+		for (int i = 0; i < 1200 && cutScenes.CutScene_LevelTitle.IsExecuting; i++) Player.Frame();
+		Game.NoExceptions();
+		Assert.Equal(1, finished);
+		Assert.Equal(PlayState.Playing, cs.Director.state);
 	}
 
 	[Fact]

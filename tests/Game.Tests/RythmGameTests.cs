@@ -86,6 +86,22 @@ public class RythmGameTests
 	}
 
 	[Fact]
+	public void AnEmissionPatternHandsOutItsGroupsInTurnPastTheEndOfItsOrder()
+	{
+		RythmNoteEmissionPattern pattern = null;
+		var main = Game.Boot(m =>
+		{
+			pattern = m.GameManager.LevelManager.CutScenesManager.CutScene_RythmGame.GetComponentInChildren<RythmNoteEmissionPattern>(true);
+			pattern.RandomGroup = false;
+			MainScene.Ui("Group2", pattern.transform, typeof(RythmNoteEmissionCoupleGroup));
+		});
+		var seq = main.GameManager.LevelManager.CutScenesManager.CutScene_RythmGame.EmissionManager.Levels[0].Sequences[0];
+		pattern.Begin();
+		Assert.Equal(new[] { "Group", "Group2", "Group", "Group2", "Group" }, Enumerable.Range(0, 5).Select(_ => pattern.GetCoupleGroup(seq).name));
+		Game.NoExceptions();
+	}
+
+	[Fact]
 	public void RhythmGameCommandInAnActPlaysUntilSkippedThenResumesTheCallingTimeline()
 	{
 		var main = Game.Boot();
@@ -99,10 +115,14 @@ public class RythmGameTests
 		Assert.False(main.GuiManager.InGameOverlayGUI.gameObject.activeSelf);
 		Assert.Equal("Slide1_2", rythm.Container_SlidesImages.GetChild(1).GetComponent<Image>().sprite.name);
 		Assert.Contains(Zones(rythm), z => z.CurResult == CutSceneRythmGame.NoteResult.Missed);
+		var note = rythm.EmissionManager.Container_NotesPlaying.GetComponentInChildren<RythmNote>();
+		Assert.Equal((Color)MainScene.Get(note, "trail_Color"), note.Trail.colorGradient.colorKeys[0].color);
 		rythm.Text_BigMessage.gameObject.AddComponent<TypeWriter>();
 		var cd = TimelineTests.Dispatcher();
 		Timelines.EzEventsTimeline(cd.Director, Timelines.Clip(0, 0.1, rythm, "ShowMessageBig", "Go!", 3f));
 		cd.Director.Play();
+		Player.Frame(2);
+		Assert.Contains(rythm.Text_BigMessage.text, new[] { "", "G", "Go" });
 		Player.RunSeconds(0.5f);
 		Assert.Equal("Go!", rythm.Text_BigMessage.text);
 		Assert.True(Player.Click(rythm.Buttons[0].gameObject));
