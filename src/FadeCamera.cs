@@ -132,12 +132,12 @@ public class FadeCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// The fade advances in OnGUI, which can run more than once per frame, so the fade may move
-    /// faster than its stated duration.
+    /// The fade advances in OnGUI, which runs more than once per frame, so it advances only on the
+    /// Repaint event, once a frame.
     /// </summary>
     public void OnGUI()
     {
-        if (CurDirection == DirectionEnum.None || _done)
+        if (CurDirection == DirectionEnum.None || _done || Event.current.type != EventType.Repaint)
         {
             return;
         }

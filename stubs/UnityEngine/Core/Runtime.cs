@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine Time, Debug, Application, Screen, SleepTimeout, LayerMask and Resources.
+// Stand-in for UnityEngine Time, Event, Debug, Application, Screen, SleepTimeout, LayerMask and Resources.
 using System;
 using System.Collections.Generic;
 using StandIn;
@@ -19,6 +19,15 @@ namespace UnityEngine
 		public static int frameCount => frames;
 		public static int renderedFrameCount => frames;
 	}
+
+	// The GUI event OnGUI is called for: each frame a Layout and then a Repaint event; null outside OnGUI.
+	public class Event
+	{
+		public static Event current { get; internal set; }
+		public EventType type { get; internal set; }
+	}
+
+	public enum EventType { Repaint = 7, Layout = 8 }
 
 	public partial class Debug
 	{

@@ -352,7 +352,13 @@ namespace StandIn
 			RunCoroutines(PhaseUpdate);
 			Broadcast("LateUpdate");
 			Camera.RenderAll();
-			Broadcast("OnGUI");
+			// As in Unity, OnGUI runs more than once a frame: for a Layout and then a Repaint event.
+			foreach (var type in new[] { EventType.Layout, EventType.Repaint })
+			{
+				Event.current = new Event { type = type };
+				Broadcast("OnGUI");
+			}
+			Event.current = null;
 			endHook();
 			RunCoroutines(PhaseEnd);
 			RunDestroys();
