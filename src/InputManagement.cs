@@ -491,8 +491,6 @@ public partial class InputManagement
     {
         float val = 0f;
 
-        // The hover filter below runs before the button lookup, so the lookup overwrites the value
-        // it zeroes and the filter has no effect on the result.
         if (MouseIsInsideScreen || outsideScreenIsValid)
         {
             switch (hoverTypeFilter)
@@ -503,13 +501,13 @@ public partial class InputManagement
                 case HoverTypeEnum.UI:
                     if (!Main.Instance.GuiManager.IsPointerOverGui)
                     {
-                        val = 0f;
+                        return 0f;
                     }
                     break;
                 case HoverTypeEnum.Game:
                     if (Main.Instance.GuiManager.IsPointerOverGui)
                     {
-                        val = 0f;
+                        return 0f;
                     }
                     break;
                 default:
@@ -546,6 +544,15 @@ public partial class InputManagement
                         default:
                             break;
                     }                    
+                }
+            }
+            else
+            {
+                // Any takes the first button whose query is nonzero.
+                for (int i = 0; i < MouseButtonsDefs.Length && val == 0; i++)
+                {
+                    if (MouseButtonsDefs[i] != null)
+                        val = GetMouseButton((MouseButtonTypeEnum)i, btnEventType, hoverTypeFilter, outsideScreenIsValid);
                 }
             }
 

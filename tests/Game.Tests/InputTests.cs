@@ -134,6 +134,20 @@ public class InputTests
 	}
 
 	[Fact]
+	public void MouseButtonQueriesHonourTheHoverFilterAndTheAnyButton()
+	{
+		var main = Game.Boot();
+		Player.SetMouse(new Vector2(100, 100), true);
+		Player.Frame();
+		Assert.Equal(1f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Any, InputManagement.MouseButtonEventType.Press, InputManagement.HoverTypeEnum.Game));
+		Player.PointerEnter(main.GuiManager.TouchControlsManager.Btn_Left.gameObject);
+		Player.Frame();
+		Assert.Equal(1f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Left, InputManagement.MouseButtonEventType.Hold, InputManagement.HoverTypeEnum.UI));
+		Assert.Equal(0f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Left, InputManagement.MouseButtonEventType.Hold, InputManagement.HoverTypeEnum.Game));
+		Game.NoExceptions();
+	}
+
+	[Fact]
 	public void HoverTriggerContactsAndDebugKeypadSuperStates()
 	{
 		var main = Game.Boot();
