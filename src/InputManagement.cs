@@ -729,8 +729,11 @@ public partial class InputManagement
             eventHandler_inputControlDirChanged = null;
         }
 
-        // Reset every step, so the direction never persists without input in the same fixed step.
-        directInputDir = Vector2.zero;
+        // Kept while the direction is read, so a listener compares it with the step before; reset
+        // while movement is constrained and no listener reads it, so it never goes stale.
+        if (Main.Instance.InputManager.GetAppliedConstraints().IsSet(InputConstraints.ConstraintTypeEnum.CharactersMovement) &&
+            eventHandler_inputControlDirChanged == null)
+            directInputDir = Vector2.zero;
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ public class InputTests
 	}
 
 	[Fact]
-	public void AnyClickAndDirectionChangedListenersFireOnceAndTheDirectionDoesNotWalk()
+	public void AnyClickAndDirectionChangedListenersFireOnceOnAChangeAndTheDirectionDoesNotWalk()
 	{
 		var main = Game.Boot();
 		Game.LoadAct(main);
@@ -130,6 +130,13 @@ public class InputTests
 		Assert.Equal(1, clicks);
 		Assert.Equal(1, turns);
 		Assert.True(antonio.transform.position.x < x);
+		// Registered while the direction is held, it waits for the release.
+		input.AddListener_InputControlDirectionChanged((s, e) => turns++);
+		Player.Frame(2);
+		Assert.Equal(1, turns);
+		Player.ReleaseKey(KeyCode.LeftArrow);
+		Player.Frame(2);
+		Assert.Equal(2, turns);
 		Game.NoExceptions();
 	}
 
