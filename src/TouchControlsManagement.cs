@@ -54,11 +54,12 @@ public class TouchControlsManagement : MonoBehaviour
             LockState = lockState;
 
         // Recomputed when the lock changes even if visibility is Unchanged. In that case the
-        // graphics are evaluated against Unchanged and both end up hidden, and VisualState is
-        // stored as Unchanged.
+        // graphics are evaluated against the stored visibility, which is kept.
         if (visibleState != VisualStateEnum.Unchanged
             || lockState != LockStateEnum.Unchanged)
         {
+            if (visibleState == VisualStateEnum.Unchanged)
+                visibleState = _visualState;
             Btn_Right.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionRight && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.Directions_And_Actions_Visible || visibleState == VisualStateEnum.DirectionRight_Visible);
             Btn_Left.targetGraphic.enabled = _lockState != LockStateEnum.LockDirectionLeft  && (visibleState == VisualStateEnum.Directions_Visible || visibleState == VisualStateEnum.Directions_And_Actions_Visible || visibleState == VisualStateEnum.DirectionLeft_Visible);
 
@@ -69,9 +70,8 @@ public class TouchControlsManagement : MonoBehaviour
         if (inputState != InputStateEnum.Unchanged
             || lockState != LockStateEnum.Unchanged)
         {
-            // Assigned even when inputState is Unchanged but the lock changed, so the stored state
-            // becomes Unchanged.
-            InputState = inputState;
+            // An Unchanged input state with a lock change keeps the stored state.
+            InputState = (inputState != InputStateEnum.Unchanged) ? inputState : _inputState;
         }
     }
 

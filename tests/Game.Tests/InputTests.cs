@@ -68,10 +68,14 @@ public class InputTests
 		Player.Frame(10);
 		Assert.Equal(x, antonio.transform.position.x);
 		main.GameManager.LevelManager.InputConstraints_RequesterRemove(main.gameObject);
-		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.LockDirectionRight);
+		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Unchanged, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.LockDirectionRight);
 		Player.Frame(10);
 		Assert.Equal(x, antonio.transform.position.x);
 		Assert.False(main.GuiManager.TouchControlsManager.Btn_Right.targetGraphic.enabled);
+		// Only the locked direction is hidden; the visibility and the input state stay.
+		Assert.True(main.GuiManager.TouchControlsManager.Btn_Left.targetGraphic.enabled);
+		Assert.Equal(TouchControlsManagement.VisualStateEnum.Directions_And_Actions_Visible, main.GuiManager.GetTouchControlsVisualState());
+		Assert.Equal(TouchControlsManagement.InputStateEnum.Directions_Enable, main.GuiManager.TouchControlsManager.InputState);
 		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, antonio.CurState);
 		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.UnlockDirections);
 		Player.Frame(10);
