@@ -69,9 +69,10 @@ public class VirtualCameraFollowBlending : MonoBehaviour
 
                 CinemachineFramingTransposer framingTransposerComponent = vCam.GetCinemachineComponent<CinemachineFramingTransposer>();
 
-                // Assumes the camera has a noise component; it is muted so that shake does not add
+                // A camera's noise component, where it has one, is muted so that shake does not add
                 // to the switch.
-                curVcamNoiseComponent.m_AmplitudeGain = 0;
+                if (curVcamNoiseComponent != null)
+                    curVcamNoiseComponent.m_AmplitudeGain = 0;
 
                 // Without an existing Follow, the start position comes from the screen point the
                 // transposer frames, at the camera distance.

@@ -74,7 +74,7 @@ public class CameraTests
 
 	static GameVirtualCamera VirtualCamera(string name, Transform parent)
 	{
-		return MainScene.Obj(name, parent, typeof(CinemachineVirtualCamera), typeof(GameVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner)).GetComponent<GameVirtualCamera>();
+		return MainScene.Obj(name, parent, typeof(CinemachineVirtualCamera), typeof(GameVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineConfiner)).GetComponent<GameVirtualCamera>();
 	}
 
 	static PolygonCollider2D Confines(string name, Transform parent)
