@@ -167,9 +167,9 @@ public class CameraGame : MonoBehaviour
     }
 
     /// <summary>
-    /// A camera that carries its own settings uses them; otherwise, or with no argument, the stored
-    /// live settings apply. CurCamSettings must already be set, because it is read without a null
-    /// check.
+    /// A camera that carries its own settings stores them as the live settings, with its wanted
+    /// blend time; otherwise, or with no argument, the stored live settings apply. CurCamSettings
+    /// must already be set, because it is read without a null check.
     /// </summary>
     public void CurVirtualCamera_UseSettings(GameVirtualCamera passedVirtualCamera = null)
     {
@@ -180,8 +180,9 @@ public class CameraGame : MonoBehaviour
         if (passedVirtualCamera != null)
         {
             camSettings = passedVirtualCamera.GetSettings();
+            VirtualCamera_SetLiveCameraSettings(camSettings, passedVirtualCamera.WantedBlendTime);
         }
-        LiveCameraSettings curSettings = (passedVirtualCamera != null && camSettings != null) ? new LiveCameraSettings(camSettings) : CurCamSettings;
+        LiveCameraSettings curSettings = CurCamSettings;
 
         virtualCamera_SetConfines(vCamToApply, curSettings.Confines);
         CameraObj.backgroundColor = curSettings.BackgroundColor;

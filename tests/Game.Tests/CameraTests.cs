@@ -136,6 +136,9 @@ public class CameraTests
 		Assert.Equal(antonio.z - 14, game.transform.position.z, 3);
 		Assert.Equal(14f, game.VirtualCamera_Default.FramingTransposer.m_CameraDistance);
 		Assert.False(cam.FramingTransposer.enabled);
+		// Given priority with a blend, the following cutscene camera blends instead of snapping.
+		string log = Game.Log(() => { cs.VirtualCamera_CutSceneGivePriority(0, 1f); Player.Frame(); });
+		Assert.DoesNotContain("CAMERA VCamCutScene (GameVirtualCamera) TELEPORT", log);
 	}
 
 	[Fact]
