@@ -74,7 +74,7 @@ public class CameraTests
 
 	static GameVirtualCamera VirtualCamera(string name, Transform parent)
 	{
-		return MainScene.Obj(name, parent, typeof(CinemachineVirtualCamera), typeof(GameVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner)).GetComponent<GameVirtualCamera>();
+		return MainScene.Obj(name, parent, typeof(CinemachineVirtualCamera), typeof(GameVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineConfiner)).GetComponent<GameVirtualCamera>();
 	}
 
 	static PolygonCollider2D Confines(string name, Transform parent)
@@ -136,6 +136,9 @@ public class CameraTests
 		Assert.Equal(antonio.z - 14, game.transform.position.z, 3);
 		Assert.Equal(14f, game.VirtualCamera_Default.FramingTransposer.m_CameraDistance);
 		Assert.False(cam.FramingTransposer.enabled);
+		// Given priority with a blend, the following cutscene camera blends instead of snapping.
+		string log = Game.Log(() => { cs.VirtualCamera_CutSceneGivePriority(0, 1f); Player.Frame(); });
+		Assert.DoesNotContain("CAMERA VCamCutScene (GameVirtualCamera) TELEPORT", log);
 	}
 
 	[Fact]

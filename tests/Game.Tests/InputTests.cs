@@ -68,10 +68,14 @@ public class InputTests
 		Player.Frame(10);
 		Assert.Equal(x, antonio.transform.position.x);
 		main.GameManager.LevelManager.InputConstraints_RequesterRemove(main.gameObject);
-		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.LockDirectionRight);
+		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Unchanged, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.LockDirectionRight);
 		Player.Frame(10);
 		Assert.Equal(x, antonio.transform.position.x);
 		Assert.False(main.GuiManager.TouchControlsManager.Btn_Right.targetGraphic.enabled);
+		// Only the locked direction is hidden; the visibility and the input state stay.
+		Assert.True(main.GuiManager.TouchControlsManager.Btn_Left.targetGraphic.enabled);
+		Assert.Equal(TouchControlsManagement.VisualStateEnum.Directions_And_Actions_Visible, main.GuiManager.GetTouchControlsVisualState());
+		Assert.Equal(TouchControlsManagement.InputStateEnum.Directions_Enable, main.GuiManager.TouchControlsManager.InputState);
 		Assert.Equal(StateMachineBase.StatesEnum.Character_Idle, antonio.CurState);
 		main.GuiManager.SetTouchControlsState(TouchControlsManagement.VisualStateEnum.Directions_Visible, TouchControlsManagement.InputStateEnum.Unchanged, TouchControlsManagement.LockStateEnum.UnlockDirections);
 		Player.Frame(10);
@@ -105,7 +109,7 @@ public class InputTests
 	}
 
 	[Fact]
-	public void AnyClickAndDirectionChangedListenersFireOnceAndTheDirectionDoesNotWalk()
+	public void AnyClickAndDirectionChangedListenersFireOnceOnAChangeAndTheDirectionDoesNotWalk()
 	{
 		var main = Game.Boot();
 		Game.LoadAct(main);
@@ -130,6 +134,27 @@ public class InputTests
 		Assert.Equal(1, clicks);
 		Assert.Equal(1, turns);
 		Assert.True(antonio.transform.position.x < x);
+		// Registered while the direction is held, it waits for the release.
+		input.AddListener_InputControlDirectionChanged((s, e) => turns++);
+		Player.Frame(2);
+		Assert.Equal(1, turns);
+		Player.ReleaseKey(KeyCode.LeftArrow);
+		Player.Frame(2);
+		Assert.Equal(2, turns);
+		Game.NoExceptions();
+	}
+
+	[Fact]
+	public void MouseButtonQueriesHonourTheHoverFilterAndTheAnyButton()
+	{
+		var main = Game.Boot();
+		Player.SetMouse(new Vector2(100, 100), true);
+		Player.Frame();
+		Assert.Equal(1f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Any, InputManagement.MouseButtonEventType.Press, InputManagement.HoverTypeEnum.Game));
+		Player.PointerEnter(main.GuiManager.TouchControlsManager.Btn_Left.gameObject);
+		Player.Frame();
+		Assert.Equal(1f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Left, InputManagement.MouseButtonEventType.Hold, InputManagement.HoverTypeEnum.UI));
+		Assert.Equal(0f, main.InputManager.GetMouseButton(InputManagement.MouseButtonTypeEnum.Left, InputManagement.MouseButtonEventType.Hold, InputManagement.HoverTypeEnum.Game));
 		Game.NoExceptions();
 	}
 
