@@ -281,11 +281,11 @@ public class CameraGame : MonoBehaviour
     /// </summary>
     private void virtualCamera_SetConfines(GameVirtualCamera vCam, PolygonCollider2D confines2D)
     {
-        CinemachineConfiner cofiner = vCam.VirtualCamera.VirtualCameraGameObject.GetComponent<CinemachineConfiner>();
-        if (cofiner != null && confines2D != null)
+        CinemachineConfiner confiner = vCam.VirtualCamera.VirtualCameraGameObject.GetComponent<CinemachineConfiner>();
+        if (confiner != null && confines2D != null)
         {
-            cofiner.m_BoundingShape2D = confines2D;
-            cofiner.InvalidatePathCache();
+            confiner.m_BoundingShape2D = confines2D;
+            confiner.InvalidatePathCache();
         }
     }
     
@@ -378,19 +378,19 @@ public class CameraGame : MonoBehaviour
         {
             for (int i = 0; i < CinemachineCore.Instance.VirtualCameraCount; i++)
             {
-                CinemachineConfiner cofiner = CinemachineCore.Instance.GetVirtualCamera(i).GetComponent<CinemachineConfiner>();
-                if (cofiner != null)
+                CinemachineConfiner confiner = CinemachineCore.Instance.GetVirtualCamera(i).GetComponent<CinemachineConfiner>();
+                if (confiner != null)
                 {
-                    cofiner.enabled = active;
+                    confiner.enabled = active;
                 }
             }
         }
         else
         {
-            CinemachineConfiner cofiner = virtualCamera.GetComponent<CinemachineConfiner>();
-            if (cofiner != null)
+            CinemachineConfiner confiner = virtualCamera.GetComponent<CinemachineConfiner>();
+            if (confiner != null)
             {
-                cofiner.enabled = active;
+                confiner.enabled = active;
             }
         }
     }
