@@ -148,14 +148,14 @@ public class CameraGame : MonoBehaviour
         }
     }
 
-    public void VirtualCamera_SetConfines(VirtualCameraTypeEnum camType, PolygonCollider2D poligonCollider)
+    public void VirtualCamera_SetConfines(VirtualCameraTypeEnum camType, PolygonCollider2D polygonCollider)
     {
-        virtualCamera_SetConfines(VirtualCamera_Get(camType), poligonCollider);
+        virtualCamera_SetConfines(VirtualCamera_Get(camType), polygonCollider);
     }
 
-    public void VirtualCamera_SetConfines(GameVirtualCamera virtualCamera, PolygonCollider2D poligonCollider)
+    public void VirtualCamera_SetConfines(GameVirtualCamera virtualCamera, PolygonCollider2D polygonCollider)
     {
-        virtualCamera_SetConfines(virtualCamera, poligonCollider);
+        virtualCamera_SetConfines(virtualCamera, polygonCollider);
     }
     
 
