@@ -29,12 +29,12 @@ public class CameraManagement
         public void UpdateAspectRatio()
         {
             AspectFactor = 1/linkedCamera.aspect;
-            float ratioRatio = 0.5f * linkedCamera.aspect;
+            float halfAspect = 0.5f * linkedCamera.aspect;
             // Half the diagonal of a viewport one unit high: sqrt(0.25 + (aspect/2)^2). For 16:9
             // it is about 1.02.
-            AspectHalfDiagonal = Mathf.Sqrt(0.25f + ratioRatio * ratioRatio);
+            AspectHalfDiagonal = Mathf.Sqrt(0.25f + halfAspect * halfAspect);
             // Angle of the half-diagonal from the vertical. For 16:9 it is about 60.6 degrees.
-            AspectCenterAngle = 90 - Mathf.Atan(0.5f / ratioRatio)* Mathf.Rad2Deg;
+            AspectCenterAngle = 90 - Mathf.Atan(0.5f / halfAspect)* Mathf.Rad2Deg;
         }
     }
 
