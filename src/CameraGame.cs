@@ -271,8 +271,7 @@ public class CameraGame : MonoBehaviour
 
     public void VirtualCamera_SetFollowObject(VirtualCameraTypeEnum camType, Transform followTransform, float blendTime = 0)
     {
-        GameVirtualCamera vCam = VirtualCamera_Get(camType);
-        VirtualCamera_SetFollowObject(vCam, followTransform, blendTime);
+        VirtualCamera_SetFollowObject(VirtualCamera_Get(camType), followTransform, blendTime);
     }
 
     /// <summary>
