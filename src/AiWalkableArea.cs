@@ -16,8 +16,7 @@ public class AiWalkableArea : MonoBehaviour
         float x = Random.value * walkCollider.bounds.size.x;
         float y = 0;
         float z = 0;
-        Vector3 rpt = new Vector3(walkCollider.bounds.min.x + x, y, z);
-        return rpt;
+        return new Vector3(walkCollider.bounds.min.x + x, y, z);
     }
 
 }
