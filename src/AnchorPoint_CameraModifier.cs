@@ -41,9 +41,9 @@ public class AnchorPoint_CameraModifier : AnchorPoint_CollisionTrigger
             {
                 // Horizontal distance from the centre divided by the half-width, clamped to 0..1.
                 // With extents.x of 4 and a character 2 to the side, the result is 0.5.
-                float zmm = Mathf.Clamp01((ch.transform.position - boxCollider2D.bounds.center).SetY(0f).magnitude / boxCollider2D.bounds.extents.x);
+                float zoomMultiplier = Mathf.Clamp01((ch.transform.position - boxCollider2D.bounds.center).SetY(0f).magnitude / boxCollider2D.bounds.extents.x);
 
-                setCameraZoomMultiplier(zmm);
+                setCameraZoomMultiplier(zoomMultiplier);
             }
         }
 
