@@ -63,9 +63,9 @@ public class AnchorPoint_MusicModifier : AnchorPoint_CollisionTrigger
 
                 // Horizontal distance divided by the half-width, clamped to 0..1; 0 means the
                 // character is at the centre.
-                float vmm = Mathf.Clamp01((ch.transform.position - boxCollider2D.bounds.center).SetY(0f).magnitude / boxCollider2D.bounds.extents.x);
+                float volMultiplier = Mathf.Clamp01((ch.transform.position - boxCollider2D.bounds.center).SetY(0f).magnitude / boxCollider2D.bounds.extents.x);
 
-                setVolumeMultiplier(vmm);
+                setVolumeMultiplier(volMultiplier);
             }
         }
 
