@@ -150,7 +150,7 @@ public class AnimController : MonoBehaviour
     public class AnimStateMachineGroup
     {
         [NonSerialized] private StateConfig linkedStateConfig;
-        [NonSerialized] private StateMachineBase linkesStateMachine;
+        [NonSerialized] private StateMachineBase linkedStateMachine;
 
         public enum AnimSelectionModeEnum
         {
@@ -185,8 +185,8 @@ public class AnimController : MonoBehaviour
         public void Init(StateConfig sc)
         {
             linkedStateConfig = sc;
-            linkesStateMachine = sc.LinkedStateMachine;
-            linkesStateMachine.LinkedEntity.AddAnimStateMachineGroupToDict(this);
+            linkedStateMachine = sc.LinkedStateMachine;
+            linkedStateMachine.LinkedEntity.AddAnimStateMachineGroupToDict(this);
         }
 
         public bool EvaluateCondition()
