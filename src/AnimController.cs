@@ -233,7 +233,7 @@ public class AnimController : MonoBehaviour
     {
         DEBUG.Log(DEBUG.TypeEnum.Anims, "(<b>" + this.name + "</b>) AnimStateClipFinished: " + anm, linkedEntity, false, null, false);
 
-        eventManager.Broadcast<AnimEventsEnum, AnimStateMachineEnum>(0, AnimEventsEnum.AnimClipFinished, anm);
+        eventManager.Broadcast<AnimEventsEnum, AnimStateMachineEnum>((int)AnimEventsEnum.AnimClipFinished, AnimEventsEnum.AnimClipFinished, anm);
     }
 
     public AnimStateMachineEnum GetCurrentAnimState()
