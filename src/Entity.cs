@@ -619,11 +619,10 @@ public abstract class Entity : MonoBehaviour, IDebugable
 
 	protected bool checkFillColorSupported()
 	{
-		bool fcs = false;
 		if (MainMeshRenderer != null)
 			return MainMeshRenderer.material.HasProperty("_Color");
 
-		return fcs;
+		return false;
 	}
 
 	/// <summary>
