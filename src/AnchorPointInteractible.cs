@@ -163,9 +163,9 @@ public class AnchorPointInteractible : AnchorPoint
                         Main.Instance.GameManager.AiManager.AbortSequence(seqCurrent);
                     }
 
-                    AISequence aisq = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, this, InteractCharacterProximityIgnoreBounds, Entity.MoveTypeEnum.Walk);
-                    aisq.AddActor(AISequence.AiActorCategoryEnum.A, Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter);
-                    aisq.Execute(onReachedProximity);
+                    AISequence newSeq = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, this, InteractCharacterProximityIgnoreBounds, Entity.MoveTypeEnum.Walk);
+                    newSeq.AddActor(AISequence.AiActorCategoryEnum.A, Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter);
+                    newSeq.Execute(onReachedProximity);
                 }
                 break;
         }

@@ -48,9 +48,9 @@ public class AnchorPoint_RestrictedArea : AnchorPoint_CollisionTrigger
     {
         // The character walks to the back position; the true argument is passed on to the
         // sequence.
-        AISequence aisq = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, Transform_GetBackPos, true, Entity.MoveTypeEnum.Walk);
-        aisq.AddActor(AISequence.AiActorCategoryEnum.A, Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter);
-        aisq.Execute(onGetBackPosReached);
+        AISequence newSeq = Main.Instance.GameManager.AiManager.AddNewSequence(AISequence.AiSequenceTypeEnum.GoToDestination, Transform_GetBackPos, true, Entity.MoveTypeEnum.Walk);
+        newSeq.AddActor(AISequence.AiActorCategoryEnum.A, Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter);
+        newSeq.Execute(onGetBackPosReached);
     }
 
     private void onGetBackPosReached(object sender, EventArgs e)
