@@ -48,15 +48,15 @@ public class AnchorPoint_CollisionTrigger : AnchorPointInteractible
     {
         // The character is pushed out just past whichever edge is nearer its side, with half its
         // width clear of the box.
-        float ch_half_x = ch.Bounds.Width * 0.5f;
+        float halfWidth = ch.Bounds.Width * 0.5f;
 
         if (ch.transform.position.x - boxCollider2D.bounds.center.x >= 0)
         {
-            ch.SetPosition(new Vector2(boxCollider2D.bounds.max.x + ch_half_x, ch.transform.position.y));
+            ch.SetPosition(new Vector2(boxCollider2D.bounds.max.x + halfWidth, ch.transform.position.y));
         }
         else
         {
-            ch.SetPosition(new Vector2(boxCollider2D.bounds.min.x - ch_half_x, ch.transform.position.y));
+            ch.SetPosition(new Vector2(boxCollider2D.bounds.min.x - halfWidth, ch.transform.position.y));
         }
     }
 
