@@ -139,10 +139,10 @@ public class Character : Entity
         // The ray starts at the capsule centre, so it must cover the half-height plus the grounded
         // margin to reach below the feet.
         float rcDist = groundedRaycastDistance + colliderExtentWorldScaled.y;
-        int res = Physics2D.Raycast(raycastPosition, Vector2.down, contactFilter, hitBuffer, rcDist );
+        int hitCount = Physics2D.Raycast(raycastPosition, Vector2.down, contactFilter, hitBuffer, rcDist );
         // Only the first buffered hit is used; with no hit a default RaycastHit2D leaves the
         // collider null and the normal zero.
-        foundHit = (res > 0) ? hitBuffer[0] : new RaycastHit2D();
+        foundHit = (hitCount > 0) ? hitBuffer[0] : new RaycastHit2D();
         groundCollider = foundHit.collider;
         groundNormal = Vector2.zero;
         int counter = 0;
