@@ -55,8 +55,6 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
         {
             if (renderer != null)
             {
-                Color color_show = ColorShow;
-
                 Spine.Unity.SkeletonAnimation anm = renderer.GetComponent<Spine.Unity.SkeletonAnimation>();
                 Entity ent = renderer.GetComponent<Entity>();
                 Color color = new Color();
@@ -81,7 +79,7 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
                 if (ent == null)
                 {
                     if (ColorEnable)
-                        color = Color.Lerp(ColorHide, color_show, timeNorm);
+                        color = Color.Lerp(ColorHide, ColorShow, timeNorm);
 
                     if (AlphaEnable)
                         color.a = timeNorm;
