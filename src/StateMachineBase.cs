@@ -155,7 +155,7 @@ public class StateMachineBase : MonoBehaviour
 			{
 				if (!dict_superStates.ContainsKey(ss.Name))
 				{
-					dict_superStates.Add(ss.Name.ToString(), ss);
+					dict_superStates.Add(ss.Name, ss);
 				}
 				else
 					Debug.LogError("SuperStateName: " + ss.Name +" is Duplicate!");
