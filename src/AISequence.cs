@@ -280,14 +280,14 @@ public class AISequence
     {
         foreach (KeyValuePair<AiActorCategoryEnum, List<Actor>> pair in actorsDict)
         {
-            List<Actor> al = pair.Value;
-            for (int i = 0; i < al.Count; i++)
+            List<Actor> actors = pair.Value;
+            for (int i = 0; i < actors.Count; i++)
             {
-                if (al[i].Entity == null)
+                if (actors[i].Entity == null)
                 {
                     // After a removal the index steps back, so the element that moves into slot i
                     // is still checked.
-                    al.RemoveAt(i);
+                    actors.RemoveAt(i);
                     Debug.Log("AIRemoved Actor: " + i);
                     i--;
                 }
