@@ -458,8 +458,6 @@ public abstract class Entity : MonoBehaviour, IDebugable
             RaycastHit2D rh = Physics2D.Raycast(position, Vector3.down);
             if (rh.collider != null)
             {
-                CapsuleCollider2D cc = mainCollider as CapsuleCollider2D;
-
                 rPos = rh.point;
             }
 		}
