@@ -79,11 +79,11 @@ public class AnchorPoint_RestrictedArea : AnchorPoint_CollisionTrigger
                 {
                     // A bark needs the triggering Entity. Without one, nothing happens: no lock
                     // and no walk back.
-                    Entity ent_call = obj as Entity;
+                    Entity entity = obj as Entity;
 
-                    if (ent_call != null)
+                    if (entity != null)
                     {
-                        ent_call.SetBark(StartConversationName, DialogueEntryId, ConversationDuration, ConversationBarkRestartIfPlaying, ConversationHideOnClick);
+                        entity.SetBark(StartConversationName, DialogueEntryId, ConversationDuration, ConversationBarkRestartIfPlaying, ConversationHideOnClick);
                         Main.Instance.GameManager.LevelManager.InputConstraints_SetRequest(gameObject, new InputConstraints(InputConstraints.ConstraintScopeEnum.InvokingObj, true, true, true));
 
                         // A bark does not wait; the walk back starts at once while the bark is
