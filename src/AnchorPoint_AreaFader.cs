@@ -58,15 +58,15 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
                 Spine.Unity.SkeletonAnimation anm = renderer.GetComponent<Spine.Unity.SkeletonAnimation>();
                 Entity ent = renderer.GetComponent<Entity>();
                 Color color = new Color();
-                SpriteRenderer spr_rend = renderer as SpriteRenderer;
+                SpriteRenderer spriteRenderer = renderer as SpriteRenderer;
 
                 // Materials without a _Color property are left unchanged unless they are a sprite,
                 // a skeleton or an Entity.
                 bool withAlpha = renderer.material.HasProperty("_Color");
 
-                if (spr_rend != null)
+                if (spriteRenderer != null)
                 {
-                    color = new Color(spr_rend.color.r, spr_rend.color.g, spr_rend.color.b, spr_rend.color.a);
+                    color = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, spriteRenderer.color.a);
                 }
                 else if (withAlpha)
                 {
@@ -98,9 +98,9 @@ public class AnchorPoint_AreaFader : AnchorPoint_CollisionTrigger
                 {
                      anm.Skeleton.SetColor(color);
                 }
-                else if (spr_rend != null)
+                else if (spriteRenderer != null)
                 {
-                    spr_rend.color = color;
+                    spriteRenderer.color = color;
                 }
                 else if (withAlpha)
                 {
