@@ -109,8 +109,8 @@ public class EntityManagement_Characters
 	{
 		if (Prefab_PopUpManager != null)
 		{
-			var pum = UnityEngine.Object.Instantiate(Prefab_PopUpManager);
-			pum.transform.SetParent(entity.transform, false);
+			var popUpManager = UnityEngine.Object.Instantiate(Prefab_PopUpManager);
+			popUpManager.transform.SetParent(entity.transform, false);
 		}
 	}
 
