@@ -455,10 +455,10 @@ public abstract class Entity : MonoBehaviour, IDebugable
 		Vector3 rPos = position;
         if ( mainCollider != null && onGround )
         {
-            RaycastHit2D rh = Physics2D.Raycast(position, Vector3.down);
-            if (rh.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(position, Vector3.down);
+            if (hit.collider != null)
             {
-                rPos = rh.point;
+                rPos = hit.point;
             }
 		}
 
