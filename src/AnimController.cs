@@ -150,7 +150,7 @@ public class AnimController : MonoBehaviour
     public class AnimStateMachineGroup
     {
         [NonSerialized] private StateConfig linkedStateConfig;
-        [NonSerialized] private StateMachineBase linkesStateMachine;
+        [NonSerialized] private StateMachineBase linkedStateMachine;
 
         public enum AnimSelectionModeEnum
         {
@@ -185,8 +185,8 @@ public class AnimController : MonoBehaviour
         public void Init(StateConfig sc)
         {
             linkedStateConfig = sc;
-            linkesStateMachine = sc.LinkedStateMachine;
-            linkesStateMachine.LinkedEntity.AddAnimStateMachineGroupToDict(this);
+            linkedStateMachine = sc.LinkedStateMachine;
+            linkedStateMachine.LinkedEntity.AddAnimStateMachineGroupToDict(this);
         }
 
         public bool EvaluateCondition()
@@ -233,7 +233,7 @@ public class AnimController : MonoBehaviour
     {
         DEBUG.Log(DEBUG.TypeEnum.Anims, "(<b>" + this.name + "</b>) AnimStateClipFinished: " + anm, linkedEntity, false, null, false);
 
-        eventManager.Broadcast<AnimEventsEnum, AnimStateMachineEnum>(0, AnimEventsEnum.AnimClipFinished, anm);
+        eventManager.Broadcast<AnimEventsEnum, AnimStateMachineEnum>((int)AnimEventsEnum.AnimClipFinished, AnimEventsEnum.AnimClipFinished, anm);
     }
 
     public AnimStateMachineEnum GetCurrentAnimState()

@@ -455,12 +455,10 @@ public abstract class Entity : MonoBehaviour, IDebugable
 		Vector3 rPos = position;
         if ( mainCollider != null && onGround )
         {
-            RaycastHit2D rh = Physics2D.Raycast(position, Vector3.down);
-            if (rh.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(position, Vector3.down);
+            if (hit.collider != null)
             {
-                CapsuleCollider2D cc = mainCollider as CapsuleCollider2D;
-
-                rPos = rh.point;
+                rPos = hit.point;
             }
 		}
 
@@ -619,11 +617,10 @@ public abstract class Entity : MonoBehaviour, IDebugable
 
 	protected bool checkFillColorSupported()
 	{
-		bool fcs = false;
 		if (MainMeshRenderer != null)
 			return MainMeshRenderer.material.HasProperty("_Color");
 
-		return fcs;
+		return false;
 	}
 
 	/// <summary>
