@@ -643,9 +643,9 @@ public class CommandsDispatching : MonoBehaviour
     {
         // The cast throws when the object is not a GameObject, so the null check only covers a
         // null object; toParent must not be null.
-        GameObject dragObj = gameObject != null ? (GameObject)gameObject : null;
+        GameObject targetObj = gameObject != null ? (GameObject)gameObject : null;
 
-        if (dragObj != null)
+        if (targetObj != null)
         {
             Transform transf = ((GameObject)gameObject).transform;
             if (transf != null)
@@ -692,8 +692,7 @@ public class CommandsDispatching : MonoBehaviour
     {
         // Only the first value of the variable is read; a variable with no values would throw
         // here.
-        bool retVal = Main.Instance.GameManager.GameProgressManager.GetVariable(var).Values[0].BoolValue;
-        return retVal;
+        return Main.Instance.GameManager.GameProgressManager.GetVariable(var).Values[0].BoolValue;
     }
 
     public virtual void GameProgress_SetVariable_Number(GameProgressManagement.VariableEnum var, float value, bool evaluate)
@@ -942,7 +941,7 @@ public class CommandsDispatching : MonoBehaviour
     {
         // Enum values 0 and 1 are never treated as the current main character and always return
         // false.
-        if ((int)charName > 1)
+        if (charName > EntityManagement_Characters.CharactersNameEnum.CURRENT)
         {
             return (charName == Main.Instance.GameManager.EntityManager.Characters.CurrentMainCharacter.NameFromEnum);
         }
@@ -1352,9 +1351,9 @@ public class CommandsDispatching : MonoBehaviour
                 // nothing.
                 if (count == blenderTrackIndex)
                 {
-                    TimelineTransformBlenderTrack blenderToDebug = pbin.sourceObject as TimelineTransformBlenderTrack;
+                    TimelineTransformBlenderTrack blenderTrack = pbin.sourceObject as TimelineTransformBlenderTrack;
 
-                    blenderToDebug.IsDisabled = !enabled;
+                    blenderTrack.IsDisabled = !enabled;
                     break;
                 }
                 ++count;
@@ -1468,17 +1467,17 @@ public class CommandsDispatching : MonoBehaviour
 
     public virtual void UI_AnimatedFramesTimelineClipSet(UnityEngine.Object typeWriterObj, EzEvent ezEvent, float timeScale)
     {
-        GuiUiFrameAnimation typeWriter = ((GameObject)typeWriterObj).GetComponent<GuiUiFrameAnimation>();
+        GuiUiFrameAnimation frameAnimation = ((GameObject)typeWriterObj).GetComponent<GuiUiFrameAnimation>();
         // Same normalized progress as the typewriter, then scaled, so 0.5 through the clip with
         // timeScale 2 sets normalized time 1.0.
         float timeOffset = (float)(ezEvent.LinkedEzClip.LinkedTimelineClip.ToLocalTime(ezEvent.LinkedPlayableDirector.time) / ezEvent.LinkedEzClip.LinkedTimelineClip.duration);
-        typeWriter.SetNormalizedTime(timeOffset * timeScale);
+        frameAnimation.SetNormalizedTime(timeOffset * timeScale);
     }
 
     public virtual void UI_AnimatedFramesSetFrame(UnityEngine.Object typeWriterObj, int frameIndex)
     {
-        GuiUiFrameAnimation typeWriter = ((GameObject)typeWriterObj).GetComponent<GuiUiFrameAnimation>();
-        typeWriter.CurFrame = frameIndex;
+        GuiUiFrameAnimation frameAnimation = ((GameObject)typeWriterObj).GetComponent<GuiUiFrameAnimation>();
+        frameAnimation.CurFrame = frameIndex;
     }
     #endregion
     #region VirtualCamera
