@@ -459,10 +459,10 @@ public class CutSceneRythmGame : CutSceneBase
             // back to the pool later through the dispose callback.
             for (var i = 0; i < Container_NotesPlaying.childCount; i++)
             {
-                var note = Container_NotesPlaying.GetChild(i).GetComponent<RythmNoteTapZone>();
-                if (note != null)
+                var tapZone = Container_NotesPlaying.GetChild(i).GetComponent<RythmNoteTapZone>();
+                if (tapZone != null)
                 {
-                    note.StartDestroy();
+                    tapZone.StartDestroy();
                 }
             }
         }
@@ -659,18 +659,18 @@ public class CutSceneRythmGame : CutSceneBase
         }
 
         RythmNoteTapZone finalTappedZone = null;
-        float olderEndTime = 0;
+        float latestEndTime = 0;
         // When zones overlap, the one with the latest EndTime wins, so a single tap scores only
-        // one zone. olderEndTime starts at 0, so a zone whose EndTime is 0 or less is never
+        // one zone. latestEndTime starts at 0, so a zone whose EndTime is 0 or less is never
         // picked.
         for (var i = 0; i < tappedQuantity; i++)
         {
             var tapZone = tappedZonesArr[i];
 
-            if (tapZone.EndTime > olderEndTime)
+            if (tapZone.EndTime > latestEndTime)
             {
                 finalTappedZone = tapZone;
-                olderEndTime = tapZone.EndTime;
+                latestEndTime = tapZone.EndTime;
             }
         }
 
