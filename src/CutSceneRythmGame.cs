@@ -127,14 +127,12 @@ public class CutSceneRythmGame : CutSceneBase
 
             void onNoteDisposed(object o, EventArgs args)
             {
-                RythmNote note = o as RythmNote;
-                Push(note);
+                Push(o as RythmNote);
             }
 
             void onTapZoneDisposed(object o, EventArgs args)
             {
-                RythmNoteTapZone tapZone = o as RythmNoteTapZone;
-                Push(tapZone);
+                Push(o as RythmNoteTapZone);
             }
 
             RythmNote createNote(RythmNoteTypeEnum noteType)
@@ -180,8 +178,7 @@ public class CutSceneRythmGame : CutSceneBase
 
                 for (var i = 0; i < Sequences.Length; i++)
                 {
-                    Sequence sequence = Sequences[i];
-                    sequence.Init(this, i);
+                    Sequences[i].Init(this, i);
                 }
             }
 
@@ -191,8 +188,7 @@ public class CutSceneRythmGame : CutSceneBase
 
                 for (var i = 0; i < Sequences.Length; i++)
                 {
-                    Sequence sequence = Sequences[i];
-                    sequence.Unlocked = false;
+                    Sequences[i].Unlocked = false;
                 }
             }
 
@@ -250,8 +246,7 @@ public class CutSceneRythmGame : CutSceneBase
 
             public void BeginSequence(int index)
             {
-                Sequence sequence = GetSequence(index);
-                sequence.Begin();
+                GetSequence(index).Begin();
             }
 
             public bool HasFinished()
