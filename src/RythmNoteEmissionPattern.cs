@@ -23,8 +23,7 @@ public class RythmNoteEmissionPattern : MonoBehaviour
 
         for (int i = 0; i < coupleGroups.Length; i++)
         {
-            RythmNoteEmissionCoupleGroup group = coupleGroups[i];
-            group.Init(this);
+            coupleGroups[i].Init(this);
 
         }
 
