@@ -71,10 +71,9 @@ public class CutScenesManagement
     /////////////////////////////////////////////////////////////////////////
     private void onCutsceneFinish(System.Object sender, EventArgs e)
     {
-        var curSceneFinish = sender as CutSceneBase;
         // Removes only one entry; sender is null if the event was raised by something other than a
         // CutSceneBase.
-        runningCutScenes.Remove(curSceneFinish);
+        runningCutScenes.Remove(sender as CutSceneBase);
     }
 
     /////////////////////////////////////////////////////////////////////////
