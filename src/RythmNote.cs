@@ -98,16 +98,16 @@ public class RythmNote : MonoBehaviour
 
         // Both endpoints are converted into the parent's space because Update moves the note in
         // localPosition.
-        Vector3 deltaInParent = transform.parent.InverseTransformPoint(startWorldPos);
+        Vector3 startInParent = transform.parent.InverseTransformPoint(startWorldPos);
 
-        Vector3 endDeltaInParent = transform.parent.InverseTransformPoint(destWorldPos);
+        Vector3 endInParent = transform.parent.InverseTransformPoint(destWorldPos);
 
-        transform.localPosition = startLocalPosition = deltaInParent;
+        transform.localPosition = startLocalPosition = startInParent;
 
-        endLocalPosition = endDeltaInParent;
+        endLocalPosition = endInParent;
         // This is the direction of travel. Update turns it into a perpendicular offset of unit
         // length.
-        originalDeltaNormToTarget = (endDeltaInParent - deltaInParent).normalized;
+        originalDeltaNormToTarget = (endInParent - startInParent).normalized;
 
         // The gradient and its keys are copies, so the changed key is written back to the trail.
         Gradient trailGradient = Trail.colorGradient;
@@ -149,7 +149,7 @@ public class RythmNote : MonoBehaviour
 
         float transNormalizedTime = normalizedTime;
 
-        Vector3 t = Vector3.LerpUnclamped(startLocalPosition, endLocalPosition, normalizedTime);
+        Vector3 pathPosition = Vector3.LerpUnclamped(startLocalPosition, endLocalPosition, normalizedTime);
 
         if (isDestroying)
         {
@@ -178,7 +178,7 @@ public class RythmNote : MonoBehaviour
         Trail.material.SetColor("_TintColor", new Color(1, 1, 1, trailAlpha));
         Vector3 sinusDelta = new Vector3(originalDeltaNormToTarget.y, -originalDeltaNormToTarget.x, 0);
 
-        transform.localPosition = t + sinusDelta;
+        transform.localPosition = pathPosition + sinusDelta;
     }
 
     /// <summary>
