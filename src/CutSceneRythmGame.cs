@@ -127,14 +127,12 @@ public class CutSceneRythmGame : CutSceneBase
 
             void onNoteDisposed(object o, EventArgs args)
             {
-                RythmNote note = o as RythmNote;
-                Push(note);
+                Push(o as RythmNote);
             }
 
             void onTapZoneDisposed(object o, EventArgs args)
             {
-                RythmNoteTapZone tapZone = o as RythmNoteTapZone;
-                Push(tapZone);
+                Push(o as RythmNoteTapZone);
             }
 
             RythmNote createNote(RythmNoteTypeEnum noteType)
@@ -180,8 +178,7 @@ public class CutSceneRythmGame : CutSceneBase
 
                 for (var i = 0; i < Sequences.Length; i++)
                 {
-                    Sequence sequence = Sequences[i];
-                    sequence.Init(this, i);
+                    Sequences[i].Init(this, i);
                 }
             }
 
@@ -191,8 +188,7 @@ public class CutSceneRythmGame : CutSceneBase
 
                 for (var i = 0; i < Sequences.Length; i++)
                 {
-                    Sequence sequence = Sequences[i];
-                    sequence.Unlocked = false;
+                    Sequences[i].Unlocked = false;
                 }
             }
 
@@ -250,8 +246,7 @@ public class CutSceneRythmGame : CutSceneBase
 
             public void BeginSequence(int index)
             {
-                Sequence sequence = GetSequence(index);
-                sequence.Begin();
+                GetSequence(index).Begin();
             }
 
             public bool HasFinished()
@@ -459,10 +454,10 @@ public class CutSceneRythmGame : CutSceneBase
             // back to the pool later through the dispose callback.
             for (var i = 0; i < Container_NotesPlaying.childCount; i++)
             {
-                var note = Container_NotesPlaying.GetChild(i).GetComponent<RythmNoteTapZone>();
-                if (note != null)
+                var tapZone = Container_NotesPlaying.GetChild(i).GetComponent<RythmNoteTapZone>();
+                if (tapZone != null)
                 {
-                    note.StartDestroy();
+                    tapZone.StartDestroy();
                 }
             }
         }
@@ -659,18 +654,18 @@ public class CutSceneRythmGame : CutSceneBase
         }
 
         RythmNoteTapZone finalTappedZone = null;
-        float olderEndTime = 0;
+        float latestEndTime = 0;
         // When zones overlap, the one with the latest EndTime wins, so a single tap scores only
-        // one zone. olderEndTime starts at 0, so a zone whose EndTime is 0 or less is never
+        // one zone. latestEndTime starts at 0, so a zone whose EndTime is 0 or less is never
         // picked.
         for (var i = 0; i < tappedQuantity; i++)
         {
             var tapZone = tappedZonesArr[i];
 
-            if (tapZone.EndTime > olderEndTime)
+            if (tapZone.EndTime > latestEndTime)
             {
                 finalTappedZone = tapZone;
-                olderEndTime = tapZone.EndTime;
+                latestEndTime = tapZone.EndTime;
             }
         }
 
