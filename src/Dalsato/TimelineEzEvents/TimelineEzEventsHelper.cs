@@ -68,8 +68,8 @@ namespace Dalsato.TimelineEzEvents
                         {
                             if (timelineClip.asset != null)
                             {
-                                TimelineEzEventsClip cip = timelineClip.asset as TimelineEzEventsClip;
-                                if (cip != null && cip == ezClip)
+                                TimelineEzEventsClip clipAsset = timelineClip.asset as TimelineEzEventsClip;
+                                if (clipAsset != null && clipAsset == ezClip)
                                 {
                                     return timelineClip;
                                 }
