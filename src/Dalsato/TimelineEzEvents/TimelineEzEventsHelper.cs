@@ -458,7 +458,7 @@ namespace Dalsato.TimelineEzEvents
 
             if (!string.IsNullOrEmpty(methodNameStruct.MethodNameNoArgs))
             {
-                int closestNameLength = int.MaxValue;
+                int closestNameDistance = int.MaxValue;
                 foreach (BehaviourMethodData bmd in behaviourMethodDataList)
                 {
                     foreach (MethodInfo methodInfo in bmd.MethodInfos)
@@ -466,18 +466,18 @@ namespace Dalsato.TimelineEzEvents
                         // Uses the same "Type.Method" format as the saved key, so the distances
                         // compare like with like.
                         string methodNameFullNoArgs = methodInfo.DeclaringType.ToString() + "." + methodInfo.Name;
-                        int value2 = stringLevenshteinDistanceCompute(methodNameStruct.MethodNameNoArgs, methodNameFullNoArgs);
-                        if (value2 < closestNameLength)
+                        int distance = stringLevenshteinDistanceCompute(methodNameStruct.MethodNameNoArgs, methodNameFullNoArgs);
+                        if (distance < closestNameDistance)
                         {
                             closestName = methodNameFullNoArgs;
-                            closestNameLength = value2;
+                            closestNameDistance = distance;
                         }
                     }
                 }
 
                 if (!string.IsNullOrEmpty(closestName))
                 {
-                    int closestArgsLength = int.MaxValue;
+                    int closestArgsDistance = int.MaxValue;
                     foreach (BehaviourMethodData bmd in behaviourMethodDataList)
                     {
                         foreach (MethodInfo methodInfo in bmd.MethodInfos)
@@ -486,11 +486,11 @@ namespace Dalsato.TimelineEzEvents
                             if (methodNameFullNoArgs == closestName)
                             {
                                 string argsCsv = methodInfo.GetParamatersAsCSV();
-                                int value2 = stringLevenshteinDistanceCompute(methodNameStruct.ArgumentsCSV, argsCsv);
-                                if (value2 < closestArgsLength)
+                                int distance = stringLevenshteinDistanceCompute(methodNameStruct.ArgumentsCSV, argsCsv);
+                                if (distance < closestArgsDistance)
                                 {
                                     closestArgs = argsCsv;
-                                    closestArgsLength = value2;
+                                    closestArgsDistance = distance;
                                 }
                             }
                         }
