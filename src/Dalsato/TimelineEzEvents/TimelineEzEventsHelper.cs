@@ -301,7 +301,7 @@ namespace Dalsato.TimelineEzEvents
             // When noArguments is true, only methods with at least one parameter pass. When
             // properties is false, special-name methods such as property accessors and operators
             // are excluded. Every parameter type must also pass IsArgOfSupportedType.
-            Func<MethodInfo, bool> chk = delegate (MethodInfo x)
+            Func<MethodInfo, bool> isSuitable = delegate (MethodInfo x)
             {
                 return (returnType == null || x.ReturnType == returnType) && (!noArguments || x.GetParameters().Count() > 0) && (properties || !x.IsSpecialName) && TimelineEzEventsInvocationManagement.IsArgOfSupportedType(x.GetParameters());
             };
@@ -317,7 +317,7 @@ namespace Dalsato.TimelineEzEvents
                     {
                         // The Static flag is added only on request. Without baseMethods,
                         // DeclaredOnly hides inherited methods such as those of MonoBehaviour.
-                        List<MethodInfo> suitableMethods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | (staticMethods ? BindingFlags.Static : BindingFlags.Default) | (!baseMethods ? BindingFlags.DeclaredOnly : BindingFlags.Default)).Where(chk).ToList();
+                        List<MethodInfo> suitableMethods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | (staticMethods ? BindingFlags.Static : BindingFlags.Default) | (!baseMethods ? BindingFlags.DeclaredOnly : BindingFlags.Default)).Where(isSuitable).ToList();
                         if (suitableMethods.Count > 0)
                         {
                             list.Add(new BehaviourMethodData(component, suitableMethods));
