@@ -810,10 +810,10 @@ namespace Dalsato.TimelineEzEvents
 
         public static T ToType<T>(this string input)
         {
-            Type convertionType = typeof(T);
+            Type conversionType = typeof(T);
 
             // String input comes back unchanged, including null and empty.
-            if (convertionType == typeof(string))
+            if (conversionType == typeof(string))
             {
                 return (T)(object)input;
             }
@@ -823,33 +823,33 @@ namespace Dalsato.TimelineEzEvents
                 // throws from Parse.
                 if (!string.IsNullOrEmpty(input))
                 {
-                    if (convertionType == typeof(float))
+                    if (conversionType == typeof(float))
                     {
                         // Parse uses the current culture, so decimal separators follow the machine
                         // settings.
                         return (T)(object)float.Parse(input);
                     }
-                    else if (convertionType == typeof(double))
+                    else if (conversionType == typeof(double))
                     {
                         return (T)(object)double.Parse(input);
                     }
-                    else if (convertionType == typeof(uint))
+                    else if (conversionType == typeof(uint))
                     {
                         return (T)(object)uint.Parse(input);
                     }
-                    else if (convertionType == typeof(int))
+                    else if (conversionType == typeof(int))
                     {
                         return (T)(object)int.Parse(input);
                     }
-                    else if (convertionType == typeof(long))
+                    else if (conversionType == typeof(long))
                     {
                         return (T)(object)long.Parse(input);
                     }
-                    else if (convertionType == typeof(bool))
+                    else if (conversionType == typeof(bool))
                     {
                         return (T)(object)bool.Parse(input);
                     }
-                    else if (convertionType == typeof(Vector2))
+                    else if (conversionType == typeof(Vector2))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -863,7 +863,7 @@ namespace Dalsato.TimelineEzEvents
                             }
                         }
                     }
-                    else if (convertionType == typeof(Vector3))
+                    else if (conversionType == typeof(Vector3))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -875,7 +875,7 @@ namespace Dalsato.TimelineEzEvents
                         }
                         
                     }
-                    else if (convertionType == typeof(Vector4))
+                    else if (conversionType == typeof(Vector4))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -886,7 +886,7 @@ namespace Dalsato.TimelineEzEvents
                             }
                         }
                     }
-                    else if (convertionType == typeof(Color))
+                    else if (conversionType == typeof(Color))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
