@@ -269,8 +269,7 @@ namespace Dalsato.TimelineEzEvents
             {
                 int start = text.IndexOf(delA, offset) + delA.Length;
                 int end = text.IndexOf(delB, start);
-                string result = text.Substring(start, end - start);
-                return result;
+                return text.Substring(start, end - start);
             }
             else
             {
