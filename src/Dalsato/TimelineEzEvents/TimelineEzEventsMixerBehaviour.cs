@@ -35,7 +35,7 @@ namespace Dalsato.TimelineEzEvents
         {
             base.ProcessFrame(playableTrack, info, playerData);
 
-            TimelineEzEventsBehaviour workingBeaviour = null;
+            TimelineEzEventsBehaviour workingBehaviour = null;
 
             if (TimeJumpNewLastClipIndex.HasValue)
             {
@@ -53,11 +53,11 @@ namespace Dalsato.TimelineEzEvents
             TimeJumpNewLastClipIndex = null;
 
             // search for working behaviour
-            workingBeaviour = handleSkippedClips(director.time, false, playableTrack, info);
+            workingBehaviour = handleSkippedClips(director.time, false, playableTrack, info);
 
-            if (workingBeaviour != null)
+            if (workingBehaviour != null)
             {
-                InvokeClipEvents(workingBeaviour, info);
+                InvokeClipEvents(workingBehaviour, info);
             }
             else
             {
