@@ -115,12 +115,12 @@ namespace Dalsato.TimelineEzEvents
 
         public bool InvokeClipEvents(TimelineEzEventsBehaviour behaviour, FrameData info)
         {
-            bool isLastClipInvoqued = false;
+            bool isLastClipInvoked = false;
 
             if (Application.isPlaying && director.state == PlayState.Playing && behaviour.EventsContainer.ClipTimeSnap && behaviour.LinkedEzClip.IndexOnTrack != LastInvokedClipIndex)
             {
                 director.time = behaviour.LinkedClip.start;
-                isLastClipInvoqued = true;
+                isLastClipInvoked = true;
 
                 // fix PREVIOUS timeline timestamp after time adjustment
                 for (int t = 0; t < LinkedToTrack.timelineAsset.outputTrackCount; t++)
@@ -156,7 +156,7 @@ namespace Dalsato.TimelineEzEvents
 
             LastInvokedClipIndex = (!TimeJumpNewLastClipIndex.HasValue ? behaviour.LinkedEzClip.IndexOnTrack : TimeJumpNewLastClipIndex.Value);
 
-            return isLastClipInvoqued;
+            return isLastClipInvoked;
         }
     }
 }
