@@ -79,9 +79,7 @@ namespace Dalsato.TimelineEzEvents
                 ezClip.IndexOnTrack = clipCounter;
                 ezClip.LinkedTimelineClip = clip;
 
-                var dn = "Event [" + IndexOnTimeline + "," + clipCounter + "]  (" + ((ezClip.behaviourTemplate.EventsContainer != null && ezClip.behaviourTemplate.EventsContainer.Events != null) ? ezClip.behaviourTemplate.EventsContainer.Events.Length : 0) + ")";
-
-                clip.displayName = dn;
+                clip.displayName = "Event [" + IndexOnTimeline + "," + clipCounter + "]  (" + ((ezClip.behaviourTemplate.EventsContainer != null && ezClip.behaviourTemplate.EventsContainer.Events != null) ? ezClip.behaviourTemplate.EventsContainer.Events.Length : 0) + ")";
 
                 clipCounter++;
             }
