@@ -89,11 +89,11 @@ namespace Dalsato.TimelineEzEvents
 
         public void OnTimeJump(double newTime)
         {
-            var res = TimelineEzEventsHelper.GetPreviousEzClipInTimeline(this, newTime);
+            var previousClip = TimelineEzEventsHelper.GetPreviousEzClipInTimeline(this, newTime);
 
-            if (res != null)
+            if (previousClip != null)
             {
-                MixerBehaviour.TimeJumpNewLastClipIndex = res.IndexOnTrack;
+                MixerBehaviour.TimeJumpNewLastClipIndex = previousClip.IndexOnTrack;
             }
             else
             {
