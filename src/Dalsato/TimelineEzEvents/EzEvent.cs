@@ -320,8 +320,7 @@ namespace Dalsato.TimelineEzEvents
                 {
                     if (director != null && !string.IsNullOrEmpty(Name))
                     {
-                        Object obj = (resolve ? Resolve(director) : ResolvedObj);
-                        director.SetReferenceValue(Name, obj);
+                        director.SetReferenceValue(Name, resolve ? Resolve(director) : ResolvedObj);
                         return true;
                     }
 
