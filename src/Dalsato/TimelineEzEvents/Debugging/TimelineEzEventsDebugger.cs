@@ -74,12 +74,12 @@ namespace Dalsato.TimelineEzEvents.Debugging
 
         public class MethodInvokeEventArg : EventArgs
         {
-            public MethodInfo MethodInf;
+            public MethodInfo MethodInfo;
             public string outputText;
 
             public MethodInvokeEventArg(MethodInfo methodInfo, string output)
             {
-                MethodInf = methodInfo;
+                MethodInfo = methodInfo;
                 outputText = output;
             }
         }
