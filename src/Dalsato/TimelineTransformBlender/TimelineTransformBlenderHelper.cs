@@ -445,8 +445,7 @@ namespace Dalsato.TimelineTransformBlender
     {  
       foreach (var kv in dict)
       {   
-        var blendData = kv.Value;
-        ApplyBlendData(blendData);
+        ApplyBlendData(kv.Value);
       }
     }
     
