@@ -320,8 +320,8 @@ namespace Dalsato.TimelineTransformBlender
                     if( director != null && !(string.IsNullOrEmpty(Name)) )
                     {
                         bool found = false;
-                        Object obj = director.GetReferenceValue( name, out found );
-                        if( found && obj != null )
+                        Object storedObj = director.GetReferenceValue( name, out found );
+                        if( found && storedObj != null )
                         {
                             return true;
                         }
