@@ -68,8 +68,8 @@ namespace Dalsato.TimelineEzEvents
                         {
                             if (timelineClip.asset != null)
                             {
-                                TimelineEzEventsClip cip = timelineClip.asset as TimelineEzEventsClip;
-                                if (cip != null && cip == ezClip)
+                                TimelineEzEventsClip clipAsset = timelineClip.asset as TimelineEzEventsClip;
+                                if (clipAsset != null && clipAsset == ezClip)
                                 {
                                     return timelineClip;
                                 }
@@ -269,8 +269,7 @@ namespace Dalsato.TimelineEzEvents
             {
                 int start = text.IndexOf(delA, offset) + delA.Length;
                 int end = text.IndexOf(delB, start);
-                string result = text.Substring(start, end - start);
-                return result;
+                return text.Substring(start, end - start);
             }
             else
             {
@@ -301,7 +300,7 @@ namespace Dalsato.TimelineEzEvents
             // When noArguments is true, only methods with at least one parameter pass. When
             // properties is false, special-name methods such as property accessors and operators
             // are excluded. Every parameter type must also pass IsArgOfSupportedType.
-            Func<MethodInfo, bool> chk = delegate (MethodInfo x)
+            Func<MethodInfo, bool> isSuitable = delegate (MethodInfo x)
             {
                 return (returnType == null || x.ReturnType == returnType) && (!noArguments || x.GetParameters().Count() > 0) && (properties || !x.IsSpecialName) && TimelineEzEventsInvocationManagement.IsArgOfSupportedType(x.GetParameters());
             };
@@ -317,7 +316,7 @@ namespace Dalsato.TimelineEzEvents
                     {
                         // The Static flag is added only on request. Without baseMethods,
                         // DeclaredOnly hides inherited methods such as those of MonoBehaviour.
-                        List<MethodInfo> suitableMethods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | (staticMethods ? BindingFlags.Static : BindingFlags.Default) | (!baseMethods ? BindingFlags.DeclaredOnly : BindingFlags.Default)).Where(chk).ToList();
+                        List<MethodInfo> suitableMethods = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | (staticMethods ? BindingFlags.Static : BindingFlags.Default) | (!baseMethods ? BindingFlags.DeclaredOnly : BindingFlags.Default)).Where(isSuitable).ToList();
                         if (suitableMethods.Count > 0)
                         {
                             list.Add(new BehaviourMethodData(component, suitableMethods));
@@ -458,7 +457,7 @@ namespace Dalsato.TimelineEzEvents
 
             if (!string.IsNullOrEmpty(methodNameStruct.MethodNameNoArgs))
             {
-                int closestNameLength = int.MaxValue;
+                int closestNameDistance = int.MaxValue;
                 foreach (BehaviourMethodData bmd in behaviourMethodDataList)
                 {
                     foreach (MethodInfo methodInfo in bmd.MethodInfos)
@@ -466,18 +465,18 @@ namespace Dalsato.TimelineEzEvents
                         // Uses the same "Type.Method" format as the saved key, so the distances
                         // compare like with like.
                         string methodNameFullNoArgs = methodInfo.DeclaringType.ToString() + "." + methodInfo.Name;
-                        int value2 = stringLevenshteinDistanceCompute(methodNameStruct.MethodNameNoArgs, methodNameFullNoArgs);
-                        if (value2 < closestNameLength)
+                        int distance = stringLevenshteinDistanceCompute(methodNameStruct.MethodNameNoArgs, methodNameFullNoArgs);
+                        if (distance < closestNameDistance)
                         {
                             closestName = methodNameFullNoArgs;
-                            closestNameLength = value2;
+                            closestNameDistance = distance;
                         }
                     }
                 }
 
                 if (!string.IsNullOrEmpty(closestName))
                 {
-                    int closestArgsLength = int.MaxValue;
+                    int closestArgsDistance = int.MaxValue;
                     foreach (BehaviourMethodData bmd in behaviourMethodDataList)
                     {
                         foreach (MethodInfo methodInfo in bmd.MethodInfos)
@@ -486,11 +485,11 @@ namespace Dalsato.TimelineEzEvents
                             if (methodNameFullNoArgs == closestName)
                             {
                                 string argsCsv = methodInfo.GetParamatersAsCSV();
-                                int value2 = stringLevenshteinDistanceCompute(methodNameStruct.ArgumentsCSV, argsCsv);
-                                if (value2 < closestArgsLength)
+                                int distance = stringLevenshteinDistanceCompute(methodNameStruct.ArgumentsCSV, argsCsv);
+                                if (distance < closestArgsDistance)
                                 {
                                     closestArgs = argsCsv;
-                                    closestArgsLength = value2;
+                                    closestArgsDistance = distance;
                                 }
                             }
                         }
@@ -810,10 +809,10 @@ namespace Dalsato.TimelineEzEvents
 
         public static T ToType<T>(this string input)
         {
-            Type convertionType = typeof(T);
+            Type conversionType = typeof(T);
 
             // String input comes back unchanged, including null and empty.
-            if (convertionType == typeof(string))
+            if (conversionType == typeof(string))
             {
                 return (T)(object)input;
             }
@@ -823,33 +822,33 @@ namespace Dalsato.TimelineEzEvents
                 // throws from Parse.
                 if (!string.IsNullOrEmpty(input))
                 {
-                    if (convertionType == typeof(float))
+                    if (conversionType == typeof(float))
                     {
                         // Parse uses the current culture, so decimal separators follow the machine
                         // settings.
                         return (T)(object)float.Parse(input);
                     }
-                    else if (convertionType == typeof(double))
+                    else if (conversionType == typeof(double))
                     {
                         return (T)(object)double.Parse(input);
                     }
-                    else if (convertionType == typeof(uint))
+                    else if (conversionType == typeof(uint))
                     {
                         return (T)(object)uint.Parse(input);
                     }
-                    else if (convertionType == typeof(int))
+                    else if (conversionType == typeof(int))
                     {
                         return (T)(object)int.Parse(input);
                     }
-                    else if (convertionType == typeof(long))
+                    else if (conversionType == typeof(long))
                     {
                         return (T)(object)long.Parse(input);
                     }
-                    else if (convertionType == typeof(bool))
+                    else if (conversionType == typeof(bool))
                     {
                         return (T)(object)bool.Parse(input);
                     }
-                    else if (convertionType == typeof(Vector2))
+                    else if (conversionType == typeof(Vector2))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -863,7 +862,7 @@ namespace Dalsato.TimelineEzEvents
                             }
                         }
                     }
-                    else if (convertionType == typeof(Vector3))
+                    else if (conversionType == typeof(Vector3))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -875,7 +874,7 @@ namespace Dalsato.TimelineEzEvents
                         }
                         
                     }
-                    else if (convertionType == typeof(Vector4))
+                    else if (conversionType == typeof(Vector4))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {
@@ -886,7 +885,7 @@ namespace Dalsato.TimelineEzEvents
                             }
                         }
                     }
-                    else if (convertionType == typeof(Color))
+                    else if (conversionType == typeof(Color))
                     {
                         if (!string.IsNullOrEmpty(input))
                         {

@@ -35,7 +35,7 @@ namespace Dalsato.TimelineEzEvents
         {
             base.ProcessFrame(playableTrack, info, playerData);
 
-            TimelineEzEventsBehaviour workingBeaviour = null;
+            TimelineEzEventsBehaviour workingBehaviour = null;
 
             if (TimeJumpNewLastClipIndex.HasValue)
             {
@@ -53,11 +53,11 @@ namespace Dalsato.TimelineEzEvents
             TimeJumpNewLastClipIndex = null;
 
             // search for working behaviour
-            workingBeaviour = handleSkippedClips(director.time, false, playableTrack, info);
+            workingBehaviour = handleSkippedClips(director.time, false, playableTrack, info);
 
-            if (workingBeaviour != null)
+            if (workingBehaviour != null)
             {
-                InvokeClipEvents(workingBeaviour, info);
+                InvokeClipEvents(workingBehaviour, info);
             }
             else
             {
@@ -115,12 +115,12 @@ namespace Dalsato.TimelineEzEvents
 
         public bool InvokeClipEvents(TimelineEzEventsBehaviour behaviour, FrameData info)
         {
-            bool isLastClipInvoqued = false;
+            bool isLastClipInvoked = false;
 
             if (Application.isPlaying && director.state == PlayState.Playing && behaviour.EventsContainer.ClipTimeSnap && behaviour.LinkedEzClip.IndexOnTrack != LastInvokedClipIndex)
             {
                 director.time = behaviour.LinkedClip.start;
-                isLastClipInvoqued = true;
+                isLastClipInvoked = true;
 
                 // fix PREVIOUS timeline timestamp after time adjustment
                 for (int t = 0; t < LinkedToTrack.timelineAsset.outputTrackCount; t++)
@@ -156,7 +156,7 @@ namespace Dalsato.TimelineEzEvents
 
             LastInvokedClipIndex = (!TimeJumpNewLastClipIndex.HasValue ? behaviour.LinkedEzClip.IndexOnTrack : TimeJumpNewLastClipIndex.Value);
 
-            return isLastClipInvoqued;
+            return isLastClipInvoked;
         }
     }
 }

@@ -79,9 +79,7 @@ namespace Dalsato.TimelineEzEvents
                 ezClip.IndexOnTrack = clipCounter;
                 ezClip.LinkedTimelineClip = clip;
 
-                var dn = "Event [" + IndexOnTimeline + "," + clipCounter + "]  (" + ((ezClip.behaviourTemplate.EventsContainer != null && ezClip.behaviourTemplate.EventsContainer.Events != null) ? ezClip.behaviourTemplate.EventsContainer.Events.Length : 0) + ")";
-
-                clip.displayName = dn;
+                clip.displayName = "Event [" + IndexOnTimeline + "," + clipCounter + "]  (" + ((ezClip.behaviourTemplate.EventsContainer != null && ezClip.behaviourTemplate.EventsContainer.Events != null) ? ezClip.behaviourTemplate.EventsContainer.Events.Length : 0) + ")";
 
                 clipCounter++;
             }
@@ -91,11 +89,11 @@ namespace Dalsato.TimelineEzEvents
 
         public void OnTimeJump(double newTime)
         {
-            var res = TimelineEzEventsHelper.GetPreviousEzClipInTimeline(this, newTime);
+            var previousClip = TimelineEzEventsHelper.GetPreviousEzClipInTimeline(this, newTime);
 
-            if (res != null)
+            if (previousClip != null)
             {
-                MixerBehaviour.TimeJumpNewLastClipIndex = res.IndexOnTrack;
+                MixerBehaviour.TimeJumpNewLastClipIndex = previousClip.IndexOnTrack;
             }
             else
             {
