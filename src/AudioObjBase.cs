@@ -11,7 +11,7 @@ public class AudioObjBase : MonoBehaviour
     /// <summary>
     /// Clip length in seconds. A zero value turns off progress tracking in Update.
     /// </summary>
-    protected float clipLenght;
+    protected float clipLength;
     private AudioFader audioFader;
 
     protected float playStartTime;
@@ -73,7 +73,7 @@ public class AudioObjBase : MonoBehaviour
         linkedManager = Main.Instance.AudioManager.GetSoundFxManager();
         source = GetComponent<AudioSource>();
         _volume = source.volume;
-        clipLenght = source.clip.length;
+        clipLength = source.clip.length;
         audioFader = GetComponent<AudioFader>();
         audioFader.Init();
 
@@ -85,7 +85,7 @@ public class AudioObjBase : MonoBehaviour
         linkedManager = manager;
         source = audioSource;
         source.playOnAwake = false;
-        clipLenght = source.clip.length;
+        clipLength = source.clip.length;
 
         audioFader = GetComponent<AudioFader>();
         audioFader.Init();
@@ -227,9 +227,9 @@ public class AudioObjBase : MonoBehaviour
         {
             dispose();
         }
-        else if (clipLenght > 0 && source != null)
+        else if (clipLength > 0 && source != null)
         {
-            float curCroppedNormalizedTime = source.time / clipLenght;
+            float curCroppedNormalizedTime = source.time / clipLength;
 
             // Normalized time going backwards means the clip wrapped around, which counts as one
             // more loop.
