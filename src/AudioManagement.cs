@@ -586,9 +586,7 @@ public class AudioManagement : MonoBehaviour
 
             private AudioObjSoundEffect createAudioObject(AudioConfigurationData.AudioBaseConfiguration conf)
             {
-                AudioObjSoundEffect newGo = AudioObjSoundEffect.Create<AudioObjSoundEffect>(linkedSoundfxManager, conf);
-
-                return newGo;
+                return AudioObjSoundEffect.Create<AudioObjSoundEffect>(linkedSoundfxManager, conf);
             }
         }
     }
