@@ -12,7 +12,7 @@ public class GuiDialogueMobileChatItem : MonoBehaviour {
 
     public float AnimDuration = 2f;
     private float animStartedAtTime;
-    private System.EventHandler eventHandler_AnimFinshed;
+    private System.EventHandler eventHandler_AnimFinished;
 
     private int _curTemplateIndex;
     private int CurTemplateIndex { 
@@ -42,17 +42,17 @@ public class GuiDialogueMobileChatItem : MonoBehaviour {
     }
 
     public void AddListener_AnimFinished(System.EventHandler callBack) {
-        eventHandler_AnimFinshed += callBack;
+        eventHandler_AnimFinished += callBack;
     }
 
     private void Update() {
         // animStartedAtTime starts at 0, so a bubble that is never animated could still fire after
         // AnimDuration; -1 marks the timer as done.
         if (animStartedAtTime > -1f && Time.time - animStartedAtTime >= AnimDuration) {
-            if (eventHandler_AnimFinshed != null) {
-                eventHandler_AnimFinshed(this, null);
+            if (eventHandler_AnimFinished != null) {
+                eventHandler_AnimFinished(this, null);
                 // Listeners are dropped after they fire, so each one is called only once.
-                eventHandler_AnimFinshed = null;
+                eventHandler_AnimFinished = null;
             }
             animStartedAtTime = -1f;
         }
