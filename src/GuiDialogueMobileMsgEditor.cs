@@ -12,7 +12,7 @@ public class GuiDialogueMobileMsgEditor : MonoBehaviour
 	public TMP_Text Text;
 	public float DelayOnFinishedTyping = 1;
 
-	private System.EventHandler<DialogueSystem.EventArgs_MsgEditorFinished> eventHandler_TypeWriterFinshed;
+	private System.EventHandler<DialogueSystem.EventArgs_MsgEditorFinished> eventHandler_TypeWriterFinished;
 	private TypeWriter typeWriter;
 	private bool _isActive;
 
@@ -61,7 +61,7 @@ public class GuiDialogueMobileMsgEditor : MonoBehaviour
 
 	public void AddListener_TypeWriterFinished(System.EventHandler<DialogueSystem.EventArgs_MsgEditorFinished> callBack)
 	{
-		eventHandler_TypeWriterFinshed += callBack;
+		eventHandler_TypeWriterFinished += callBack;
 	}
 
 	public void SetText(string text, int actorId, System.EventHandler<DialogueSystem.EventArgs_MsgEditorFinished> callBack = null)
@@ -98,12 +98,12 @@ public class GuiDialogueMobileMsgEditor : MonoBehaviour
 		// the first frame at or after 11.0.
 		if (finishedTypingAtTime > -1 && Time.time - finishedTypingAtTime >= DelayOnFinishedTyping)
 		{
-			if (eventHandler_TypeWriterFinshed != null)
+			if (eventHandler_TypeWriterFinished != null)
 			{
-				eventHandler_TypeWriterFinshed(this, new DialogueSystem.EventArgs_MsgEditorFinished(actorID));
+				eventHandler_TypeWriterFinished(this, new DialogueSystem.EventArgs_MsgEditorFinished(actorID));
 				// Listeners are one-shot: the whole handler is dropped after firing, so callers
 				// must re-register for every message.
-				eventHandler_TypeWriterFinshed = null;
+				eventHandler_TypeWriterFinished = null;
 			}
 			finishedTypingAtTime = -1;
 		}
