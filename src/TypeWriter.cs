@@ -41,7 +41,7 @@ public class TypeWriter : MonoBehaviour {
 
     public string DialogueConversationName;
     public int DialogueConversationEntryId;
-    TMP_TextInfo textMeshPropTextInfo;
+    TMP_TextInfo textMeshProTextInfo;
 
     #region Unity Functions
 
@@ -112,7 +112,7 @@ public class TypeWriter : MonoBehaviour {
             textMeshProTextComponent.SetText(text, true);
             // Cached text info is what CurLetterPos uses to find the last character and detect the
             // end.
-            textMeshPropTextInfo = textMeshProTextComponent.GetTextInfo(text);
+            textMeshProTextInfo = textMeshProTextComponent.GetTextInfo(text);
         }
     }
 
@@ -160,11 +160,11 @@ public class TypeWriter : MonoBehaviour {
             else {
                 // TMP keeps the full text and only limits how many characters are visible.
                 textMeshProTextComponent.maxVisibleCharacters = value;
-                if (textMeshPropTextInfo != null && textMeshPropTextInfo.characterCount > 0) {
-                    if (value >= textMeshPropTextInfo.characterCount) {
+                if (textMeshProTextInfo != null && textMeshProTextInfo.characterCount > 0) {
+                    if (value >= textMeshProTextInfo.characterCount) {
                         // Clamped to the last character so the positioning below indexes
                         // characterInfo safely; the finished event fires once and is then cleared.
-                        value = textMeshPropTextInfo.characterCount - 1;
+                        value = textMeshProTextInfo.characterCount - 1;
                         if (eventHandler_finished != null) {
                             eventHandler_finished.Invoke(this, null);
                             eventHandler_finished = null;
@@ -172,11 +172,11 @@ public class TypeWriter : MonoBehaviour {
                     }
 
                     if (PositionHelper != null) {
-                        TMP_CharacterInfo characterInfo = textMeshPropTextInfo.characterInfo[value];
+                        TMP_CharacterInfo characterInfo = textMeshProTextInfo.characterInfo[value];
                         Vector3 currentCharPosition = characterInfo.topLeft;
                         // Uses the line's top instead of the glyph's top, so the helper stays
                         // level across characters of different heights.
-                        currentCharPosition.y = textMeshPropTextInfo.lineInfo[characterInfo.lineNumber].lineExtents.max.y;
+                        currentCharPosition.y = textMeshProTextInfo.lineInfo[characterInfo.lineNumber].lineExtents.max.y;
 
                         PositionHelper.transform.position = rectTransform.TransformPoint(currentCharPosition);
                     }
