@@ -94,12 +94,12 @@ public class TypeWriter : MonoBehaviour {
         isPlaying = true;
     }
 
-    public void Clear(string bankText = "")
+    public void Clear(string blankText = "")
     {
-        // Resets the source text as well, so later letter reveals show bankText rather than the
+        // Resets the source text as well, so later letter reveals show blankText rather than the
         // old text.
-        OriginalText = bankText;
-        SetImmediateText(bankText);
+        OriginalText = blankText;
+        SetImmediateText(blankText);
         CurLetterPos = 0;
     }    
 
