@@ -145,15 +145,13 @@ public class TypeWriter : MonoBehaviour {
             if (uiTextComponent != null) {
                 // Substring throws if value exceeds OriginalText.Length; Update stops at that
                 // length.
-                string sub = OriginalText.Substring(0, value);
-                uiTextComponent.text = sub;
+                uiTextComponent.text = OriginalText.Substring(0, value);
 
                 if (PositionHelper != null) {
                     UICharInfo[] characters = cachedTextGenerator.GetCharactersArray();
                     if (characters.Length > 0) {
-                        Vector3 worldPos = characters[characters.Length - 1].cursorPos;
-                        Vector3 convertPos = Helpers.UiTextCharGetWorldPosition(rectTransform, cachedTextGenerator, worldPos);
-                        PositionHelper.transform.position = convertPos;
+                        Vector3 cursorPos = characters[characters.Length - 1].cursorPos;
+                        PositionHelper.transform.position = Helpers.UiTextCharGetWorldPosition(rectTransform, cachedTextGenerator, cursorPos);
                     }
                 }
             }
