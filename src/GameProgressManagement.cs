@@ -315,9 +315,9 @@ public class GameProgressManagement : CommandsDispatching
             // GameData, RythmGame and GameResponsesPercentage survive this reset even when not
             // Permanent. DoReset() uses its default length of 1, so every reset variable ends with
             // a single fresh value.
-            foreach (var varr in currentDictionary) {
-                if (varr.Key == VariableEnum.GameData || varr.Key == VariableEnum.RythmGame || varr.Key == VariableEnum.GameResponsesPercentage) continue;
-                if (varr.Value.Permanent == false) varr.Value.DoReset();
+            foreach (var kvp in currentDictionary) {
+                if (kvp.Key == VariableEnum.GameData || kvp.Key == VariableEnum.RythmGame || kvp.Key == VariableEnum.GameResponsesPercentage) continue;
+                if (kvp.Value.Permanent == false) kvp.Value.DoReset();
             }
         }
 
