@@ -322,24 +322,24 @@ public class GameProgressManagement : CommandsDispatching
         }
 
         /// <summary>
-        /// Load never throws outward. If parsing fails or yields nothing, obj stays null and
+        /// Load never throws outward. If parsing fails or yields nothing, loadedDictionary stays null and
         /// progress falls back to defaults through Clear, which also overwrites the stored save.
         /// </summary>
         public void Load() {
-            MyDictionaryCur obj = null;
+            MyDictionaryCur loadedDictionary = null;
 
             //load
             try {
                 var jsonStr = PlayerPrefs.GetString(SaveGameKey);
-                obj = JsonUtility.FromJson<MyDictionaryCur>(jsonStr);
+                loadedDictionary = JsonUtility.FromJson<MyDictionaryCur>(jsonStr);
 
                 foreach (var kvp in defaultDictionary) {
                     // Variables missing from the save get fresh values, sized like their defaults.
-                    if (!obj.ContainsKey(kvp.Key)) {
+                    if (!loadedDictionary.ContainsKey(kvp.Key)) {
                         var pv = new ProgressVariable();
                         pv.Permanent = kvp.Value.Permanent;
                         pv.DoReset(kvp.Value.Values.Length);
-                        obj.Add(kvp.Key, pv);
+                        loadedDictionary.Add(kvp.Key, pv);
                     }
                 }
 
@@ -348,8 +348,8 @@ public class GameProgressManagement : CommandsDispatching
             catch (Exception) { }
 
             //inititalize
-            if (obj != null) {
-                currentDictionary = obj;
+            if (loadedDictionary != null) {
+                currentDictionary = loadedDictionary;
 
                 foreach (var kvp in currentDictionary) {
                     // A saved variable no longer among the defaults is kept as saved.
