@@ -218,8 +218,8 @@ public class GameProgressManagement : CommandsDispatching
         }
 
         public void Evaluate(bool force = false) {
-            for (int g1 = 0; g1 < Groups.Length; g1++) {
-                Groups[g1].Evaluate(force);
+            for (int i = 0; i < Groups.Length; i++) {
+                Groups[i].Evaluate(force);
             }
         }
     }
