@@ -237,7 +237,7 @@ public class DialogueSystem_PhoneChatDialogueUI : DialogueSystem_CustomizedBase 
         foreach (DialogueEntry curEntry in currentConversation.dialogueEntries) {
             // Entries tagged Tag_OnHistory are always shown as past messages, without animation
             // and without being added to the records.
-            if (Field.LookupBool(curEntry.fields, "Tag_OnHistory")) {
+            if (Field.LookupBool(curEntry.fields, GuiManagement.Tag_DialogueEntry_OnHistory)) {
                 instantiateChatItem(getChatItemTemplate(curEntry.ActorID), curEntry, false);
                 filesCount++;
             }
