@@ -302,8 +302,8 @@ public class DialogueSystem_PhoneChatDialogueUI : DialogueSystem_CustomizedBase 
         // response that was just added.
         if (lastInstantiatedDialogueEntry != dialogueEntry) {
             //Instantiate prefab
-            var curGO = Instantiate(MobileChatItemPrefab);
-            curGO.transform.SetParent(MobileMessagesContainer, false);
+            var chatItem = Instantiate(MobileChatItemPrefab);
+            chatItem.transform.SetParent(MobileMessagesContainer, false);
 
             //Get image if there's-one
             Sprite curImg = null;
@@ -318,18 +318,18 @@ public class DialogueSystem_PhoneChatDialogueUI : DialogueSystem_CustomizedBase 
             }
 
             //Set the text
-            curGO.SetText(templateIndex, dialogueEntry.currentDialogueText, curImg);
+            chatItem.SetText(templateIndex, dialogueEntry.currentDialogueText, curImg);
 
             //Fire the show animation
             if (recordItem) {
                 // Live messages are animated and recorded, and Busy is cleared only when the
                 // animation-finished callback fires.
-                curGO.PlayShowAnim(false);
+                chatItem.PlayShowAnim(false);
                 dialogueEntriesRecords.Add(dialogueEntry);
-                curGO.AddListener_AnimFinished(onChatItemAnimFinished);
+                chatItem.AddListener_AnimFinished(onChatItemAnimFinished);
             } else {
                 // History items appear at once and leave Busy to the first live bubble.
-                curGO.PlayShowAnim(true);
+                chatItem.PlayShowAnim(true);
             }
 
             //Make stuff update in a second
