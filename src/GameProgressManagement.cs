@@ -218,8 +218,8 @@ public class GameProgressManagement : CommandsDispatching
         }
 
         public void Evaluate(bool force = false) {
-            for (int g1 = 0; g1 < Groups.Length; g1++) {
-                Groups[g1].Evaluate(force);
+            for (int i = 0; i < Groups.Length; i++) {
+                Groups[i].Evaluate(force);
             }
         }
     }
@@ -315,31 +315,31 @@ public class GameProgressManagement : CommandsDispatching
             // GameData, RythmGame and GameResponsesPercentage survive this reset even when not
             // Permanent. DoReset() uses its default length of 1, so every reset variable ends with
             // a single fresh value.
-            foreach (var varr in currentDictionary) {
-                if (varr.Key == VariableEnum.GameData || varr.Key == VariableEnum.RythmGame || varr.Key == VariableEnum.GameResponsesPercentage) continue;
-                if (varr.Value.Permanent == false) varr.Value.DoReset();
+            foreach (var kvp in currentDictionary) {
+                if (kvp.Key == VariableEnum.GameData || kvp.Key == VariableEnum.RythmGame || kvp.Key == VariableEnum.GameResponsesPercentage) continue;
+                if (kvp.Value.Permanent == false) kvp.Value.DoReset();
             }
         }
 
         /// <summary>
-        /// Load never throws outward. If parsing fails or yields nothing, obj stays null and
+        /// Load never throws outward. If parsing fails or yields nothing, loadedDictionary stays null and
         /// progress falls back to defaults through Clear, which also overwrites the stored save.
         /// </summary>
         public void Load() {
-            MyDictionaryCur obj = null;
+            MyDictionaryCur loadedDictionary = null;
 
             //load
             try {
                 var jsonStr = PlayerPrefs.GetString(SaveGameKey);
-                obj = JsonUtility.FromJson<MyDictionaryCur>(jsonStr);
+                loadedDictionary = JsonUtility.FromJson<MyDictionaryCur>(jsonStr);
 
                 foreach (var kvp in defaultDictionary) {
                     // Variables missing from the save get fresh values, sized like their defaults.
-                    if (!obj.ContainsKey(kvp.Key)) {
+                    if (!loadedDictionary.ContainsKey(kvp.Key)) {
                         var pv = new ProgressVariable();
                         pv.Permanent = kvp.Value.Permanent;
                         pv.DoReset(kvp.Value.Values.Length);
-                        obj.Add(kvp.Key, pv);
+                        loadedDictionary.Add(kvp.Key, pv);
                     }
                 }
 
@@ -348,8 +348,8 @@ public class GameProgressManagement : CommandsDispatching
             catch (Exception) { }
 
             //inititalize
-            if (obj != null) {
-                currentDictionary = obj;
+            if (loadedDictionary != null) {
+                currentDictionary = loadedDictionary;
 
                 foreach (var kvp in currentDictionary) {
                     // A saved variable no longer among the defaults is kept as saved.

@@ -41,7 +41,7 @@ public class TypeWriter : MonoBehaviour {
 
     public string DialogueConversationName;
     public int DialogueConversationEntryId;
-    TMP_TextInfo textMeshPropTextInfo;
+    TMP_TextInfo textMeshProTextInfo;
 
     #region Unity Functions
 
@@ -94,12 +94,12 @@ public class TypeWriter : MonoBehaviour {
         isPlaying = true;
     }
 
-    public void Clear(string bankText = "")
+    public void Clear(string blankText = "")
     {
-        // Resets the source text as well, so later letter reveals show bankText rather than the
+        // Resets the source text as well, so later letter reveals show blankText rather than the
         // old text.
-        OriginalText = bankText;
-        SetImmediateText(bankText);
+        OriginalText = blankText;
+        SetImmediateText(blankText);
         CurLetterPos = 0;
     }    
 
@@ -112,7 +112,7 @@ public class TypeWriter : MonoBehaviour {
             textMeshProTextComponent.SetText(text, true);
             // Cached text info is what CurLetterPos uses to find the last character and detect the
             // end.
-            textMeshPropTextInfo = textMeshProTextComponent.GetTextInfo(text);
+            textMeshProTextInfo = textMeshProTextComponent.GetTextInfo(text);
         }
     }
 
@@ -145,26 +145,24 @@ public class TypeWriter : MonoBehaviour {
             if (uiTextComponent != null) {
                 // Substring throws if value exceeds OriginalText.Length; Update stops at that
                 // length.
-                string sub = OriginalText.Substring(0, value);
-                uiTextComponent.text = sub;
+                uiTextComponent.text = OriginalText.Substring(0, value);
 
                 if (PositionHelper != null) {
                     UICharInfo[] characters = cachedTextGenerator.GetCharactersArray();
                     if (characters.Length > 0) {
-                        Vector3 worldPos = characters[characters.Length - 1].cursorPos;
-                        Vector3 convertPos = Helpers.UiTextCharGetWorldPosition(rectTransform, cachedTextGenerator, worldPos);
-                        PositionHelper.transform.position = convertPos;
+                        Vector3 cursorPos = characters[characters.Length - 1].cursorPos;
+                        PositionHelper.transform.position = Helpers.UiTextCharGetWorldPosition(rectTransform, cachedTextGenerator, cursorPos);
                     }
                 }
             }
             else {
                 // TMP keeps the full text and only limits how many characters are visible.
                 textMeshProTextComponent.maxVisibleCharacters = value;
-                if (textMeshPropTextInfo != null && textMeshPropTextInfo.characterCount > 0) {
-                    if (value >= textMeshPropTextInfo.characterCount) {
+                if (textMeshProTextInfo != null && textMeshProTextInfo.characterCount > 0) {
+                    if (value >= textMeshProTextInfo.characterCount) {
                         // Clamped to the last character so the positioning below indexes
                         // characterInfo safely; the finished event fires once and is then cleared.
-                        value = textMeshPropTextInfo.characterCount - 1;
+                        value = textMeshProTextInfo.characterCount - 1;
                         if (eventHandler_finished != null) {
                             eventHandler_finished.Invoke(this, null);
                             eventHandler_finished = null;
@@ -172,11 +170,11 @@ public class TypeWriter : MonoBehaviour {
                     }
 
                     if (PositionHelper != null) {
-                        TMP_CharacterInfo characterInfo = textMeshPropTextInfo.characterInfo[value];
+                        TMP_CharacterInfo characterInfo = textMeshProTextInfo.characterInfo[value];
                         Vector3 currentCharPosition = characterInfo.topLeft;
                         // Uses the line's top instead of the glyph's top, so the helper stays
                         // level across characters of different heights.
-                        currentCharPosition.y = textMeshPropTextInfo.lineInfo[characterInfo.lineNumber].lineExtents.max.y;
+                        currentCharPosition.y = textMeshProTextInfo.lineInfo[characterInfo.lineNumber].lineExtents.max.y;
 
                         PositionHelper.transform.position = rectTransform.TransformPoint(currentCharPosition);
                     }
