@@ -228,7 +228,7 @@ public class Level : MonoBehaviour
         Main.Instance.GameManager.LevelManager.InputConstraints_SetRequest(gameObject, new InputManagement.InputConstraints(InputManagement.InputConstraints.ConstraintScopeEnum.InvokingObj, true, true, true));
         // A fade override of exactly -1 or below selects the 3 second default, so 0 gives an
         // instant fade. Input is blocked first so nothing can act while the screen darkens.
-        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : 3, onFadeOutCompleted);
+        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : FadeCamera.DefaultDuration_Out, onFadeOutCompleted);
     }
 
     public void ZoneTravel_Start(Entity movingEntity, AnchorPoint fromZoneAnchor, AnchorPoint toZoneAnchor, EventHandler callbackMidway = null, bool pauseOnMidway = false, EventHandler callbackCompleted = null, float fadeInTimeOverride = -1, float fadeOutTimeOverride = -1)
@@ -239,7 +239,7 @@ public class Level : MonoBehaviour
         CurTravelInfo = new TravelInformation(movingEntity, fromZoneAnchor, toZoneAnchor, pauseOnMidway, fadeInTimeOverride, fadeOutTimeOverride);
 
         Main.Instance.GameManager.LevelManager.InputConstraints_SetRequest(gameObject, new InputManagement.InputConstraints(InputManagement.InputConstraints.ConstraintScopeEnum.InvokingObj, true, true, true));
-        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : 3, onFadeOutCompleted);
+        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : FadeCamera.DefaultDuration_Out, onFadeOutCompleted);
     }
 
     public void ZoneTravel_Start(Entity movingEntity, Zone fromZone, AnchorPoint toZoneAnchor, EventHandler callbackMidway = null, bool pauseOnMidway = false, EventHandler callbackCompleted = null, float fadeInTimeOverride = -1, float fadeOutTimeOverride = -1)
@@ -250,7 +250,7 @@ public class Level : MonoBehaviour
         CurTravelInfo = new TravelInformation(movingEntity, fromZone, toZoneAnchor, pauseOnMidway, fadeInTimeOverride, fadeOutTimeOverride);
 
         Main.Instance.GameManager.LevelManager.InputConstraints_SetRequest(gameObject, new InputManagement.InputConstraints(InputManagement.InputConstraints.ConstraintScopeEnum.InvokingObj, true, true, true));
-        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : 3, onFadeOutCompleted);
+        Main.Instance.CameraManager.GameCamera.FadeOut(CurTravelInfo.FadeOutTimeOverride > -1 ? CurTravelInfo.FadeOutTimeOverride : FadeCamera.DefaultDuration_Out, onFadeOutCompleted);
     }
 
     public void ZoneTravel_Resume()
@@ -259,7 +259,7 @@ public class Level : MonoBehaviour
         {
             // The fade-in starts before the zone switches; if FadeIn completes synchronously, the
             // completed callback runs before the new zone is started.
-            Main.Instance.CameraManager.GameCamera.FadeIn(CurTravelInfo.FadeInTimeOverride > -1 ? CurTravelInfo.FadeInTimeOverride : 1, onFadeInCompleted);
+            Main.Instance.CameraManager.GameCamera.FadeIn(CurTravelInfo.FadeInTimeOverride > -1 ? CurTravelInfo.FadeInTimeOverride : FadeCamera.DefaultDuration_In, onFadeInCompleted);
 
             // Setting CurZone deactivates every other zone of the section, the one left included.
             CurSection.CurZone = CurTravelInfo.ToZone;
