@@ -272,9 +272,8 @@ public class EventEffectConfiguration
 
             foreach (SoundConfiguration sc in SoundConfigs)
             {
-                SoundConfiguration s = sc;
                 // Without an entity the sound is placed at the world origin.
-                s.Play(linkedEntity != null ? linkedEntity.transform : null);
+                sc.Play(linkedEntity != null ? linkedEntity.transform : null);
             }
         }
 
@@ -288,8 +287,7 @@ public class EventEffectConfiguration
 
             foreach (SoundConfiguration sc in SoundConfigs)
             {
-                SoundConfiguration s = sc;
-                s.StopLoopingSounds();
+                sc.StopLoopingSounds();
             }
         }
 
