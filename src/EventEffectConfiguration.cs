@@ -215,13 +215,13 @@ public class EventEffectConfiguration
 
                     // Integer parts differ on the first pass (-1 versus 0) and whenever playback
                     // is in a different loop than when the effect started.
-                    bool newFrame = (int)normalizedTime != (int)lastStateAnimExecutionNormTime;
+                    bool newLoop = (int)normalizedTime != (int)lastStateAnimExecutionNormTime;
 
                     // Stops a running effect once the window end is passed, a new loop begins or
                     // the entity left the configured state.
                     if (lastStateAnimExecutionNormTime > -1)
                     {
-                        if ((normalizedTime >= AnimTimeEnd || newFrame ||
+                        if ((normalizedTime >= AnimTimeEnd || newLoop ||
                              (State != StateMachineBase.StatesEnum.None && linkedEntity.CurState != State)))
                         {
                             fx_stop();
@@ -233,9 +233,9 @@ public class EventEffectConfiguration
                     if ((State != StateMachineBase.StatesEnum.None && linkedEntity.CurState == State) ||
                         cachedSpineAnim != null)
                     {
-                        // Fires at most once per loop, because newFrame turns false as soon as
+                        // Fires at most once per loop, because newLoop turns false as soon as
                         // fx_execute records the current time.
-                        if (newFrame && normalizedTime >= AnimTimeStart && normalizedTime < AnimTimeEnd)
+                        if (newLoop && normalizedTime >= AnimTimeStart && normalizedTime < AnimTimeEnd)
                         {
                             fx_execute();
                         }
