@@ -57,7 +57,7 @@ public class EventManager
 		Delegate d = eventHandlers[eventID];
 
 		if (d != null && d.GetType() != listenerBeingAdded.GetType())
-			throw new ListenerException(string.Format("Attempting to add listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being added has type {2}", (int)eventID, d.GetType().Name, listenerBeingAdded.GetType().Name));
+			throw new ListenerException(string.Format("Attempting to add listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being added has type {2}", eventID, d.GetType().Name, listenerBeingAdded.GetType().Name));
 	}
 
 	void OnListenerRemoving(int eventID, Delegate listenerBeingRemoved)
@@ -70,7 +70,7 @@ public class EventManager
 		}
 		else if (d.GetType() != listenerBeingRemoved.GetType())
 			throw new ListenerException(
-				string.Format("Attempting to remove listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being removed has type {2}", (int) eventID, d.GetType().Name, listenerBeingRemoved.GetType().Name));
+				string.Format("Attempting to remove listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being removed has type {2}", eventID, d.GetType().Name, listenerBeingRemoved.GetType().Name));
 	}
 
 	/// <summary>
@@ -162,7 +162,7 @@ public class EventManager
 
 	static BroadcastException CreateBroadcastSignatureException(int eventID)
 	{
-		return new BroadcastException(string.Format("Broadcasting message for event \"{0}\" but listeners have a different signature than the broadcaster.", (int)eventID));
+		return new BroadcastException(string.Format("Broadcasting message for event \"{0}\" but listeners have a different signature than the broadcaster.", eventID));
 	}
 	
 	/// <summary>
