@@ -174,10 +174,10 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action d2 = (d as Action);
+			Action callback = (d as Action);
 			
-			if (d2 != null)
-				d2();
+			if (callback != null)
+				callback();
 			else
 				throw CreateBroadcastSignatureException(evt);
 		}
@@ -188,11 +188,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T> d2 = (d as Action<T>);
+			Action<T> callback = (d as Action<T>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1);
+				callback(arg1);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);
@@ -205,11 +205,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T,U> d2 = (d as Action<T,U>);
+			Action<T,U> callback = (d as Action<T,U>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1, arg2);
+				callback(arg1, arg2);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);
@@ -226,11 +226,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T, U, V> d2 = (d as Action<T, U, V>);
+			Action<T, U, V> callback = (d as Action<T, U, V>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1, arg2, arg3);
+				callback(arg1, arg2, arg3);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);
