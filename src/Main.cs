@@ -44,7 +44,7 @@ public class Main : MonoBehaviour {
 		//
 		Physics2D.queriesStartInColliders = false;
 		// Keeps the screen from dimming during play.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.quitting += this.applicationQuitting;
 
 		//
