@@ -66,8 +66,7 @@ public class LoadManagement : MonoBehaviour {
 	Level getLevelInScene(Scene value, bool recurse)
 	{
 		//
-		GameObject[] arr = value.GetRootGameObjects();
-		foreach (GameObject c in arr)
+		foreach (GameObject c in value.GetRootGameObjects())
 		{
 			Level level = recurse ? c.GetComponentInChildren<Level>(true) : c.GetComponent<Level>();
 			if (level != null)
@@ -172,8 +171,7 @@ public class LoadManagement : MonoBehaviour {
 		if (CurActiveLevelScene.isLoaded)
 		{
 			//
-			var arr = CurActiveLevelScene.GetRootGameObjects();
-			foreach (GameObject c in arr)
+			foreach (GameObject c in CurActiveLevelScene.GetRootGameObjects())
 			{
 				if (c != null)
 				{
@@ -223,10 +221,9 @@ public class LoadManagement : MonoBehaviour {
 	void onLoadLevelSceneCompleted(AsyncOperation obj)
 	{
 		//
-		Scene s = SceneManager.GetSceneByName(this.curSceneConfigObject.SceneName);
 		// The setter raises the loaded and activated events while the load handle is still set, so
 		// IsLoading is true during them.
-		this.CurActiveLevelScene = s;
+		this.CurActiveLevelScene = SceneManager.GetSceneByName(this.curSceneConfigObject.SceneName);
 
 		//
 		curLoadLevelSceneAsyncOperation = null;
