@@ -195,13 +195,13 @@ public class LoadManagement : MonoBehaviour {
 			this.curUnLoadLevelSceneAsyncOperation.completed += onUnloadPreviousLevelSceneCompleted;
 
 			//
-			var c1 = getLevelInScene(SceneManager.GetSceneAt(0), true);
-			if (c1 != null)
+			var level = getLevelInScene(SceneManager.GetSceneAt(0), true);
+			if (level != null)
 			{
 				//
-				Destroy(c1.gameObject);
-				// Destroy takes effect at the end of the frame, so c1 is still usable here.
-				c1.InputConstraintsManager.ClearRequesters();
+				Destroy(level.gameObject);
+				// Destroy takes effect at the end of the frame, so level is still usable here.
+				level.InputConstraintsManager.ClearRequesters();
 			}
 		}
 		else
