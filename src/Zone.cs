@@ -122,14 +122,14 @@ public class Zone : CommandsDispatching
             if(entity != null)
             {
                 // Read before Detach, since Detach changes the parent the check needs.
-                Zone[] temp = entity.GetComponentsInParent<Zone>(true);
+                Zone[] parentZones = entity.GetComponentsInParent<Zone>(true);
                 entity.Detach(GetZonePlane(ZonePlane.PlanesTypeEnum.Characters).transform);
 
                 if(entityData.OverrideDefaultParent != null)
                 {
                     entity.SetParent(entityData.OverrideDefaultParent);
                 }
-                else if(temp.Length == 0 || temp[0] != this)
+                else if(parentZones.Length == 0 || parentZones[0] != this)
                 {
                     entity.SetParent(GetZonePlane(ZonePlane.PlanesTypeEnum.Characters).transform);
                 }
