@@ -63,10 +63,10 @@ public class LoadManagement : MonoBehaviour {
 		//
 		return null;
 	}
-	Level getLevelInScene(Scene value, bool recurse)
+	Level getLevelInScene(Scene scene, bool recurse)
 	{
 		//
-		foreach (GameObject c in value.GetRootGameObjects())
+		foreach (GameObject c in scene.GetRootGameObjects())
 		{
 			Level level = recurse ? c.GetComponentInChildren<Level>(true) : c.GetComponent<Level>();
 			if (level != null)
