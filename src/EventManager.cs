@@ -57,7 +57,7 @@ public class EventManager
 		Delegate d = eventHandlers[eventID];
 
 		if (d != null && d.GetType() != listenerBeingAdded.GetType())
-			throw new ListenerException(string.Format("Attempting to add listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being added has type {2}", (int)eventID, d.GetType().Name, listenerBeingAdded.GetType().Name));
+			throw new ListenerException(string.Format("Attempting to add listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being added has type {2}", eventID, d.GetType().Name, listenerBeingAdded.GetType().Name));
 	}
 
 	void OnListenerRemoving(int eventID, Delegate listenerBeingRemoved)
@@ -70,7 +70,7 @@ public class EventManager
 		}
 		else if (d.GetType() != listenerBeingRemoved.GetType())
 			throw new ListenerException(
-				string.Format("Attempting to remove listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being removed has type {2}", (int) eventID, d.GetType().Name, listenerBeingRemoved.GetType().Name));
+				string.Format("Attempting to remove listener with inconsistent signature for event type {0}. Current listeners have type {1} and listener being removed has type {2}", eventID, d.GetType().Name, listenerBeingRemoved.GetType().Name));
 	}
 
 	/// <summary>
@@ -162,7 +162,7 @@ public class EventManager
 
 	static BroadcastException CreateBroadcastSignatureException(int eventID)
 	{
-		return new BroadcastException(string.Format("Broadcasting message for event \"{0}\" but listeners have a different signature than the broadcaster.", (int)eventID));
+		return new BroadcastException(string.Format("Broadcasting message for event \"{0}\" but listeners have a different signature than the broadcaster.", eventID));
 	}
 	
 	/// <summary>
@@ -174,10 +174,10 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action d2 = (d as Action);
+			Action callback = (d as Action);
 			
-			if (d2 != null)
-				d2();
+			if (callback != null)
+				callback();
 			else
 				throw CreateBroadcastSignatureException(evt);
 		}
@@ -188,11 +188,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T> d2 = (d as Action<T>);
+			Action<T> callback = (d as Action<T>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1);
+				callback(arg1);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);
@@ -205,11 +205,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T,U> d2 = (d as Action<T,U>);
+			Action<T,U> callback = (d as Action<T,U>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1, arg2);
+				callback(arg1, arg2);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);
@@ -226,11 +226,11 @@ public class EventManager
 		Delegate d = eventHandlers[evt];
 		if (d != null)
 		{
-			Action<T, U, V> d2 = (d as Action<T, U, V>);
+			Action<T, U, V> callback = (d as Action<T, U, V>);
 			
-			if (d2 != null)
+			if (callback != null)
 			{
-				d2(arg1, arg2, arg3);
+				callback(arg1, arg2, arg3);
 			}
 			else
 				throw CreateBroadcastSignatureException(evt);

@@ -63,11 +63,10 @@ public class LoadManagement : MonoBehaviour {
 		//
 		return null;
 	}
-	Level getLevelInScene(Scene value, bool recurse)
+	Level getLevelInScene(Scene scene, bool recurse)
 	{
 		//
-		GameObject[] arr = value.GetRootGameObjects();
-		foreach (GameObject c in arr)
+		foreach (GameObject c in scene.GetRootGameObjects())
 		{
 			Level level = recurse ? c.GetComponentInChildren<Level>(true) : c.GetComponent<Level>();
 			if (level != null)
@@ -172,8 +171,7 @@ public class LoadManagement : MonoBehaviour {
 		if (CurActiveLevelScene.isLoaded)
 		{
 			//
-			var arr = CurActiveLevelScene.GetRootGameObjects();
-			foreach (GameObject c in arr)
+			foreach (GameObject c in CurActiveLevelScene.GetRootGameObjects())
 			{
 				if (c != null)
 				{
@@ -197,13 +195,13 @@ public class LoadManagement : MonoBehaviour {
 			this.curUnLoadLevelSceneAsyncOperation.completed += onUnloadPreviousLevelSceneCompleted;
 
 			//
-			var c1 = getLevelInScene(SceneManager.GetSceneAt(0), true);
-			if (c1 != null)
+			var level = getLevelInScene(SceneManager.GetSceneAt(0), true);
+			if (level != null)
 			{
 				//
-				Destroy(c1.gameObject);
-				// Destroy takes effect at the end of the frame, so c1 is still usable here.
-				c1.InputConstraintsManager.ClearRequesters();
+				Destroy(level.gameObject);
+				// Destroy takes effect at the end of the frame, so level is still usable here.
+				level.InputConstraintsManager.ClearRequesters();
 			}
 		}
 		else
@@ -223,10 +221,9 @@ public class LoadManagement : MonoBehaviour {
 	void onLoadLevelSceneCompleted(AsyncOperation obj)
 	{
 		//
-		Scene s = SceneManager.GetSceneByName(this.curSceneConfigObject.SceneName);
 		// The setter raises the loaded and activated events while the load handle is still set, so
 		// IsLoading is true during them.
-		this.CurActiveLevelScene = s;
+		this.CurActiveLevelScene = SceneManager.GetSceneByName(this.curSceneConfigObject.SceneName);
 
 		//
 		curLoadLevelSceneAsyncOperation = null;
