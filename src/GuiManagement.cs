@@ -258,7 +258,7 @@ public class GuiManagement
 	public static T Instantiate <T> (T prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
 		// The cast assumes the clone keeps the prefab's component type T.
-		T go = (T)GameObject.Instantiate(prefab, parent);
+		T go = GameObject.Instantiate(prefab, parent);
 		go.Init(initObjs);
 		return go;
 	}
@@ -266,7 +266,7 @@ public class GuiManagement
 	public static T Instantiate <T> (MonoBehaviour prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
 		// If prefab is not a T the as-cast yields null and Instantiate throws.
-		T go = (T)GameObject.Instantiate(prefab as T, parent);
+		T go = GameObject.Instantiate(prefab as T, parent);
 		go.Init(initObjs);
 		return go;
 	}
@@ -356,7 +356,7 @@ public class GuiManagement
 	    if ((int)x.button == (int)buttonFilter || buttonFilter == InputManagement.MouseButtonTypeEnum.Any) 
 	    {
 	        // execute function
-	        if (action != null) action(x as PointerEventData);
+	        if (action != null) action(x);
 	    }
 	}
 
