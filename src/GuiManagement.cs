@@ -702,19 +702,19 @@ public class GuiManagement
 			}
 
 			// Colors
-			DialogueSystemCustomizedSubtitlePanel _SPmsg = curDialogueUI.conversationUIElements.defaultNPCSubtitlePanel as DialogueSystemCustomizedSubtitlePanel;
+			DialogueSystemCustomizedSubtitlePanel npcSubtitlePanel = curDialogueUI.conversationUIElements.defaultNPCSubtitlePanel as DialogueSystemCustomizedSubtitlePanel;
 			if (fontColor.HasValue)
 			{
-				_SPmsg.SetOriginalFontColor(fontColor.Value);
+				npcSubtitlePanel.SetOriginalFontColor(fontColor.Value);
 			}
 			if (bgColor.HasValue)
 			{
-				_SPmsg.SetBgColor(bgColor.Value);
+				npcSubtitlePanel.SetBgColor(bgColor.Value);
 			}
 			// A fontSize of 0 or less keeps the panel's current size.
 			if (fontSize > 0)
 			{
-				_SPmsg.subtitleText.uiText.fontSize = fontSize;
+				npcSubtitlePanel.subtitleText.uiText.fontSize = fontSize;
 			}
         }
 
