@@ -575,10 +575,8 @@ public class GuiManagement
 	public void Dialogue_CurPanel_SendCommand(string cmd, double param)
 	{
         // Assumes the current dialogue UI derives from DialogueSystem_CustomizedBase; otherwise
-        // di_custom is null and the call throws.
-        DialogueSystem_CustomizedBase di_custom= curDialogueUI as DialogueSystem_CustomizedBase;
-
-        di_custom.SendCommand(cmd, param);
+        // the as-cast yields null and the call throws.
+        (curDialogueUI as DialogueSystem_CustomizedBase).SendCommand(cmd, param);
     }
 
 	public void Dialogue_SystemDoReset()
@@ -746,8 +744,7 @@ public class GuiManagement
 		{
             // dialogueEntryIndex is a list position, not an entry id, and must be in range or this
             // throws.
-            DialogueEntry de = conv.dialogueEntries[dialogueEntryIndex];
-            return de.currentDialogueText;
+            return conv.dialogueEntries[dialogueEntryIndex].currentDialogueText;
         }
         else
         {
@@ -767,8 +764,7 @@ public class GuiManagement
             Conversation conv = DialogueManager.instance.MasterDatabase.GetConversation(conversationName);
             if (conv != null)
             {
-                int conversationID = conv.id;
-                return conversationID == DialogueManager.ConversationModel.GetConversationID(curConvState);
+                return conv.id == DialogueManager.ConversationModel.GetConversationID(curConvState);
             }
 			return false;
 		}
