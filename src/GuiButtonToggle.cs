@@ -39,18 +39,14 @@ public class GuiButtonToggle : GuiComponent, IPointerClickHandler {
     /// </summary>
     public override void Configure(object[] objs) {
         if (objs[0] != null) {
-            var toggleGroup = (ToggleGroup) objs[0];
-            ToggleObj.group = toggleGroup;
+            ToggleObj.group = (ToggleGroup) objs[0];
         }
 
-        Texture2D foregroundTex = null;
         if (objs[1] != null) {
-            foregroundTex = (Texture2D) objs[1];
-            ImgForeground_Normal.texture = foregroundTex;
+            ImgForeground_Normal.texture = (Texture2D) objs[1];
         }
         if (objs[2] != null) {
-            foregroundTex = (Texture2D) objs[2];
-            ImgForeground_Selected.texture = foregroundTex;
+            ImgForeground_Selected.texture = (Texture2D) objs[2];
         }
 
         if (objs[3] != null) {
