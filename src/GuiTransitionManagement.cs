@@ -164,7 +164,7 @@ public class GuiTransitionManagement : MonoBehaviour
                 {
                     // The Animator is expected to define "Open" and "Close" triggers. Update(0)
                     // applies the trigger in the same frame.
-                    linkedAnimController.SetTrigger(((int)dir == 0) == true ? ("Open") : ("Close"));
+                    linkedAnimController.SetTrigger(dir == TransitionDirectionEnum.In ? "Open" : "Close");
                     linkedAnimController.Update(0f);
                 }
                 break;
@@ -207,10 +207,9 @@ public class GuiTransitionManagement : MonoBehaviour
                         var nextClipinfos = linkedAnimController.GetNextAnimatorClipInfo(0);
                         AnimatorStateInfo curState = linkedAnimController.GetCurrentAnimatorStateInfo(0);
                         AnimatorStateInfo nextState = linkedAnimController.GetNextAnimatorStateInfo(0);
-                        bool is_transition = linkedAnimController.IsInTransition(0);
                         // The Animator controller must tag its resting states "idle". Without that
                         // tag an Animator transition never completes.
-                        if (!is_transition && curState.IsTag("idle"))
+                        if (!linkedAnimController.IsInTransition(0) && curState.IsTag("idle"))
                         {
                             stopTransition();
                         }
