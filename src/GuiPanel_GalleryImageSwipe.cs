@@ -91,7 +91,7 @@ public class GuiPanel_GalleryImageSwipe : GuiPanel
         // Padding is set so that each slide steps by the swipe rect width plus half of the gap
         // between the canvas and the swipe rect. gotoSlidePosition uses the same step.
         bordersDiffTotal = parentCanvasRectTrans.rect.width - swipeRectTrans.rect.width;
-        float oldLeftPadding = bordersDiffTotal * 0.25f;
+        float leftPadding = bordersDiffTotal * 0.25f;
 
         float offset = 0;
         for (int i = 0; i < HorizontalLayout.transform.childCount; i++)
@@ -99,8 +99,8 @@ public class GuiPanel_GalleryImageSwipe : GuiPanel
             offset += HorizontalLayout.transform.GetChild(i).GetComponent<RectTransform>().rect.width;
         }
 
-        HorizontalLayout.padding.left = -(int)oldLeftPadding;
-        HorizontalLayout.padding.right = -(int)(swipeRectTrans.rect.width * (numImages - 1)) - (int)((bordersDiffTotal * numImages * 0.5f - oldLeftPadding));
+        HorizontalLayout.padding.left = -(int)leftPadding;
+        HorizontalLayout.padding.right = -(int)(swipeRectTrans.rect.width * (numImages - 1)) - (int)((bordersDiffTotal * numImages * 0.5f - leftPadding));
 
         HorizontalLayout.CalculateLayoutInputHorizontal();
         // The rebuild is forced here so that the widths read right after this call are already the
