@@ -134,18 +134,18 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
         {
             // Unlock needs both progress and the configured cap, so an act stays locked past the
             // cap even if the save reached it.
-            bool _atoUnlocked = i <= lastUnlockedLevelIndex && i <= Main.Instance.GameConfig.MaxUnlockableLevelIndex;
-            bool _isSelectedAto = i == _curSelectedAttoIndex;
+            bool attoUnlocked = i <= lastUnlockedLevelIndex && i <= Main.Instance.GameConfig.MaxUnlockableLevelIndex;
+            bool isSelectedAtto = i == _curSelectedAttoIndex;
             // Only acts before the reached one count as finished, so the rhythm game cannot be
             // replayed for the act in progress.
             bool _attoJustDone = i < lastUnlockedLevelIndex;
 
             ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().text = Main.Instance.GuiManager.Dialogue_GetConversationText("GAME/WORDS/ACT") + " " + (i + 1);
-            ButtonsAtti[i].interactable = _atoUnlocked;
-            ButtonsAtti[i].transform.GetChild(0).GetComponent<Image>().enabled = !_atoUnlocked;
-            ButtonsAtti[i].GetComponent<CanvasGroup>().alpha = _atoUnlocked ? 1f : .3f;
-            ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().color = _isSelectedAto ? new Color(1f, .83f, 0f) : Color.white;
-            if (_isSelectedAto)
+            ButtonsAtti[i].interactable = attoUnlocked;
+            ButtonsAtti[i].transform.GetChild(0).GetComponent<Image>().enabled = !attoUnlocked;
+            ButtonsAtti[i].GetComponent<CanvasGroup>().alpha = attoUnlocked ? 1f : .3f;
+            ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().color = isSelectedAtto ? new Color(1f, .83f, 0f) : Color.white;
+            if (isSelectedAtto)
             {
                 Label_TitleAtto.text = Main.Instance.GuiManager.Dialogue_GetConversationText(Main.Instance.GameConfig.SceneConfiguration.LevelsConfig.Atti[i].Title_DialogueName, 1);
                 Btn_StartRythmGame.interactable = _attoJustDone;
