@@ -79,7 +79,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
     {
         // The stored value is a count of unlocked slides, so slide i is unlocked when i is below
         // it; with 3, slides 0 to 2 show their art and subtitle.
-        float lastSlideUnlockedIndex = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame).Values[_curSelectedAttoIndex].FloatValue;
+        float unlockedSlideCount = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame).Values[_curSelectedAttoIndex].FloatValue;
 
         object[] slots = new object[spritesSlidesRythmGame[_curSelectedAttoIndex].Length];
 
@@ -92,7 +92,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
 
             // Locked slides get the shared lock sprite and no subtitle, so their content is not
             // revealed in the browser.
-            slots[i] = new GuiPanel_GalleryImageSwipe.ImgSlideConfiguration(i < lastSlideUnlockedIndex ? spritesSlidesRythmGame[_curSelectedAttoIndex][i] : SpriteSlideLocked, i < lastSlideUnlockedIndex ? subtitle : string.Empty);
+            slots[i] = new GuiPanel_GalleryImageSwipe.ImgSlideConfiguration(i < unlockedSlideCount ? spritesSlidesRythmGame[_curSelectedAttoIndex][i] : SpriteSlideLocked, i < unlockedSlideCount ? subtitle : string.Empty);
         }
 
         Panel_ImgBrowser.Configure(slots);
@@ -197,7 +197,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
         loadRythmGameSlides();
 
         GameProgressManagement.GameStatus.ProgressVariable RythmGameProgress = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame);
-        float lastSlideUnlockedIndex = RythmGameProgress.Values[_curSelectedAttoIndex].FloatValue;
+        float unlockedSlideCount = RythmGameProgress.Values[_curSelectedAttoIndex].FloatValue;
 
         // Rebuild the thumbnails only when the container is empty or shows another act; otherwise
         // just update the lock state of the existing ones.
@@ -209,7 +209,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             for (int i = 0; i < spritesSlidesRythmGame[_curSelectedAttoIndex].Length; i++)
             {
                 RythmGameSlideThumb rythmGameSlideThumb = Instantiate(RythGameSlidePrefab, RythmGameSlidesContainer);
-                bool locked = i >= lastSlideUnlockedIndex;
+                bool locked = i >= unlockedSlideCount;
                 rythmGameSlideThumb.Init(this, _curSelectedAttoIndex, i, spritesSlidesRythmGame[_curSelectedAttoIndex][i], locked);
             }
         }
@@ -220,11 +220,11 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             for (int i = 0; i < spritesSlidesRythmGame[_curSelectedAttoIndex].Length; i++)
             {
                 RythmGameSlideThumb rythmGameSlideThumb = RythmGameSlidesContainer.GetChild(i).GetComponent<RythmGameSlideThumb>();
-                rythmGameSlideThumb.Locked = i >= lastSlideUnlockedIndex;
+                rythmGameSlideThumb.Locked = i >= unlockedSlideCount;
             }
         }
 
-        Label_RythmGameProgress.text = lastSlideUnlockedIndex + " / " + spritesSlidesRythmGame[_curSelectedAttoIndex].Length;
+        Label_RythmGameProgress.text = unlockedSlideCount + " / " + spritesSlidesRythmGame[_curSelectedAttoIndex].Length;
     }
 
 
