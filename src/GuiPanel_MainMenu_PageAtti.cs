@@ -173,11 +173,11 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             {
                 if (spritesSlidesRythmGame[i] != null)
                 {
-                    for (int gg = 0; gg < spritesSlidesRythmGame[i].Length; gg++)
+                    for (int slideIndex = 0; slideIndex < spritesSlidesRythmGame[i].Length; slideIndex++)
                     {
-                        if (spritesSlidesRythmGame[i][gg] != null)
+                        if (spritesSlidesRythmGame[i][slideIndex] != null)
                         {
-                            Resources.UnloadAsset(spritesSlidesRythmGame[i][gg]);
+                            Resources.UnloadAsset(spritesSlidesRythmGame[i][slideIndex]);
                         }
                     }
                 }
