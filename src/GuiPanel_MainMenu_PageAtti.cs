@@ -42,8 +42,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             // Copy the loop variable so each lambda captures its own act index rather than the
             // final value of i.
             int attoIndex = i;
-            UnityAction tempCallback = () => onBtnAttoClicked(attoIndex);
-            Main.Instance.GuiManager.RegisterButtonPress(ButtonsAtti[i], tempCallback);
+            Main.Instance.GuiManager.RegisterButtonPress(ButtonsAtti[i], () => onBtnAttoClicked(attoIndex));
         }
 
         text_btnStartGame = Btn_StartGame.GetComponentInChildren<TextMeshProUGUI>();

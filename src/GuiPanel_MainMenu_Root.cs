@@ -47,8 +47,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
         {
             // Each lambda captures the pair of its own iteration, so it passes its own language
             // configuration.
-            UnityAction tempCallback = () => onBtnLanguageClicked(pair.Value);
-            Main.Instance.GuiManager.RegisterButtonPress(pair.Value.Btn, tempCallback);
+            Main.Instance.GuiManager.RegisterButtonPress(pair.Value.Btn, () => onBtnLanguageClicked(pair.Value));
         }
 
         //register button events	
