@@ -95,7 +95,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
     {
         Main.Instance.LoadManager.UnloadCurrentLevel(curLevelUnloaded);
     }
-    void curLevelUnloaded(AsyncOperation obj)
+    void curLevelUnloaded(AsyncOperation operation)
     {
         RefreshGui();
     }
@@ -131,7 +131,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
         Main.Instance.GameManager.GameProgressManager.CurGameStatus.Clear();
         Main.Instance.LoadManager.UnloadCurrentLevel(curLevelUnloadedAndStartNewGame);
     }
-    void curLevelUnloadedAndStartNewGame(AsyncOperation obj)
+    void curLevelUnloadedAndStartNewGame(AsyncOperation operation)
     {
         linkedMainMenu.CurPageIndex = 1;
     }
