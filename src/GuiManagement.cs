@@ -257,7 +257,7 @@ public class GuiManagement
 
 	public static T Instantiate <T> (T prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
-		// The cast assumes the clone keeps the prefab's component type T.
+		// The generic Instantiate assumes the clone keeps the prefab's component type T.
 		T go = GameObject.Instantiate(prefab, parent);
 		go.Init(initObjs);
 		return go;
