@@ -258,17 +258,17 @@ public class GuiManagement
 	public static T Instantiate <T> (T prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
 		// The generic Instantiate assumes the clone keeps the prefab's component type T.
-		T go = GameObject.Instantiate(prefab, parent);
-		go.Init(initObjs);
-		return go;
+		T clone = GameObject.Instantiate(prefab, parent);
+		clone.Init(initObjs);
+		return clone;
 	}
 
 	public static T Instantiate <T> (MonoBehaviour prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
 		// If prefab is not a T the as-cast yields null and Instantiate throws.
-		T go = GameObject.Instantiate(prefab as T, parent);
-		go.Init(initObjs);
-		return go;
+		T clone = GameObject.Instantiate(prefab as T, parent);
+		clone.Init(initObjs);
+		return clone;
 	}
 
 	#endregion
