@@ -257,18 +257,18 @@ public class GuiManagement
 
 	public static T Instantiate <T> (T prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
-		// The cast assumes the clone keeps the prefab's component type T.
-		T go = (T)GameObject.Instantiate(prefab, parent);
-		go.Init(initObjs);
-		return go;
+		// The generic Instantiate assumes the clone keeps the prefab's component type T.
+		T clone = GameObject.Instantiate(prefab, parent);
+		clone.Init(initObjs);
+		return clone;
 	}
 
 	public static T Instantiate <T> (MonoBehaviour prefab, Transform parent, params object[] initObjs) where T : GuiComponent
 	{
 		// If prefab is not a T the as-cast yields null and Instantiate throws.
-		T go = (T)GameObject.Instantiate(prefab as T, parent);
-		go.Init(initObjs);
-		return go;
+		T clone = GameObject.Instantiate(prefab as T, parent);
+		clone.Init(initObjs);
+		return clone;
 	}
 
 	#endregion
@@ -356,7 +356,7 @@ public class GuiManagement
 	    if ((int)x.button == (int)buttonFilter || buttonFilter == InputManagement.MouseButtonTypeEnum.Any) 
 	    {
 	        // execute function
-	        if (action != null) action(x as PointerEventData);
+	        if (action != null) action(x);
 	    }
 	}
 
@@ -575,10 +575,8 @@ public class GuiManagement
 	public void Dialogue_CurPanel_SendCommand(string cmd, double param)
 	{
         // Assumes the current dialogue UI derives from DialogueSystem_CustomizedBase; otherwise
-        // di_custom is null and the call throws.
-        DialogueSystem_CustomizedBase di_custom= curDialogueUI as DialogueSystem_CustomizedBase;
-
-        di_custom.SendCommand(cmd, param);
+        // the as-cast yields null and the call throws.
+        (curDialogueUI as DialogueSystem_CustomizedBase).SendCommand(cmd, param);
     }
 
 	public void Dialogue_SystemDoReset()
@@ -702,19 +700,19 @@ public class GuiManagement
 			}
 
 			// Colors
-			DialogueSystemCustomizedSubtitlePanel _SPmsg = curDialogueUI.conversationUIElements.defaultNPCSubtitlePanel as DialogueSystemCustomizedSubtitlePanel;
+			DialogueSystemCustomizedSubtitlePanel npcSubtitlePanel = curDialogueUI.conversationUIElements.defaultNPCSubtitlePanel as DialogueSystemCustomizedSubtitlePanel;
 			if (fontColor.HasValue)
 			{
-				_SPmsg.SetOriginalFontColor(fontColor.Value);
+				npcSubtitlePanel.SetOriginalFontColor(fontColor.Value);
 			}
 			if (bgColor.HasValue)
 			{
-				_SPmsg.SetBgColor(bgColor.Value);
+				npcSubtitlePanel.SetBgColor(bgColor.Value);
 			}
 			// A fontSize of 0 or less keeps the panel's current size.
 			if (fontSize > 0)
 			{
-				_SPmsg.subtitleText.uiText.fontSize = fontSize;
+				npcSubtitlePanel.subtitleText.uiText.fontSize = fontSize;
 			}
         }
 
@@ -746,8 +744,7 @@ public class GuiManagement
 		{
             // dialogueEntryIndex is a list position, not an entry id, and must be in range or this
             // throws.
-            DialogueEntry de = conv.dialogueEntries[dialogueEntryIndex];
-            return de.currentDialogueText;
+            return conv.dialogueEntries[dialogueEntryIndex].currentDialogueText;
         }
         else
         {
@@ -767,8 +764,7 @@ public class GuiManagement
             Conversation conv = DialogueManager.instance.MasterDatabase.GetConversation(conversationName);
             if (conv != null)
             {
-                int conversationID = conv.id;
-                return conversationID == DialogueManager.ConversationModel.GetConversationID(curConvState);
+                return conv.id == DialogueManager.ConversationModel.GetConversationID(curConvState);
             }
 			return false;
 		}

@@ -42,8 +42,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             // Copy the loop variable so each lambda captures its own act index rather than the
             // final value of i.
             int attoIndex = i;
-            UnityAction tempCallback = () => onBtnAttoClicked(attoIndex);
-            Main.Instance.GuiManager.RegisterButtonPress(ButtonsAtti[i], tempCallback);
+            Main.Instance.GuiManager.RegisterButtonPress(ButtonsAtti[i], () => onBtnAttoClicked(attoIndex));
         }
 
         text_btnStartGame = Btn_StartGame.GetComponentInChildren<TextMeshProUGUI>();
@@ -79,7 +78,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
     {
         // The stored value is a count of unlocked slides, so slide i is unlocked when i is below
         // it; with 3, slides 0 to 2 show their art and subtitle.
-        float lastSlideUnlockedIndex = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame).Values[_curSelectedAttoIndex].FloatValue;
+        float unlockedSlideCount = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame).Values[_curSelectedAttoIndex].FloatValue;
 
         object[] slots = new object[spritesSlidesRythmGame[_curSelectedAttoIndex].Length];
 
@@ -92,7 +91,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
 
             // Locked slides get the shared lock sprite and no subtitle, so their content is not
             // revealed in the browser.
-            slots[i] = new GuiPanel_GalleryImageSwipe.ImgSlideConfiguration(i < lastSlideUnlockedIndex ? spritesSlidesRythmGame[_curSelectedAttoIndex][i] : SpriteSlideLocked, i < lastSlideUnlockedIndex ? subtitle : string.Empty);
+            slots[i] = new GuiPanel_GalleryImageSwipe.ImgSlideConfiguration(i < unlockedSlideCount ? spritesSlidesRythmGame[_curSelectedAttoIndex][i] : SpriteSlideLocked, i < unlockedSlideCount ? subtitle : string.Empty);
         }
 
         Panel_ImgBrowser.Configure(slots);
@@ -134,18 +133,18 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
         {
             // Unlock needs both progress and the configured cap, so an act stays locked past the
             // cap even if the save reached it.
-            bool _atoUnlocked = i <= lastUnlockedLevelIndex && i <= Main.Instance.GameConfig.MaxUnlockableLevelIndex;
-            bool _isSelectedAto = i == _curSelectedAttoIndex;
+            bool attoUnlocked = i <= lastUnlockedLevelIndex && i <= Main.Instance.GameConfig.MaxUnlockableLevelIndex;
+            bool isSelectedAtto = i == _curSelectedAttoIndex;
             // Only acts before the reached one count as finished, so the rhythm game cannot be
             // replayed for the act in progress.
             bool _attoJustDone = i < lastUnlockedLevelIndex;
 
             ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().text = Main.Instance.GuiManager.Dialogue_GetConversationText("GAME/WORDS/ACT") + " " + (i + 1);
-            ButtonsAtti[i].interactable = _atoUnlocked;
-            ButtonsAtti[i].transform.GetChild(0).GetComponent<Image>().enabled = !_atoUnlocked;
-            ButtonsAtti[i].GetComponent<CanvasGroup>().alpha = _atoUnlocked ? 1f : .3f;
-            ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().color = _isSelectedAto ? new Color(1f, .83f, 0f) : Color.white;
-            if (_isSelectedAto)
+            ButtonsAtti[i].interactable = attoUnlocked;
+            ButtonsAtti[i].transform.GetChild(0).GetComponent<Image>().enabled = !attoUnlocked;
+            ButtonsAtti[i].GetComponent<CanvasGroup>().alpha = attoUnlocked ? 1f : .3f;
+            ButtonsAtti[i].GetComponentInChildren<TextMeshProUGUI>().color = isSelectedAtto ? new Color(1f, .83f, 0f) : Color.white;
+            if (isSelectedAtto)
             {
                 Label_TitleAtto.text = Main.Instance.GuiManager.Dialogue_GetConversationText(Main.Instance.GameConfig.SceneConfiguration.LevelsConfig.Atti[i].Title_DialogueName, 1);
                 Btn_StartRythmGame.interactable = _attoJustDone;
@@ -173,11 +172,11 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             {
                 if (spritesSlidesRythmGame[i] != null)
                 {
-                    for (int gg = 0; gg < spritesSlidesRythmGame[i].Length; gg++)
+                    for (int slideIndex = 0; slideIndex < spritesSlidesRythmGame[i].Length; slideIndex++)
                     {
-                        if (spritesSlidesRythmGame[i][gg] != null)
+                        if (spritesSlidesRythmGame[i][slideIndex] != null)
                         {
-                            Resources.UnloadAsset(spritesSlidesRythmGame[i][gg]);
+                            Resources.UnloadAsset(spritesSlidesRythmGame[i][slideIndex]);
                         }
                     }
                 }
@@ -197,7 +196,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
         loadRythmGameSlides();
 
         GameProgressManagement.GameStatus.ProgressVariable RythmGameProgress = Main.Instance.GameManager.GameProgressManager.GetVariable(GameProgressManagement.VariableEnum.RythmGame);
-        float lastSlideUnlockedIndex = RythmGameProgress.Values[_curSelectedAttoIndex].FloatValue;
+        float unlockedSlideCount = RythmGameProgress.Values[_curSelectedAttoIndex].FloatValue;
 
         // Rebuild the thumbnails only when the container is empty or shows another act; otherwise
         // just update the lock state of the existing ones.
@@ -209,7 +208,7 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             for (int i = 0; i < spritesSlidesRythmGame[_curSelectedAttoIndex].Length; i++)
             {
                 RythmGameSlideThumb rythmGameSlideThumb = Instantiate(RythGameSlidePrefab, RythmGameSlidesContainer);
-                bool locked = i >= lastSlideUnlockedIndex;
+                bool locked = i >= unlockedSlideCount;
                 rythmGameSlideThumb.Init(this, _curSelectedAttoIndex, i, spritesSlidesRythmGame[_curSelectedAttoIndex][i], locked);
             }
         }
@@ -220,11 +219,11 @@ public class GuiPanel_MainMenu_PageAtti : GuiPanel
             for (int i = 0; i < spritesSlidesRythmGame[_curSelectedAttoIndex].Length; i++)
             {
                 RythmGameSlideThumb rythmGameSlideThumb = RythmGameSlidesContainer.GetChild(i).GetComponent<RythmGameSlideThumb>();
-                rythmGameSlideThumb.Locked = i >= lastSlideUnlockedIndex;
+                rythmGameSlideThumb.Locked = i >= unlockedSlideCount;
             }
         }
 
-        Label_RythmGameProgress.text = lastSlideUnlockedIndex + " / " + spritesSlidesRythmGame[_curSelectedAttoIndex].Length;
+        Label_RythmGameProgress.text = unlockedSlideCount + " / " + spritesSlidesRythmGame[_curSelectedAttoIndex].Length;
     }
 
 

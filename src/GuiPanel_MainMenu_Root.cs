@@ -47,8 +47,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
         {
             // Each lambda captures the pair of its own iteration, so it passes its own language
             // configuration.
-            UnityAction tempCallback = () => onBtnLanguageClicked(pair.Value);
-            Main.Instance.GuiManager.RegisterButtonPress(pair.Value.Btn, tempCallback);
+            Main.Instance.GuiManager.RegisterButtonPress(pair.Value.Btn, () => onBtnLanguageClicked(pair.Value));
         }
 
         //register button events	
@@ -96,7 +95,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
     {
         Main.Instance.LoadManager.UnloadCurrentLevel(curLevelUnloaded);
     }
-    void curLevelUnloaded(AsyncOperation obj)
+    void curLevelUnloaded(AsyncOperation operation)
     {
         RefreshGui();
     }
@@ -132,7 +131,7 @@ public class GuiPanel_MainMenu_Root : GuiPanel
         Main.Instance.GameManager.GameProgressManager.CurGameStatus.Clear();
         Main.Instance.LoadManager.UnloadCurrentLevel(curLevelUnloadedAndStartNewGame);
     }
-    void curLevelUnloadedAndStartNewGame(AsyncOperation obj)
+    void curLevelUnloadedAndStartNewGame(AsyncOperation operation)
     {
         linkedMainMenu.CurPageIndex = 1;
     }
