@@ -25,8 +25,8 @@ public class DialogueSystemCustomizedMenuPanel : PixelCrushers.DialogueSystem.Wr
                 //Enable or not the portrait image
                 button.label.uiText.alignment = totalResponses == 1 ? TextAnchor.MiddleLeft : TextAnchor.MiddleCenter;
 
-                pcImage.GetComponent<LayoutElement>().ignoreLayout = totalResponses == 1 ? false : true;
-                pcImage.enabled = totalResponses == 1 ? true : false;
+                pcImage.GetComponent<LayoutElement>().ignoreLayout = totalResponses != 1;
+                pcImage.enabled = totalResponses == 1;
 
                 Img_CentralPortrait.sprite = pcImage.sprite;
                 Img_CentralPortrait.transform.parent.gameObject.SetActive(totalResponses == 1 ? false : true);

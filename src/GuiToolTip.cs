@@ -73,7 +73,7 @@ public class GuiToolTip : GuiComponent {
         // Only real status changes are handled; _curStatus is not assigned here, so the comparison
         // depends on whatever value it already holds.
         if (_curStatus != status) {
-            bool newStatus = status == StatusEnum.Active ? true : false;
+            bool newStatus = status == StatusEnum.Active;
             gameObject.SetActive(newStatus);
 
             if (newStatus) {

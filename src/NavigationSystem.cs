@@ -31,7 +31,7 @@ public class NavigationSystem : MonoBehaviour
         // The Vector3 is narrowed to x and y. Assigning through the property also stamps the time
         // and recomputes the direction.
         DestinationPos = destinationPos == null ? null : (Vector2?)destinationPos;
-        DestinationRotation = destRot == null ? null : destRot;
+        DestinationRotation = destRot;
         DistanceTolerance = distanceTolerance;
         IgnoreEntityBounds = ignoreEntityBounds;
     }

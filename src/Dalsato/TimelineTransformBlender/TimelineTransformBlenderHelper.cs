@@ -455,7 +455,7 @@ namespace Dalsato.TimelineTransformBlender
       // NotSet means no blender set the state this frame, so activation is left alone.
       if (blendData.ActivationAffected && blendData.IsActivated != TimelineTransformBlender.BlendData.IsActiveStateEnum.NotSet)
       {
-        blendData.TargetTransform.gameObject.SetActive(blendData.IsActivated == TimelineTransformBlender.BlendData.IsActiveStateEnum.True ? true : false);
+        blendData.TargetTransform.gameObject.SetActive(blendData.IsActivated == TimelineTransformBlender.BlendData.IsActiveStateEnum.True);
       }      
       if (blendData.DisablingAffected && blendData.TargetSmallEntities != null && blendData.IsDisabled != TimelineTransformBlender.BlendData.IsActiveStateEnum.NotSet)
       {
@@ -463,7 +463,7 @@ namespace Dalsato.TimelineTransformBlender
         {
           if (smallEntity != null)
           {
-            smallEntity.IsDisabled = blendData.IsDisabled == TimelineTransformBlender.BlendData.IsActiveStateEnum.True ? true : false;
+            smallEntity.IsDisabled = blendData.IsDisabled == TimelineTransformBlender.BlendData.IsActiveStateEnum.True;
           }  
         }
       }
