@@ -657,11 +657,11 @@ public class CommandsDispatching : MonoBehaviour
                 {
                     if (setSiblingIndex == GameManagement.SiblingPosEnum.First)
                     {
-                        transf.transform.SetAsFirstSibling();
+                        transf.SetAsFirstSibling();
                     }
                     else
                     {
-                        transf.transform.SetAsLastSibling();
+                        transf.SetAsLastSibling();
                     }
                 }
             }
