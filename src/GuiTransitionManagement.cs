@@ -203,10 +203,7 @@ public class GuiTransitionManagement : MonoBehaviour
                 case AnimationControllerTypeEnum.Animator:
                     if (!skipAnimation && linkedAnimController != null)
                     {
-                        var curClipinfos = linkedAnimController.GetCurrentAnimatorClipInfo(0);
-                        var nextClipinfos = linkedAnimController.GetNextAnimatorClipInfo(0);
                         AnimatorStateInfo curState = linkedAnimController.GetCurrentAnimatorStateInfo(0);
-                        AnimatorStateInfo nextState = linkedAnimController.GetNextAnimatorStateInfo(0);
                         // The Animator controller must tag its resting states "idle". Without that
                         // tag an Animator transition never completes.
                         if (!linkedAnimController.IsInTransition(0) && curState.IsTag("idle"))
