@@ -288,10 +288,7 @@ public class AudioManagement : MonoBehaviour
                     {
                         if (fadeOutDuration > 0)
                         {
-                            if (music != null)
-                            {
-                                FadeOut(music, fadeOutDuration);
-                            }
+                            FadeOut(music, fadeOutDuration);
                         }
                         else
                         {

@@ -112,10 +112,7 @@ namespace Dalsato.TimelineEzEvents
                 TimelineEzEventsTrack track = asset.GetOutputTrack(i) as TimelineEzEventsTrack;
                 if (track != null && !track.muted)
                 {
-                    if (track != null)
-                    {
-                        track.OnTimeJump(newTime);
-                    }
+                    track.OnTimeJump(newTime);
                 }
             }
         }
