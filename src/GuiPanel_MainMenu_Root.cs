@@ -2,7 +2,6 @@ using RotaryHeart.Lib.SerializableDictionary;
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
